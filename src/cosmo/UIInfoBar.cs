@@ -1,0 +1,54 @@
+using UnityEngine;
+
+namespace melritec.unity.cosmo
+{
+	public class UIInfoBar : MonoBehaviour
+	{
+		public static UIInfoBar Instance;
+		public UILabel CurrentMissionText;
+		public UILabel CurrentMission;
+		public UILabel TurnNumberText;
+		public UILabel TurnNumber;
+		public UILabel Money;
+		public GameObject[] DiffucultStart;
+		
+		public int TurnNum {
+			set {
+				TurnNumberText.text = LocalizationManager.GetText("Round");
+				TurnNumber.text = value.ToString();
+			}
+		}
+		
+		private void Awake()
+		{
+			Instance = this;
+		}
+		
+		private void Start()
+		{
+			SpawnDifficultStar();
+			RefreshMoney();
+			string tmp = LocalizationManager.GetText("mission");
+			int curMissionId = MissionsInfo.CurMissionIndex + 1;
+			// Replace swaps every occurrence of the first character, not only the first one, for
+			// its upper-case form.
+			CurrentMissionText.text = tmp.Replace(tmp[0], char.ToUpper(tmp[0]));
+			// The mission number shown is one-based and capped at 99.
+			CurrentMission.text = (curMissionId < 99 ? curMissionId : 99).ToString();
+			TurnNum = SceneManager.Instance.RoundId;
+		}
+		
+		private void SpawnDifficultStar()
+		{
+			// The difficulty's integer value indexes DiffucultStart, so one star object is needed
+			// for each difficulty.
+			DiffucultStart[(int)MissionsInfo.CurMissionDifficulty].gameObject.SetActive(true);
+		}
+		
+		public void RefreshMoney()
+		{
+			Money.text = GameSettings.Instance.Money.ToString();
+		}
+	
+	}
+}

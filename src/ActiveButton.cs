@@ -119,7 +119,7 @@ public class ActiveButton: BaseActiveTile
     {
 		GameObject anima = null;
 		
-		Effects.Instance.PlayUnitEffect(Effects.Instance.DestroyUnit);
+		Effects.Instance.PlayUnitEffect(Effects.Instance.DestroyUnit, Random.Range(0, 2));
 		
         for (int i = 0; i < tile.Count; i++)
         {
@@ -169,7 +169,7 @@ public class ActiveButton: BaseActiveTile
 	
 	private void Vulcano()
 	{
-		Effects.Instance.PlayUnitEffect(Effects.Instance.DestroyUnit);
+		Effects.Instance.PlayUnitEffect(Effects.Instance.DestroyUnit, Random.Range(0, 2));
 		GameObject explosion = Instantiate(vulcanoExlp, position, Quaternion.identity) as GameObject;
 		Destroy(explosion.gameObject, explosion.GetComponent<ParticleSystem>().duration + 1);
 		StartCoroutine(waitAnimationTime(explosion.GetComponent<ParticleSystem>().duration));
@@ -264,8 +264,8 @@ public class ActiveButton: BaseActiveTile
 		StartCoroutine(waitAnimationTime(explosion.GetComponent<ParticleSystem>().duration, true));
 		
 		Point centralPoint = MapManager.Instance.GetCellIndexByPosition(explosion.transform.position);
-		Point[] radius1 = MapManager.Instance.GetCellNeighborsIndexes(centralPoint);
-		Effects.Instance.PlayUnitEffect(Effects.Instance.DestroyUnit);
+		Point[] radius1 = MapManager.Instance.GetCellNeighborsIndexes(centralPoint, 1);
+		Effects.Instance.PlayUnitEffect(Effects.Instance.DestroyUnit, Random.Range(0, 2));
 		
 		BaseUnit.flyTime = 0;
 		

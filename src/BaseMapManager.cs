@@ -36,6 +36,13 @@ namespace melritec.unity {
             BaseInstance = this;
         }
 
+        /// <summary>
+        /// Fills the obstacle grid from the scene; subclasses override it (MapManager reads the
+        /// Tiles under "Ground").
+        /// </summary>
+        protected virtual void AddAll() {
+        }
+
         public void SetCellObstacleType(Point idx, ObstacleType type) {
             m_map.CellsType[idx.X, idx.Y] = type;
         }

@@ -15,6 +15,11 @@ namespace melritec.unity {
 
         protected int CurrentDelay_;
 
+        public virtual int CurrentDelay {
+            get { return CurrentDelay_; }
+            set { CurrentDelay_ = value; }
+        }
+
         /// <summary>
         /// Defaults: spawn every 3 rounds, counters at zero, and BonusInfoType.Max as the unset
         /// bonus type.

@@ -1,11 +1,21 @@
 using UnityEngine;
+using System.Collections;
 
 namespace melritec.unity
 {
     /// <summary>
-    /// Has no members, so adding it to an object gives no behaviour.
+    /// The animation steps a unit asks for; UnitAnimationManager plays them.
     /// </summary>
     public class BaseUnitAnimationManager : MonoBehaviour
     {
+        public virtual void Move() { }
+        public virtual void EndMoving() { }
+        public virtual void Shoot() { }
+        public virtual void Hit() { }
+        public virtual void Death() { }
+        public virtual void GotPowerup() { }
+        public virtual void ActiveIdle() { }
+        public virtual void ResetActiveIdle() { }
+        public virtual IEnumerator ShootEffect() { yield break; }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using melritec.unity;
 using melritec.unity.cosmo.chooseUnitsScene;
-using melritec.unity.cosmo.maps;
 using melritec.unity.cosmo;
 
 

@@ -187,7 +187,7 @@ namespace melritec.unity.cosmo
 
             int money = GameSettings.Instance.Money;
             // Mission.Id is one-based while MissionReward is zero-based.
-            int moneyForEnemyKilled = MissionsInfo.MissionReward[Mission.Instance.Id - 1].MoneyForKillerEnemy * StatisticsManager.FactionData[(int)Factions.Player].UnitsKilled;
+            int moneyForEnemyKilled = MissionsInfo.MissionReward[Mission.Instance.Id - 1].MoneyForKillerEnemy * StatisticsManager.FactionData[(int)Faction.Player].UnitsKilled;
             int firstCompleteBonus = 0;
             // The first-completion bonus is paid only while the current mission index is above the
             // last won index, i.e. the mission has not been won before.
@@ -199,7 +199,7 @@ namespace melritec.unity.cosmo
             // Slot indices 4 to 7 must match the indices written by UpdateFC, UpdateEK,
             // UpdateGainedMoney and UpdateMoney.
             ShowStisticLine(0, "UserTurnsMade", StatisticsManager.UserTurnsMade.ToString());
-            ShowStisticLine(1, "UnitsKilled", StatisticsManager.FactionData[(int)Factions.Player].UnitsKilled.ToString());
+            ShowStisticLine(1, "UnitsKilled", StatisticsManager.FactionData[(int)Faction.Player].UnitsKilled.ToString());
             ShowStisticLine(2, "TotalTime", Utils.TimeToString(StatisticsManager.TotalTime));
             ShowStisticLine(3, "achivementBonus", achivementBonus.ToString() + "%");
             ShowStisticLine(4, "firstCompleteBonus", firstCompleteBonus.ToString());

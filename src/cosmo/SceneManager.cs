@@ -353,7 +353,7 @@ namespace melritec.unity.cosmo
                         }
                         else
                         {
-                            Bonus curBonus = BonusManager.Instance.Spawn(bonus.MapPosition, (BonusInfoType)bonus.BonusType);
+                            Bonus curBonus = BonusManager.Instance.Spawn(bonus.MapPosition, (BonusInfoType)bonus.BonusType, BonusInfoParam.Max);
                             curBonus.Spawn.CurrentDelay = bonus.CurSpawnCounter;
                             curBonus.Spawn.SpawRoundDelay = bonus.SpawnDelay;
                         }
@@ -371,7 +371,7 @@ namespace melritec.unity.cosmo
                     {
                         Mission.Instance.UsedActiveTiles.Add(bActiveButton);
                         bButton.animation.Play();
-                        if (bButton.tileType == ActiveButton.ActiveTileType.mine)
+                        if (bButton.tileType == ActiveButton.ActiveTileType.explosion)
                         {
                             bButton.exlMine.SetActive(false);
                         }
@@ -401,7 +401,7 @@ namespace melritec.unity.cosmo
 
                         // Buttons other than mine and changeTile also take out every active button
                         // of their own type. Mine and changeTile remove only this one tile.
-                        if (bButton.tileType != ActiveButton.ActiveTileType.mine &&
+                        if (bButton.tileType != ActiveButton.ActiveTileType.explosion &&
                             bButton.tileType != ActiveButton.ActiveTileType.changeTile)
                             Mission.Instance.DeleteSameTypeActiveButtons(bButton.tileType);
                         else

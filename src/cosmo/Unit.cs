@@ -6,6 +6,7 @@ using UnityEngine;
 
 using melritec.unity.cosmo.achivements;
 using melritec.unity.cosmo.units;
+using Range = melritec.unity.cosmo.units.Range;
 
 
 namespace melritec.unity.cosmo {
@@ -212,7 +213,7 @@ namespace melritec.unity.cosmo {
       shootObj = this;
 
       targetPos = new Vector3(shootTarget_.gameObject.transform.position.x, shootTarget_.gameObject.transform.position.y, shootTarget_.gameObject.transform.position.z);
-      targetPos = new Vector3(this.targetPos.x, this.targetPos.y + 0.7f, this.targetPos.z);
+      targetPos = new Vector3(targetPos.x, targetPos.y + 0.7f, targetPos.z);
 
       flyTime = Vector3.Distance(aniMgr.firePos.transform.position, targetPos)/rockSpeed;
 
@@ -290,7 +291,7 @@ namespace melritec.unity.cosmo {
 			yield return new WaitForSeconds(GetDelayAnimation());
 
 			if (curAmmo > 0) {
-				if (!IsEnemy || MissionsInfo.CurMissionDifficulty <= DifficultyMode.Normal) {
+				if (!IsEnemy || MissionsInfo.CurMissionDifficulty <= MissionDifficulty.Normal) {
 					curAmmo--;
 				}
 

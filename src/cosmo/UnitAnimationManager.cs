@@ -51,7 +51,7 @@ public class UnitAnimationManager : BaseUnitAnimationManager {
 		
 		// Only friendly units play the random active idle, and only when the timer runs out, no
 		// other action has blocked it and the unit holds no capture flag.
-		if(unit.factionId == FactionType.Friend){
+		if(unit.factionId == Faction.Player){
 			m_Time += Time.deltaTime;
 
 			if(m_Time >= m_RndWait){

@@ -1,0 +1,6 @@
+namespace melritec.unity {
+    public enum CurrentInputState {
+        WaitForInput,
+        FirstClick
+    }
+}

@@ -1,0 +1,33 @@
+namespace melritec.unity {
+    using System;
+    using UnityEngine;
+
+    public static class Log {
+        public static void error(string format, params object[] args) {
+            Debug.LogError(Format(format, args));
+        }
+
+        public static void message(string format, params object[] args) {
+            Debug.Log(Format(format, args));
+        }
+
+        public static void warning(string format, params object[] args) {
+            Debug.LogWarning(Format(format, args));
+        }
+
+        // Without arguments the text is taken as is, so pre-formatted text may hold braces.
+        private static string Format(string format, object[] args) {
+            if (format == null) {
+                return string.Empty;
+            }
+            if (args == null || args.Length == 0) {
+                return format;
+            }
+            try {
+                return string.Format(format, args);
+            } catch (FormatException) {
+                return format + " [" + string.Join(", ", Array.ConvertAll(args, a => a == null ? "null" : a.ToString())) + "]";
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace melritec.unity {
+    public enum ObjectType {
+        Unknown,
+        Unit,
+        Building
+    }
+}

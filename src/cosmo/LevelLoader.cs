@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace melritec.unity.cosmo
+{
+	// Scene change; the camera is for a transition, which this build does not draw.
+	public class LevelLoader : MonoBehaviour
+	{
+		public static LevelLoader Instance;
+
+		void Awake()
+		{
+			Instance = this;
+		}
+
+		public void LoadLevel(Camera cam, string sceneName)
+		{
+			Application.LoadLevel(sceneName);
+		}
+	}
+}

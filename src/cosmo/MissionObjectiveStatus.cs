@@ -1,0 +1,9 @@
+namespace melritec.unity.cosmo
+{
+	public enum MissionObjectiveStatus
+	{
+		InProgress = 0,
+		Succeeded,
+		Failed
+	}
+}

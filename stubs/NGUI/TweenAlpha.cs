@@ -1,0 +1,48 @@
+// Stand-in for NGUI 3.x's TweenAlpha (written for this project): tweens the alpha of the object's UIRect (a widget or
+// panel), or of the first one below it when the object has none.
+using UnityEngine;
+
+public class TweenAlpha : UITweener
+{
+    public float from = 1f;
+    public float to = 1f;
+
+    UIRect mRect;
+
+    UIRect rect
+    {
+        get
+        {
+            if (mRect == null)
+            {
+                mRect = GetComponent<UIRect>();
+                if (mRect == null) mRect = GetComponentInChildren<UIRect>();
+            }
+            return mRect;
+        }
+    }
+
+    public float value
+    {
+        get { return rect != null ? rect.alpha : 1f; }
+        set { if (rect != null) rect.alpha = value; }
+    }
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        value = from + (to - from) * factor;
+    }
+
+    public static TweenAlpha Begin(GameObject go, float duration, float alpha)
+    {
+        TweenAlpha comp = Begin<TweenAlpha>(go, duration);
+        comp.from = comp.value;
+        comp.to = alpha;
+        if (duration <= 0f)
+        {
+            comp.Sample(1f, true);
+            comp.enabled = false;
+        }
+        return comp;
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Host
+{
+    // One builder for each scene name that the code loads, as Unity builds a scene from its file.
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            Engine.RegisterScene("StartScene", StartSceneBuilder.Build);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+using melritec.unity.cosmo;
+
+namespace Host
+{
+    // Scene "StartScene": the first screen, with a button to the mission map and one to the
+    // achievements screen.
+    public static class StartSceneBuilder
+    {
+        public static void Build()
+        {
+            GameObject root = Ui.Root("StartScene");
+            root.transform.GetChild(0).gameObject.tag = "MainCamera";
+            StartScene start = root.AddComponent<StartScene>();
+            start.parent = root;
+            Ui.Label(root, "Title", "Cosmo", 0, 200);
+            start.play = Ui.Button(root, "Play", "Play", 0, 0);
+            start.achievements = Ui.Button(root, "Achievements", "Achievements", 0, -80);
+            root.SetActive(true);
+        }
+    }
+}

@@ -28,7 +28,6 @@ namespace melritec.unity.cosmo
         void Awake()
         {
             Instance = this;
-            DontDestroyOnLoad(this);
         }
 
         public static float SoundVolume

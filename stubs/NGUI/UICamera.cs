@@ -103,27 +103,12 @@ public class UICamera : MonoBehaviour
             float vx = screenPos.x / Screen.width, vy = screenPos.y / Screen.height;
             if (vx < r.x || vy < r.y || vx > r.x + r.width || vy > r.y + r.height) continue;
 
-            Ray ray = cam.ScreenPointToRay(screenPos);
-            float best = float.MaxValue;
-            RaycastHit bestHit = new RaycastHit();
-            bool found = false;
-            foreach (Collider c in Object.FindObjectsOfType(typeof(Collider)))
-            {
-                if (c == null || !c.enabled || !c.gameObject.activeInHierarchy) continue;
-                if ((cam.cullingMask & (1 << c.gameObject.layer)) == 0) continue;
-                RaycastHit hit;
-                if (c.Raycast(ray, out hit, cam.farClipPlane) && hit.distance < best)
-                {
-                    best = hit.distance;
-                    bestHit = hit;
-                    found = true;
-                }
-            }
-            if (found)
+            RaycastHit hit;
+            if (Physics.Raycast(cam.ScreenPointToRay(screenPos), out hit, cam.farClipPlane, cam.cullingMask & Physics.DefaultRaycastLayers))
             {
                 currentCamera = cam;
-                lastHit = bestHit;
-                return bestHit.collider.gameObject;
+                lastHit = hit;
+                return hit.collider.gameObject;
             }
         }
         return null;

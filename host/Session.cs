@@ -81,6 +81,7 @@ namespace Host
                     sb.Append(PathOf(go)).Append(": ").Append(label.text.Replace("\n", " / ")).Append('\n');
             }
             BattleView.Append(sb);
+            AchivementsBuilder.Append(sb);
             return sb.ToString();
         }
 
@@ -114,6 +115,9 @@ namespace Host
             GameObject go = Find(name);
             if (go == null)
                 return "no active object named " + name + "\n";
+            Collider col = go.GetComponent<Collider>();
+            if (col == null || !col.enabled)
+                return name + " takes no taps\n";
             UICamera.Tap(go);
             Run(SettleTime);
             return "";

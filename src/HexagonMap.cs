@@ -187,12 +187,12 @@ namespace melritec.unity {
                 case UnitMoveType.Ground:
                     return cellType == ObstacleType.None;
                 case UnitMoveType.GroundButIgnoreUnits:
-                    return cellType == ObstacleType.None || cellType == ObstacleType.UnitFly;
+                    return cellType == ObstacleType.None || cellType == ObstacleType.UnitFly || cellType == ObstacleType.Unit;
                 case UnitMoveType.Fly:
                     return cellType == ObstacleType.None || cellType == ObstacleType.Hole || cellType == ObstacleType.Hill;
                 case UnitMoveType.FlyButIgnoreUnits:
                     return cellType == ObstacleType.None || cellType == ObstacleType.Hole || cellType == ObstacleType.Hill
-                        || cellType == ObstacleType.UnitFly;
+                        || cellType == ObstacleType.UnitFly || cellType == ObstacleType.Unit;
                 default:
                     return false;
             }
@@ -230,7 +230,7 @@ namespace melritec.unity {
         }
 
         static bool BlocksSight(ObstacleType cellType) {
-            return cellType == ObstacleType.Hill || cellType == ObstacleType.UnitFly;
+            return cellType == ObstacleType.Hill || cellType == ObstacleType.UnitFly || cellType == ObstacleType.Unit;
         }
 
         static void ToCube(int i, int j, out int x, out int y, out int z) {

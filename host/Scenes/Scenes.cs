@@ -8,6 +8,9 @@ namespace Host
         public static void Register()
         {
             Engine.RegisterScene("StartScene", StartSceneBuilder.Build);
+            Engine.RegisterScene("SelectMission", SelectMissionBuilder.Build);
+            Engine.RegisterScene("Achivements", AchivementsBuilder.Build);
+            Engine.RegisterScene("ChooseUnitsScene", ChooseUnitsSceneBuilder.Build);
         }
     }
 }

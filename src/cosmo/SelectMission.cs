@@ -110,9 +110,9 @@ namespace melritec.unity.cosmo
                 Destroy(StartScene.Instance.parent);
             }
 
-            if (ChooseUnits.Instance != null)
+            if (ChooseUnitsManager.Instance != null)
             {
-                Destroy(ChooseUnits.Instance.SceneRootObj);
+                Destroy(ChooseUnitsManager.Instance.gameObject);
             }
 
             if (Music.Instance != null && !Music.Instance.isPlay())

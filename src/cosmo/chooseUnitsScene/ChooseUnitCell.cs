@@ -32,7 +32,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
 			}
 			else
 			{
-				ChooseUnits.Instance.RemoveUnitFormBar();
+				ChooseUnitsManager.Instance.RemoveUnitFromBar(barIndex);
 				m_DoubleClick = false;
 			}
 			

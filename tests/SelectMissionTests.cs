@@ -1,0 +1,123 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using melritec.unity.cosmo;
+using UnityEngine;
+using Xunit;
+
+namespace Cosmo.Tests
+{
+    public class SelectMissionTests
+    {
+        const string Panel = "SelectMission/RightAnchor/MissionInfo/";
+
+        static Session OnMap()
+        {
+            Session session = Game.Start();
+            session.Execute("click Play");
+            return session;
+        }
+
+        // Back to the start and on to the map again, so that the map reads the progress anew.
+        static string Reload(Session session)
+        {
+            session.Execute("click Back");
+            session.Execute("click Play");
+            return session.Execute("show");
+        }
+
+        static int Lines(string shown, string prefix)
+        {
+            return shown.Split('\n').Count(line => line.StartsWith(prefix));
+        }
+
+        [Fact]
+        public void OpensMissionOneAndGoesOnToTheSquadScreen()
+        {
+            Session session = OnMap();
+            Assert.Contains("scene: SelectMission", session.Execute("show"));
+
+            session.Execute("click Mission1");
+            string shown = session.Execute("show");
+            Assert.Contains(Panel + "Name: " + LocalizationManager.GetText("mission1Name"), shown);
+            Assert.Contains(Panel + "Easy/Title: Easy", shown);
+            Assert.Contains(Panel + "Normal/Title: Normal", shown);
+            Assert.Contains(Panel + "Hard/Title: Hard", shown);
+            Assert.Contains(Panel + "RewardValue: $ 150", shown);
+            Assert.Empty(Engine.Exceptions);
+
+            // Until the squad screen is registered, the engine only reports the request.
+            StringWriter log = new StringWriter();
+            TextWriter stderr = Console.Error;
+            Console.SetError(log);
+            try { session.Execute("click Next"); }
+            finally { Console.SetError(stderr); }
+            if (Engine.SceneNames.Contains("ChooseUnitsScene"))
+                Assert.Equal("ChooseUnitsScene", Application.loadedLevelName);
+            else
+                Assert.Contains("Level 'ChooseUnitsScene'", log.ToString());
+        }
+
+        [Fact]
+        public void MissionTwoOpensOnceMissionOneIsWon()
+        {
+            Session session = OnMap();
+            string shown = session.Execute("show");
+            Assert.Contains("SelectMission/Map/Mission2/Locked/Label: locked", shown);
+            Assert.Contains("SelectMission/Map/Mission2/Number: 1", shown);
+
+            GameSettings.Instance.SetMissionState("mission1", MissionState.OneStar);
+            MissionsInfo.LastWinMissionIndex = 0;
+            shown = Reload(session);
+            Assert.Contains("SelectMission/Map/Mission2/Title: 2", shown);
+            Assert.DoesNotContain("SelectMission/Map/Mission2/Locked", shown);
+            Assert.Contains("SelectMission/Map/Mission3/Locked/Label: locked", shown);
+        }
+
+        [Fact]
+        public void ShowsTheStarCountAndLightsEachMissionsStars()
+        {
+            Session session = OnMap();
+            GameSettings.Instance.SetMissionState("mission1", MissionState.TwoStar);
+            GameSettings.Instance.SetMissionState("mission2", MissionState.ThreeStar);
+            MissionsInfo.LastWinMissionIndex = 1;
+            string shown = Reload(session);
+
+            Assert.Contains("SelectMission/Top/AllStars: 5", shown);
+            Assert.Equal(2, Lines(shown, "SelectMission/Map/Mission1/StarOn"));
+            Assert.Equal(1, Lines(shown, "SelectMission/Map/Mission1/StarOff"));
+            Assert.Equal(3, Lines(shown, "SelectMission/Map/Mission2/StarOn"));
+            Assert.Equal(3, Lines(shown, "SelectMission/Map/Mission3/StarOff"));
+        }
+
+        [Fact]
+        public void ALockedMissionShowsItsTooltipInsteadOfItsPanel()
+        {
+            Session session = OnMap();
+            Vector3 at = Camera.main.WorldToScreenPoint(SelectMission.Instance.Mission[1].transform.position);
+            session.Tap(new Vector3(at.x, at.y, 0));
+
+            string shown = session.Execute("show");
+            Assert.DoesNotContain(Panel, shown);
+            Assert.Contains(LocalizationManager.GetText("TTcmtext 1"), shown);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ATapOnTheMapClosesThePanelAndTheMapScrolls()
+        {
+            Session session = OnMap();
+            session.Execute("click Mission1");
+            session.Execute("tap 300 150");
+            Assert.DoesNotContain(Panel, session.Execute("show"));
+
+            float start = ScrollMap.Instance.transform.localPosition.x;
+            session.Execute("drag 300 150 100 150");
+            Assert.True(ScrollMap.Instance.transform.localPosition.x < start - 150);
+            session.Execute("key Alpha1");
+            Assert.Equal(start, ScrollMap.Instance.transform.localPosition.x, 2);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}

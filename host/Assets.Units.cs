@@ -147,9 +147,8 @@ namespace Host
             unit.ammo = spec.Ammo[level];
             unit.MoveType = spec.Fly ? UnitMoveType.Fly : UnitMoveType.Ground;
             unit.ShootType = spec.Artillery ? UnitShootType.Artillery : UnitShootType.None;
-            // UnitFly is what the map counts as "a unit" in a cell: ground units stop at it,
-            // GroundButIgnoreUnits and FlyButIgnoreUnits pass it.
-            unit.ObstacleKind = ObstacleType.UnitFly;
+            // A unit in a cell: ground units stop at it, the "ButIgnoreUnits" move types pass it.
+            unit.ObstacleKind = spec.Fly ? ObstacleType.UnitFly : ObstacleType.Unit;
             unit.moveSpeed = 6f;
             unit.maxRadiansDelta = 10f;
             unit.rockSpeed = 10f;

@@ -110,7 +110,7 @@ namespace Host
 
         static ParticleSystem AddParticles(GameObject go, float duration, bool loop)
         {
-            go.AddComponent<MeshRenderer>();
+            go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Particles/Additive"));
             ParticleSystem ps = go.AddComponent<ParticleSystem>();
             ps.duration = duration;
             ps.startLifetime = 0.5f;

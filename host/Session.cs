@@ -13,6 +13,9 @@ namespace Host
         public const float FrameStep = 1f / 30f;
         // Game time that passes after each action, so that scene loads and tweens settle.
         public const float SettleTime = 0.5f;
+        public const float TapSettleTime = 0.1f;
+        // 0.3 s: the squad screen starts a drag after 0.2 s on the same object.
+        public const int DragHoldFrames = 9;
 
         public bool Ended { get; private set; }
 
@@ -123,37 +126,34 @@ namespace Host
             return "";
         }
 
+        // A tap: touch and mouse down for one frame, up the next. The short settle after it lets
+        // two taps make a double tap.
         public void Tap(Vector3 pos)
         {
-            Input.SetMousePosition(pos);
-            Input.SetTouches(new Touch(0, pos, TouchPhase.Began));
-            Input.SetMouse(pos, true);
-            Engine.Step(FrameStep);
-            Input.SetTouches(new Touch(0, pos, TouchPhase.Ended));
-            Input.SetMouse(pos, false);
-            Engine.Step(FrameStep);
-            Run(SettleTime);
+            Frame(pos, TouchPhase.Began, true);
+            Frame(pos, TouchPhase.Ended, false);
+            Run(TapSettleTime);
         }
 
+        // Press, hold as a finger does before it drags, move, release.
         public void Drag(Vector3 from, Vector3 to)
         {
             const int steps = 10;
-            Input.SetTouches(new Touch(0, from, TouchPhase.Began));
-            Input.SetMouse(from, true);
-            Engine.Step(FrameStep);
+            Frame(from, TouchPhase.Began, true);
+            for (int i = 0; i < DragHoldFrames; i++)
+                Frame(from, TouchPhase.Stationary, true);
             for (int i = 1; i <= steps; i++)
-            {
-                Vector3 pos = Vector3.Lerp(from, to, (float)i / steps);
-                Touch touch = new Touch(0, pos, TouchPhase.Moved);
-                touch.deltaPosition = (Vector2)((to - from) / steps);
-                Input.SetTouches(touch);
-                Input.SetMouse(pos, true);
-                Engine.Step(FrameStep);
-            }
-            Input.SetTouches(new Touch(0, to, TouchPhase.Ended));
-            Input.SetMouse(to, false);
-            Engine.Step(FrameStep);
+                Frame(Vector3.Lerp(from, to, (float)i / steps), TouchPhase.Moved, true);
+            Frame(to, TouchPhase.Ended, false);
             Run(SettleTime);
+        }
+
+        static void Frame(Vector3 pos, TouchPhase phase, bool down)
+        {
+            pos.z = 0;
+            Input.SetTouches(new Touch(0, pos, phase));
+            Input.SetMouse(pos, down);
+            Engine.Step(FrameStep);
         }
 
         string Cell(int i, int j)
@@ -162,6 +162,7 @@ namespace Host
             if (pos == null)
                 return "no map in this scene\n";
             Tap(pos.Value);
+            Run(SettleTime - TapSettleTime);
             return "";
         }
 

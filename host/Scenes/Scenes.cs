@@ -10,6 +10,7 @@ namespace Host
             Engine.RegisterScene("StartScene", StartSceneBuilder.Build);
             Engine.RegisterScene("SelectMission", SelectMissionBuilder.Build);
             Engine.RegisterScene("Achivements", AchivementsBuilder.Build);
+            foreach (melritec.unity.cosmo.MissionInfo mission in melritec.unity.cosmo.MissionsInfo.missionsInfo) Engine.RegisterScene(mission.sceneName, BattleBuilder.Build);
             Engine.RegisterScene("ChooseUnitsScene", ChooseUnitsSceneBuilder.Build);
         }
     }

@@ -10,6 +10,9 @@ namespace melritec.unity.cosmo
 
 		private UILabel m_Label;
 		private float m_Time;
+		// Only a pop-up started by SetObject rises and goes away; other users of the prefab
+		// (the mission objective text) move and destroy it themselves.
+		private bool m_Started;
 
 		public void SetObject(Vector3 position, string text)
 		{
@@ -21,10 +24,13 @@ namespace melritec.unity.cosmo
 			}
 			transform.position = position;
 			m_Time = 0;
+			m_Started = true;
 		}
 
 		void Update()
 		{
+			if (!m_Started)
+				return;
 			m_Time += Time.deltaTime;
 			transform.position += Vector3.up * (riseSpeed * Time.deltaTime);
 			if (m_Label != null && lifeTime > 0)

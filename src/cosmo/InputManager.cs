@@ -143,14 +143,22 @@ namespace melritec.unity.cosmo
 
         private void OnMoveEnd(BaseUnit unit, TaskType tt)
         {
+            // Unit.Move turned the input off for the way.
+            EnableMovingInput = true;
             RefreshSelection();
         }
 
+        // The selected unit's markers and damage preview, again; not through the HUD, where a
+        // second select of the same unit opens its info window.
         private void RefreshSelection()
         {
             Unit selected = selectedUnit as Unit;
             if (selected != null && !selected.IsDead && SceneManager.Instance.CurFactionTurn == Faction.Self)
-                SelectUnit(selected, true);
+            {
+                HideMarkers();
+                selected.ShowPossibleDmg();
+                ShowMarkers(selected);
+            }
         }
 
         public override void SelectUnit(BaseObject unit, bool state = false)
@@ -239,7 +247,10 @@ namespace melritec.unity.cosmo
             unit.transform.position = MapManager.Instance.GetPositionByCellIndex(unit.MapPosition, unit.MoveType == UnitMoveType.Fly);
             unit.CurMoveRadius = m_UndoMoveRadius;
             unit.UpdateHealthBarPos();
-            SelectUnit(unit, true);
+            if (selectedUnit == unit)
+                RefreshSelection();
+            else
+                SelectUnit(unit, true);
         }
 
         private void OnEndTurnClick()

@@ -384,7 +384,7 @@ namespace melritec.unity.cosmo {
           generator.OnEndMove += () => {
             generator.enabled = false;
             generator.renderer.enabled = false;
-            for (int j = 0; j < shooted.transform.childCount; j++) {
+            for (int j = 0; j < newSooted.transform.childCount; j++) {
               newParticle = newSooted.transform.GetChild(j).GetComponent<ParticleSystem>() as ParticleSystem;
               if (newParticle == null) {
                 newSooted.transform.GetChild(j).renderer.enabled = false;

@@ -77,8 +77,9 @@ public class UnitAnimationManager : BaseUnitAnimationManager {
 			ScoutEngine(unit.airplane.TimeSmallMove, unit.airplane.SpeedSmallMove, unit.airplane.SizeSmallMove,   2, 4);
 		}
 
-		//Play sound move unit
-		Effects.Instance.PlaySound(Effects.Instance.MoveUnit, GetSoundMoveType());
+		//Play sound move unit (-1: this ground type has no move sound)
+		if(GetSoundMoveType() >= 0)
+			Effects.Instance.PlaySound(Effects.Instance.MoveUnit, GetSoundMoveType());
 		
 		//Play sound support
 		if(unitType == UnitClassType.Support) {

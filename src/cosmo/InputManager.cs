@@ -223,6 +223,9 @@ namespace melritec.unity.cosmo
         // Called before a unit moves.
         public void ForUndo(Unit unit)
         {
+            // Unit.Move calls this for the AI's moves too; only the player's are taken back.
+            if (unit.IsEnemy)
+                return;
             m_UndoUnit = unit;
             m_UndoCell = unit.MapPosition;
             m_UndoMoveRadius = unit.CurMoveRadius;

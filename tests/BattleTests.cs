@@ -1,0 +1,214 @@
+using System;
+using System.Linq;
+using Host;
+using UnityEngine;
+using melritec.unity;
+using melritec.unity.cosmo;
+using Xunit;
+
+namespace Cosmo.Tests
+{
+    // The battlefield (host/Scenes/BattleBuilder.cs) and the battle's rules: select, move, undo,
+    // shoot, return fire, kill reward, reach, line of sight, ammo, the damage preview.
+    public class BattleTests
+    {
+        [Fact]
+        public void FromTheSquadScreenMoveUndoMoveAndShootTheScoutUntilItDiesForTheKillReward()
+        {
+            Session s = Game.Start();
+            PassTutorials();
+            UnityEngine.Random.InitState(4);
+            s.Execute("click Play");
+            s.Execute("click Mission1");
+            s.Execute("click Next");
+            Vector3 model = Camera.main.WorldToScreenPoint(Session.Find("Models/Airplane").transform.position);
+            s.Tap(model);
+            s.Tap(model);
+            s.Execute("click Play");
+            s.Run(3f);
+
+            string show = s.Execute("show");
+            Assert.Equal("mission1", Application.loadedLevelName);
+            // The captain: scout 60/4 with +11 health and +2 ammo; it is selected.
+            Assert.Contains("selected: Self Airplane Scout1(Clone) cell (2, 8) health 71/71 ammo 6", show);
+            Assert.Contains("unit AI Airplane Scout1_AI cell (2, 3) health 60/60", show);
+            Assert.Contains("unit AI GunTuret GunTuret1_AI cell (9, 2)", show);
+            Assert.Contains("building AI Building cell (6, 1) health 150/150", show);
+            Assert.Contains("GUI/UnitsPanel/UnitView(Clone)/Ammo: X6", show);
+
+            // Off the map: deselect; then select with a tap on the unit's cell.
+            s.Execute("tap 5 715");
+            Assert.Contains("selected: none", s.Execute("show"));
+            s.Execute("cell 2 8");
+            Assert.Contains("selected: Self Airplane", s.Execute("show"));
+
+            Unit scout = SceneManager.Instance.factions[0].Units[0];
+            s.Execute("cell 2 6");
+            s.Run(2f);
+            Assert.Equal(new Point(2, 6), scout.MapPosition);
+            Assert.Equal(4, scout.CurMoveRadius);
+            s.Execute("click Undo");
+            Assert.Equal(new Point(2, 8), scout.MapPosition);
+            Assert.Equal(6, scout.CurMoveRadius);
+            s.Execute("cell 2 6");
+            s.Run(2f);
+            Assert.Equal(new Point(2, 6), scout.MapPosition);
+
+            Unit enemy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+            int money = GameSettings.Instance.Money;
+            for (int round = 0; round < 8 && SceneManager.Instance.factions[1].Units.Contains(enemy); round++)
+            {
+                // A new turn starts with no unit selected.
+                if (InputManager.Instance.GetSelectedUnit() != scout)
+                    s.Execute("cell " + scout.MapPosition.X + " " + scout.MapPosition.Y);
+                if (!InputManager.CanShoot(scout, enemy))
+                {
+                    Point cell = MapManager.Instance.GetCellNeighborsIndexesReachable(scout.MapPosition, scout.CurMoveRadius, scout.MoveType)
+                        .OrderBy(p => MapManager.Instance.CellsDistance(p, enemy.MapPosition)).First();
+                    s.Execute("cell " + cell.X + " " + cell.Y);
+                    s.Run(3f);
+                }
+                int health = enemy.CurHealth, ammo = scout.CurAmmo;
+                s.Execute("cell " + enemy.MapPosition.X + " " + enemy.MapPosition.Y);
+                s.Run(4f);
+                Assert.True(enemy.CurHealth < health);
+                Assert.True(scout.CurAmmo < ammo);
+                if (SceneManager.Instance.factions[1].Units.Contains(enemy))
+                    EndTurn(s);
+            }
+
+            Assert.DoesNotContain(enemy, SceneManager.Instance.factions[1].Units);
+            Assert.DoesNotContain("Scout1_AI", s.Execute("show"));
+            Assert.Equal(money + MissionsInfo.MissionReward[0].MoneyForKillerEnemy, GameSettings.Instance.Money);
+            Assert.Contains("GUI/InfoBar/Money: " + GameSettings.Instance.Money, s.Execute("show"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void ACellOutOfReachAndAnEnemyBehindAHillTakeNoTapAndTheEnemyShootsBack()
+        {
+            Session s = Battle(UnitClassType.Airplane);
+            Unit scout = SceneManager.Instance.factions[0].Units[0];
+            Unit enemy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+
+            // (2, 1) is 7 cells away, the scout moves 6.
+            s.Execute("cell 2 1");
+            s.Run(2f);
+            Assert.Equal(new Point(2, 8), scout.MapPosition);
+
+            // From (1, 5) the hill on (1, 4) hides the enemy on (2, 3), 3 cells away.
+            s.Execute("cell 1 5");
+            s.Run(2f);
+            Assert.Equal(new Point(1, 5), scout.MapPosition);
+            s.Execute("cell 2 3");
+            s.Run(4f);
+            Assert.Equal(60, enemy.CurHealth);
+            Assert.Equal(6, scout.CurAmmo);
+
+            // In the open, 2 cells away: the shot, then the enemy fires back with half damage.
+            s.Execute("cell 2 4");
+            s.Run(2f);
+            s.Execute("cell 2 3");
+            s.Run(6f);
+            Assert.InRange(enemy.CurHealth, 60 - 23, 60 - 19);
+            Assert.Equal(5, scout.CurAmmo);
+            Assert.InRange(scout.CurHealth, 71 - 8, 71 - 5);
+            Assert.Equal(3, enemy.CurAmmo);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void TheSelectedUnitsDamageShowsOnEnemiesAndAUnitWithoutAmmoCannotShoot()
+        {
+            Session s = Battle(UnitClassType.Airplane);
+            Unit scout = SceneManager.Instance.factions[0].Units[0];
+            Unit enemy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+            Assert.Equal(scout.damage, enemy.healthController.possibleDamage);
+            s.Execute("tap 5 715");
+            Assert.Equal(0, enemy.healthController.possibleDamage);
+
+            // A battle restored with the scout's ammo spent.
+            scout.RestoreSavedState(scout.CurHealth, 0, 0, scout.MoveDirection, 0);
+            s.Execute("cell 2 8");
+            Assert.Equal(0, enemy.healthController.possibleDamage);
+            s.Execute("cell 2 5");
+            s.Run(2f);
+            s.Execute("cell 2 3");
+            s.Run(4f);
+            Assert.Equal(60, enemy.CurHealth);
+            Assert.Equal(new Point(2, 5), scout.MapPosition);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AShotBreaksTheUndoOfTheMoveBeforeIt()
+        {
+            Session s = Battle(UnitClassType.Airplane);
+            Unit scout = SceneManager.Instance.factions[0].Units[0];
+            s.Execute("cell 2 6");
+            s.Run(2f);
+            s.Execute("cell 2 3");
+            s.Run(4f);
+            Assert.Equal(5, scout.CurAmmo);
+            s.Execute("click Undo");
+            Assert.Equal(new Point(2, 6), scout.MapPosition);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void UndoDoesNotTakeBackTheAIsMove()
+        {
+            // Mission 3: the AI's heavy tank walks towards the squad and has nothing in range.
+            Session s = Battle(2, UnitClassType.Airplane, UnitClassType.MeleeTank);
+            Unit heavy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Heavy1_AI");
+            Assert.Equal(new Point(4, 2), heavy.MapPosition);
+            EndTurn(s);
+            Point moved = heavy.MapPosition;
+            Assert.NotEqual(new Point(4, 2), moved);
+            s.Execute("click Undo");
+            Assert.Equal(moved, heavy.MapPosition);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // Mission 1 with this squad, loaded as the squad screen's Play does.
+        static Session Battle(params UnitClassType[] squad)
+        {
+            return Battle(0, squad);
+        }
+
+        static Session Battle(int mission, params UnitClassType[] squad)
+        {
+            Session s = Game.Start();
+            PassTutorials();
+            UnityEngine.Random.InitState(4);
+            s.Execute("click Play");
+            SceneManager.selfUnitsType = squad;
+            MissionsInfo.CurMissionIndex = mission;
+            Engine.Load(MissionsInfo.CurMission.sceneName);
+            s.Run(3f);
+            return s;
+        }
+
+        // A player who has been through the tutorials (TutorialTests has them).
+        static void PassTutorials()
+        {
+            foreach (string key in new[] { "TutorialBattle", "TutorialSelectMission", "TutorialSelectUnits", "TutorialUpgradeUnits" })
+                PlayerPrefs.SetInt(key, 1);
+            for (int i = 0; i < (int)UnitClassType.Max; i++)
+                PlayerPrefs.SetInt("TutorialUnitInfo" + i, 1);
+        }
+
+        // End turn, then wait through the AI's turn until the player may act again.
+        static void EndTurn(Session s)
+        {
+            s.Execute("click EndTurn");
+            for (int i = 0; i < 60; i++)
+            {
+                s.Run(1f);
+                if (SceneManager.Instance.CurFactionTurn == Faction.Self && InputManager.Instance.EnableMovingInput)
+                    return;
+            }
+            throw new Exception("the AI's turn did not end");
+        }
+    }
+}

@@ -82,7 +82,7 @@ namespace Host
             s_ArtRocket = Engine.CreateAsset("ArtRocket");
             s_ArtRocket.AddComponent<MeshRenderer>();
             s_ArtRocket.AddComponent<PathGenerator>();
-            AddParticles(Child(s_ArtRocket, "Trail", 0, 0, 0), 0.5f, false);
+            AddParticles(Child(s_ArtRocket, "Trail", 0, 0, 0), 3f, false);
 
             PlayerUnits = new GameObject[(int)UnitClassType.Support + 1][];
             EnemyUnits = new GameObject[(int)UnitClassType.Max][];

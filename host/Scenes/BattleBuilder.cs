@@ -63,8 +63,8 @@ namespace Host
             new AiSlot(UnitClassType.Arta, 10, 0, 8),
         };
 
-        // The AI's respawn point: a transport at the start of the battle, and from the fifth
-        // mission on a second point that sends a scout from round 3.
+        // The AI's respawn points: a transport at the start of the battle, and from the fifth
+        // mission on a scout that arrives at the end of the AI's first turn (startingFrom 2).
         public static readonly Point AiRespawnCell = new Point(11, 0);
         public static readonly Point AiLateRespawnCell = new Point(0, 0);
 
@@ -268,7 +268,8 @@ namespace Host
             buildingObj.SetActive(true);
 
             // The AI's units placed in the scene, tagged "Unit": SceneManager.Start finds each
-            // one's cell from its position.
+            // one's cell from its position. A copy wakes as it is made; Unit.Awake reads only the
+            // unit itself.
             GameObject units = Inactive("Units");
             foreach (AiSlot slot in AiUnits)
             {

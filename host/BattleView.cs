@@ -26,18 +26,27 @@ namespace Host
                     if (building != null)
                         sb.Append("building ").Append(Describe(building)).Append('\n');
             }
+            // The map's features: bonuses, trigger tiles not yet set off, the flag on the ground.
+            foreach (Bonus bonus in BonusManager.BonusObjects)
+                sb.Append("bonus cell ").Append(bonus.MapPosition).Append('\n');
+            foreach (ActiveButton tile in Object.FindObjectsOfType<ActiveButton>())
+                if (Mission.Instance.GetActiveTileInCell(tile.MapPosition) == tile)
+                    sb.Append("tile ").Append(tile.tileType).Append(" cell ").Append(tile.MapPosition).Append('\n');
+            if (FlagManager.Instance != null && FlagManager.Instance.UnitWhoPicked == null)
+                sb.Append("flag cell ").Append(FlagManager.Instance.MapPosition).Append('\n');
         }
 
         static string Describe(BaseObject obj)
         {
             Unit unit = obj as Unit;
             if (unit != null)
-                return string.Format("{0} {1} {2} cell {3} health {4}/{5} ammo {6}", unit.factionId, unit.unitType, unit.name,
-                    unit.MapPosition, unit.CurHealth, unit.health, unit.CurAmmo);
+                return string.Format("{0} {1} {2} cell {3} health {4}/{5} ammo {6}{7}{8}{9}", unit.factionId, unit.unitType, unit.name,
+                    unit.MapPosition, unit.CurHealth, unit.health, unit.CurAmmo, unit.LockUnit ? " locked" : "",
+                    unit.CaptureFlag != null && !unit.IsDead ? " carries flag" : "", unit.OnFire ? " on fire" : "");
             BaseBuilding building = obj as BaseBuilding;
             if (building != null)
-                return string.Format("{0} {1} cell {2} health {3}/{4}", building.factionId, building.name,
-                    building.MapPosition, building.CurHealth, building.health);
+                return string.Format("{0} {1} cell {2} health {3}/{4}{5}", building.factionId, building.name,
+                    building.MapPosition, building.CurHealth, building.health, building.OnFire ? " on fire" : "");
             return obj.name;
         }
 

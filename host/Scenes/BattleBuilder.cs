@@ -201,15 +201,9 @@ namespace Host
             GameObject aiObj = Inactive("AIManager");
             aiObj.AddComponent<AIManager>();
 
-            // The mission: objectives come with a later issue; kill all.
+            // The mission: its objectives are given below, once the building is made.
             GameObject missionObj = Inactive("Mission");
             Mission mission = missionObj.AddComponent<Mission>();
-            MissionObjective killAll = new MissionObjective();
-            killAll.missionObjectiveType = MissionObjectiveTypes.KillAll;
-            killAll.unitsRespawn = new RespawnPoint[0];
-            killAll.buildingsObjects = new GameObject[0];
-            killAll.points = new GameObject[0];
-            mission.missionObjectives = new List<MissionObjective> { killAll };
 
             // The static objects: rocks on some hills.
             GameObject statics = Inactive("StaticObjects");
@@ -235,6 +229,7 @@ namespace Host
             building.occupiedTiles = new GameObject[BuildingCells.Length];
             for (int k = 0; k < BuildingCells.Length; k++)
                 building.occupiedTiles[k] = tiles[BuildingCells[k].X, BuildingCells[k].Y].gameObject;
+            BattleObjectives.Give(mission, tiles, buildingObj);
 
             // The scene manager with the two sides.
             GameObject sceneObj = Inactive("SceneManager");
@@ -251,6 +246,7 @@ namespace Host
 
             // The GUI, far from the battlefield.
             GameObject gui = BattleHud.Build(input);
+            BattleFeatures.Build(missionIndex, tiles, bonusManager, sceneManager);
 
             // Activation, in the order of the scene's dependencies.
             mainObj.SetActive(true);
@@ -285,9 +281,16 @@ namespace Host
             }
             units.SetActive(true);
 
-            sceneObj.SetActive(true);
+            // UIMenuButtons hands its buttons to InputManager before SceneManager.Start reads
+            // them (a restored bonus timer), as a script execution order would; the info bar
+            // starts after SceneManager, whose restored round it shows.
+            GameObject infoBar = gui.transform.Find("InfoBar").gameObject;
+            infoBar.SetActive(false);
             inputObj.SetActive(true);
             gui.SetActive(true);
+            sceneObj.SetActive(true);
+            infoBar.SetActive(true);
+            BattleDebug.Build(gui, statics, ground, back);
         }
 
         // The world position of a cell's centre at height y, as BaseMapManager computes it.

@@ -351,7 +351,7 @@ namespace melritec.unity.cosmo {
 							yield return new WaitForSeconds(.5f);
 						}
 						
-						if (outOfAmmo && u.CurMoveRadius > 0) {
+						if (outOfAmmo && u.CurMoveRadius > 0 && path.Length > 1) {
 							// After resupplying, while move radius remains, the same index is
 							// processed again so the unit may shoot or keep moving.
 							n--;

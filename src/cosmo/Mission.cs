@@ -249,6 +249,7 @@ namespace melritec.unity.cosmo
         private void EndMission(MissionStatus status)
         {
             Status = status;
+            GameSettings.Instance.ClearSavedGameState();
             foreach (MissionObjective objective in missionObjectives)
             {
                 if (status == MissionStatus.Win && objective.status == MissionObjectiveStatus.InProgress)
@@ -381,10 +382,11 @@ namespace melritec.unity.cosmo
             return null;
         }
 
-        // A tile acts when a unit arrives in its cell (leaving is false), and then once only.
+        // A tile acts when one of the player's units arrives in its cell (leaving is false), and
+        // then once only: its effects follow the player's selected unit.
         public void ActivateTileInCell(Point cell, Unit unit, bool leaving)
         {
-            if (leaving)
+            if (leaving || unit.IsEnemy)
             {
                 return;
             }

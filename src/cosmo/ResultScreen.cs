@@ -195,6 +195,18 @@ namespace melritec.unity.cosmo
             {
                 firstCompleteBonus = MissionsInfo.MissionReward[Mission.Instance.Id - 1].WinBonus;
             }
+            // A win earns the reward of the difficulty played and the first win's bonus, and
+            // keeps the difficulty's stars unless an earlier win brought more.
+            if (Mission.Instance.Status == MissionStatus.Win)
+            {
+                moneyGained = MissionsInfo.MissionReward[Mission.Instance.Id - 1].MissionReward[(int)MissionsInfo.CurMissionDifficulty] + firstCompleteBonus;
+                MissionState stars = (MissionState)((int)MissionsInfo.CurMissionDifficulty + 1);
+                if (stars > GameSettings.Instance.GetMissionState(MissionsInfo.CurMission.sceneName))
+                {
+                    GameSettings.Instance.SetMissionState(MissionsInfo.CurMission.sceneName, stars);
+                }
+                MissionsInfo.LastWinMissionIndex = Mathf.Max(MissionsInfo.LastWinMissionIndex, MissionsInfo.CurMissionIndex);
+            }
             float achivementBonus = PlayerPrefs.GetFloat("achivementBonus");
             // Slot indices 4 to 7 must match the indices written by UpdateFC, UpdateEK,
             // UpdateGainedMoney and UpdateMoney.

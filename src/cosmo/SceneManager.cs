@@ -410,6 +410,12 @@ namespace melritec.unity.cosmo
                 }
                 #endregion
 
+                // The objectives' lists and the units' status checks, set up in round 1 by
+                // UpdateRespawnPoints and AddSpawnedUnit, which do not run on a restore; the flag's
+                // capture below reads the lists.
+                Mission.Instance.FillArrays();
+                Mission.Instance.SetUpStatusCheckHandlers();
+
                 #region setup flag
                 if (FlagManager.Instance != null)
                 {
@@ -440,7 +446,6 @@ namespace melritec.unity.cosmo
                         }
                     }
 
-                    Mission.Instance.SetUpStatusCheckHandlers();
                     SceneManager.Instance.StartCoroutine(WaitAndOffShadow());
                 }
                 #endregion

@@ -70,7 +70,7 @@ namespace melritec.unity.cosmo.achivements{
 			{
 				Debug.Log(Achivement.Instance.achivStack.Count);
 				var a = Achivement.Instance.achivStack.Pop();		
-				StartCoroutine(Achivement.Instance.ShowScreen(a.achivementName,a.reachValue.ToString(),a.texture,a.googlePlayID));			
+				Achivement.Instance.StartCoroutine(Achivement.Instance.ShowScreen(a.achivementName,a.reachValue.ToString(),a.texture,a.googlePlayID));			
 			}
 			else if (Achivement.Instance.achivStack.Count == 1)
 			{

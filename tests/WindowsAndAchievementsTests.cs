@@ -1,0 +1,202 @@
+using System;
+using System.Linq;
+using Host;
+using UnityEngine;
+using melritec.unity;
+using melritec.unity.cosmo;
+using melritec.unity.cosmo.achivements;
+using Xunit;
+
+namespace Cosmo.Tests
+{
+    // Achievements (their pop-up and the achievements screen), the windows that Escape closes,
+    // the battle's debug panel and the fonts picked by language.
+    public class WindowsAndAchievementsTests
+    {
+        [Fact]
+        public void TheTenthKillShowsItsPopUpWhichHoldsTheInputAndTheAchievementsScreenShowsItUnlocked()
+        {
+            // A player with nine kills; the enemy scout, hit before, falls to one shot.
+            Session s = Game.Start();
+            PlayerPrefs.SetInt("killedUnits", 9);
+            Battle(s);
+            Unit enemy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+            enemy.RestoreSavedState(5, enemy.CurAmmo, 0, enemy.MoveDirection, 0);
+            s.Execute("cell 2 4");
+            s.Run(2f);
+            s.Execute("cell 2 3");
+            s.Run(2f);
+
+            AchivementType hunter = Achivement.Instance.allAchivements[0];
+            Assert.Contains("GUI/Camera/AchiveWindow(Clone)/Name: " + LocalizationManager.GetText(hunter.achivementName), s.Execute("show"));
+            Assert.False(InputManager.Instance.EnableMovingInput);
+            Assert.Equal(hunter.achiveValue, PlayerPrefs.GetFloat("achivementBonus"));
+            // Google Play is never connected: the unlock is not sent.
+            Assert.Empty(SA_Singleton<GooglePlayManager>.instance.unlockedAchievements);
+            s.Run(5f);
+            Assert.DoesNotContain("AchiveWindow", s.Execute("show"));
+            Assert.True(InputManager.Instance.EnableMovingInput);
+
+            s.Execute("key Escape");
+            s.Execute("click Exit");
+            s.Execute("click Back");
+            s.Execute("click Achievements");
+            string shown = s.Execute("show");
+            Assert.Contains("achievement " + LocalizationManager.GetText(hunter.achivementName) + ": progress 100%, unlocked", shown);
+            Assert.Contains("Achivements/TotalBonus: Bonus [10d919]" + hunter.achiveValue + "% ", shown);
+            s.Execute("key Escape");
+            Assert.Equal("StartScene", Application.loadedLevelName);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // A counter opens its achievement on the report that reaches the mark and never again;
+        // achievements reached together show one after another.
+        [Fact]
+        public void AnAchievementOpensOnceAtItsMarkAddsItsBonusOnceAndQueuedOnesShowInTurn()
+        {
+            Session s = Game.Start();
+            Battle(s);
+            AchivementType fighter = Achivement.Instance.allAchivements[3];
+            for (int i = 1; i < fighter.reachValue; i++)
+                Achivement.Instance.killedUnitsFighter = 1;
+            s.Run(0.5f);
+            Assert.Null(Session.Find("AchiveWindow(Clone)"));
+            Assert.Equal(0f, PlayerPrefs.GetFloat("achivementBonus"));
+
+            Achivement.Instance.killedUnitsFighter = 1;
+            Achivement.Instance.killedUnitsFighter = 1;
+            AchivementType art = Achivement.Instance.allAchivements[5];
+            PlayerPrefs.SetInt("m_killedUnitsWithArt", art.reachValue - 1);
+            Achivement.Instance.killedUnitsArt = 1;
+            Assert.Equal(fighter.achiveValue + art.achiveValue, PlayerPrefs.GetFloat("achivementBonus"));
+
+            s.Run(1f);
+            Assert.Contains("AchiveWindow(Clone)/Name: " + LocalizationManager.GetText(fighter.achivementName), s.Execute("show"));
+            s.Run(5f);
+            Assert.Contains("AchiveWindow(Clone)/Name: " + LocalizationManager.GetText(art.achivementName), s.Execute("show"));
+            s.Run(5f);
+            Assert.Null(Session.Find("AchiveWindow(Clone)"));
+            Assert.Empty(Achivement.Instance.achivStack);
+            Assert.Equal(fighter.achiveValue + art.achiveValue, PlayerPrefs.GetFloat("achivementBonus"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // Escape closes the top window only, and with none open asks the scene: the battle opens
+        // its pause window; the tutorial's hint is not a window on the stack.
+        [Fact]
+        public void EscapeClosesOnlyTheTopWindowAndElseOpensThePause()
+        {
+            Session s = Game.Start();
+            Battle(s, false);
+            Assert.NotNull(Session.Find("TutorialWndTop(Clone)"));
+            s.Execute("key Escape");
+            Assert.Contains("GUI/Camera/PauseWindow(Clone)/Title: Pause", s.Execute("show"));
+            s.Execute("click Resume");
+            Assert.Null(Session.Find("PauseWindow(Clone)"));
+            Assert.True(InputManager.Instance.EnableMovingInput);
+
+            // A second tap on the selected unit opens its info window; Pause opens on top of it.
+            s.Execute("cell 2 8");
+            Assert.Contains("GUI/Camera/UnitInfoWindow(Clone)/UnitName: " + LocalizationManager.GetText("AirplaneUnit"), s.Execute("show"));
+            s.Execute("click Pause");
+            Assert.Equal(2, WindowsManager.Instance.ActiveWindows.Count);
+            s.Execute("key Escape");
+            Assert.Null(Session.Find("PauseWindow(Clone)"));
+            Assert.NotNull(Session.Find("UnitInfoWindow(Clone)"));
+            s.Execute("key Escape");
+            Assert.Null(Session.Find("UnitInfoWindow(Clone)"));
+            Assert.Empty(WindowsManager.Instance.ActiveWindows);
+            Assert.NotNull(Session.Find("TutorialWndTop(Clone)"));
+            Assert.Equal("mission1", Application.loadedLevelName);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // On the map of a test build with every allowed mission won, the version tooltip opens
+        // on the stack: Escape closes it, then the map itself.
+        [Fact]
+        public void OnTheMapEscapeClosesTheVersionTooltipBeforeTheMap()
+        {
+            Session s = Game.Start();
+            Battle(s);
+            Versions.Instance.TestVesrion = true;
+            Versions.Instance.MissionsOpen = 1;
+            GameSettings.Instance.SetMissionState("mission1", MissionState.OneStar);
+            s.Execute("key Escape");
+            s.Execute("click Exit");
+            Assert.Contains("SelectMission/VersionToolTip(Clone)/Title: " + LocalizationManager.GetText("BuyTitle"), s.Execute("show"));
+            s.Execute("key Escape");
+            Assert.Null(Session.Find("VersionToolTip(Clone)"));
+            Assert.Equal("SelectMission", Application.loadedLevelName);
+            s.Execute("key Escape");
+            Assert.Equal("StartScene", Application.loadedLevelName);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void EachDebugButtonSwitchesItsGroupOffAndOnAgain()
+        {
+            Session s = Game.Start();
+            Battle(s);
+            GameObject unit = SceneManager.Instance.factions[1].Units[0].gameObject;
+            Animation anim = unit.GetComponentInChildren<Animation>();
+            GameObject gui = GameObject.Find("GUI"), back = GameObject.Find("Background");
+            GameObject rocks = GameObject.Find("StaticObjects"), ground = GameObject.Find("Ground");
+            var groups = new (string Button, Func<bool> On)[] {
+                ("OffUI", () => gui.activeSelf), ("OffBG", () => back.activeSelf), ("OffDecor", () => rocks.activeSelf),
+                ("OffGround", () => ground.activeSelf), ("OffUnits", () => unit.activeSelf), ("OffAnims", () => anim.enabled) };
+            foreach (var group in groups)
+            {
+                s.Execute("click " + group.Button);
+                Assert.False(group.On());
+                s.Execute("click " + group.Button);
+                Assert.True(group.On());
+            }
+
+            // The battle goes on: the scout moves.
+            s.Execute("cell 2 6");
+            s.Run(2f);
+            Assert.Equal(new Point(2, 6), SceneManager.Instance.factions[0].Units[0].MapPosition);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // PrefabsLibrary points the fonts that labels use at the Chinese font for language 3, the
+        // Korean one for 7, and back at the base fonts for any other.
+        [Fact]
+        public void TheLanguagePicksTheFonts()
+        {
+            LocalizationManager.CurrentLanguage = 3;
+            try
+            {
+                Session s = Game.Start();
+                s.Execute("click Play");
+                PrefabsLibrary library = PrefabsLibrary.Instance;
+                Assert.All(Assets.Fonts, f => Assert.Same(library.Chine.material, f.material));
+                LocalizationManager.CurrentLanguage = 7;
+                library.AtlasReplace();
+                Assert.All(Assets.Fonts, f => Assert.Same(library.Korean.material, f.material));
+                LocalizationManager.CurrentLanguage = 1;
+                library.AtlasReplace();
+                for (int i = 0; i < Assets.Fonts.Length; i++)
+                    Assert.Same(Assets.BaseFonts[i].material, Assets.Fonts[i].material);
+            }
+            finally
+            {
+                LocalizationManager.CurrentLanguage = 0;
+            }
+        }
+
+        // Mission 1 with a scout, loaded as the squad screen's Play does.
+        static void Battle(Session s, bool tutorialsPassed = true)
+        {
+            PlayerPrefs.SetInt("TutorialSelectMission", 1);
+            if (tutorialsPassed)
+                PlayerPrefs.SetInt("TutorialBattle", 1);
+            UnityEngine.Random.InitState(4);
+            s.Execute("click Play");
+            SceneManager.selfUnitsType = new[] { UnitClassType.Airplane };
+            MissionsInfo.CurMissionIndex = 0;
+            Engine.Load(MissionsInfo.CurMission.sceneName);
+            s.Run(3f);
+        }
+    }
+}

@@ -262,6 +262,8 @@ namespace melritec.unity.cosmo
                 return;
             BreakUndo();
             EnableMovingInput = false;
+            // The next turn starts with this unit selected again.
+            SceneManager.Instance.PrevUnit = selectedUnit as Unit;
             SceneManager.Instance.EndCurrentFactTurn();
         }
 

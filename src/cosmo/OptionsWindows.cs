@@ -4,17 +4,12 @@ namespace melritec.unity.cosmo
 {
 	public class OptionsWindows : BaseWindow
 	{
-		public const string VibrationKey = "Vibration";
-
-		// Vibrations asked for while the option was on; there is no device to shake here.
-		public static int VibrateCount { get; private set; }
-
+		// Vibrates when the option allows; there is no device to shake here, so it is logged.
 		public static void TryVibrate()
 		{
-			if (PlayerPrefs.GetInt(VibrationKey, 1) == 0)
+			if (PlayerPrefs.GetInt("Vibration", 1) == 0)
 				return;
 
-			VibrateCount++;
 			Log.message("Vibrate");
 		}
 	}

@@ -7,23 +7,33 @@ namespace Host
     // the builder activates it at the end. UI coordinates are screen pixels from the centre.
     public static class Ui
     {
-        // A UI root with an orthographic camera that sees it and turns taps into NGUI messages.
-        public static GameObject Root(string name)
+        // A UI root with an orthographic camera that sees it and turns taps into NGUI messages;
+        // the scene's main camera where there is no other.
+        public static GameObject Root(string name, bool mainCamera = false)
         {
             GameObject root = new GameObject(name);
             root.SetActive(false);
             root.AddComponent<UIRoot>();
             root.AddComponent<UIPanel>();
-            GameObject camObj = Node(root, "Camera", 0, 0);
+            Camera cam = Camera(root, "Camera", 1, 1000f);
+            cam.gameObject.AddComponent<UICamera>();
+            if (mainCamera)
+                cam.gameObject.tag = "MainCamera";
+            return root;
+        }
+
+        // An orthographic camera in front of the UI, one unit a pixel.
+        public static Camera Camera(GameObject parent, string name, float depth, float far)
+        {
+            GameObject camObj = Node(parent, name, 0, 0);
             camObj.transform.localPosition = new Vector3(0, 0, -100);
             Camera cam = camObj.AddComponent<Camera>();
             cam.orthographic = true;
             cam.orthographicSize = Screen.height / 2f;
             cam.nearClipPlane = 0.1f;
-            cam.farClipPlane = 1000f;
-            cam.depth = 1;
-            camObj.AddComponent<UICamera>();
-            return root;
+            cam.farClipPlane = far;
+            cam.depth = depth;
+            return cam;
         }
 
         public static GameObject Node(GameObject parent, string name, float x, float y)

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -16,16 +15,8 @@ namespace Cosmo.Tests
         public void FromTheSquadScreenMoveUndoMoveAndShootTheScoutUntilItDiesForTheKillReward()
         {
             Session s = Game.Start();
-            PassTutorials();
-            UnityEngine.Random.InitState(4);
-            s.Execute("click Play");
-            s.Execute("click Mission1");
-            s.Execute("click Next");
-            Vector3 model = Camera.main.WorldToScreenPoint(Session.Find("Models/Airplane").transform.position);
-            s.Tap(model);
-            s.Tap(model);
-            s.Execute("click Play");
-            s.Run(3f);
+            Game.PassTutorials();
+            Game.PlayMission1(s);
 
             string show = s.Execute("show");
             Assert.Equal("mission1", Application.loadedLevelName);
@@ -42,7 +33,7 @@ namespace Cosmo.Tests
             s.Execute("cell 2 8");
             Assert.Contains("selected: Self Airplane", s.Execute("show"));
 
-            Unit scout = SceneManager.Instance.factions[0].Units[0];
+            Unit scout = Game.Self(0);
             s.Execute("cell 2 6");
             s.Run(2f);
             Assert.Equal(new Point(2, 6), scout.MapPosition);
@@ -54,27 +45,27 @@ namespace Cosmo.Tests
             s.Run(2f);
             Assert.Equal(new Point(2, 6), scout.MapPosition);
 
-            Unit enemy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+            Unit enemy = Game.Enemy("Scout1_AI");
             int money = GameSettings.Instance.Money;
             for (int round = 0; round < 8 && SceneManager.Instance.factions[1].Units.Contains(enemy); round++)
             {
                 // A new turn starts with no unit selected.
                 if (InputManager.Instance.GetSelectedUnit() != scout)
-                    s.Execute("cell " + scout.MapPosition.X + " " + scout.MapPosition.Y);
+                    Game.TapCell(s, scout.MapPosition);
                 if (!InputManager.CanShoot(scout, enemy))
                 {
                     Point cell = MapManager.Instance.GetCellNeighborsIndexesReachable(scout.MapPosition, scout.CurMoveRadius, scout.MoveType)
                         .OrderBy(p => MapManager.Instance.CellsDistance(p, enemy.MapPosition)).First();
-                    s.Execute("cell " + cell.X + " " + cell.Y);
+                    Game.TapCell(s, cell);
                     s.Run(3f);
                 }
                 int health = enemy.CurHealth, ammo = scout.CurAmmo;
-                s.Execute("cell " + enemy.MapPosition.X + " " + enemy.MapPosition.Y);
+                Game.TapCell(s, enemy.MapPosition);
                 s.Run(4f);
                 Assert.True(enemy.CurHealth < health);
                 Assert.True(scout.CurAmmo < ammo);
                 if (SceneManager.Instance.factions[1].Units.Contains(enemy))
-                    EndTurn(s);
+                    Game.EndTurn(s);
             }
 
             Assert.DoesNotContain(enemy, SceneManager.Instance.factions[1].Units);
@@ -87,9 +78,9 @@ namespace Cosmo.Tests
         [Fact]
         public void ACellOutOfReachAndAnEnemyBehindAHillTakeNoTapAndTheEnemyShootsBack()
         {
-            Session s = Battle(UnitClassType.Airplane);
-            Unit scout = SceneManager.Instance.factions[0].Units[0];
-            Unit enemy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+            Session s = Game.Battle(0, UnitClassType.Airplane);
+            Unit scout = Game.Self(0);
+            Unit enemy = Game.Enemy("Scout1_AI");
 
             // (2, 1) is 7 cells away, the scout moves 6.
             s.Execute("cell 2 1");
@@ -120,9 +111,9 @@ namespace Cosmo.Tests
         [Fact]
         public void TheSelectedUnitsDamageShowsOnEnemiesAndAUnitWithoutAmmoCannotShoot()
         {
-            Session s = Battle(UnitClassType.Airplane);
-            Unit scout = SceneManager.Instance.factions[0].Units[0];
-            Unit enemy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+            Session s = Game.Battle(0, UnitClassType.Airplane);
+            Unit scout = Game.Self(0);
+            Unit enemy = Game.Enemy("Scout1_AI");
             Assert.Equal(scout.damage, enemy.healthController.possibleDamage);
             s.Execute("tap 5 715");
             Assert.Equal(0, enemy.healthController.possibleDamage);
@@ -143,8 +134,8 @@ namespace Cosmo.Tests
         [Fact]
         public void AShotBreaksTheUndoOfTheMoveBeforeIt()
         {
-            Session s = Battle(UnitClassType.Airplane);
-            Unit scout = SceneManager.Instance.factions[0].Units[0];
+            Session s = Game.Battle(0, UnitClassType.Airplane);
+            Unit scout = Game.Self(0);
             s.Execute("cell 2 6");
             s.Run(2f);
             s.Execute("cell 2 3");
@@ -159,56 +150,15 @@ namespace Cosmo.Tests
         public void UndoDoesNotTakeBackTheAIsMove()
         {
             // Mission 3: the AI's heavy tank walks towards the squad and has nothing in range.
-            Session s = Battle(2, UnitClassType.Airplane, UnitClassType.MeleeTank);
-            Unit heavy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Heavy1_AI");
+            Session s = Game.Battle(2, UnitClassType.Airplane, UnitClassType.MeleeTank);
+            Unit heavy = Game.Enemy("Heavy1_AI");
             Assert.Equal(new Point(4, 2), heavy.MapPosition);
-            EndTurn(s);
+            Game.EndTurn(s);
             Point moved = heavy.MapPosition;
             Assert.NotEqual(new Point(4, 2), moved);
             s.Execute("click Undo");
             Assert.Equal(moved, heavy.MapPosition);
             Assert.Empty(Engine.Exceptions);
-        }
-
-        // Mission 1 with this squad, loaded as the squad screen's Play does.
-        static Session Battle(params UnitClassType[] squad)
-        {
-            return Battle(0, squad);
-        }
-
-        static Session Battle(int mission, params UnitClassType[] squad)
-        {
-            Session s = Game.Start();
-            PassTutorials();
-            UnityEngine.Random.InitState(4);
-            s.Execute("click Play");
-            SceneManager.selfUnitsType = squad;
-            MissionsInfo.CurMissionIndex = mission;
-            Engine.Load(MissionsInfo.CurMission.sceneName);
-            s.Run(3f);
-            return s;
-        }
-
-        // A player who has been through the tutorials (TutorialTests has them).
-        static void PassTutorials()
-        {
-            foreach (string key in new[] { "TutorialBattle", "TutorialSelectMission", "TutorialSelectUnits", "TutorialUpgradeUnits" })
-                PlayerPrefs.SetInt(key, 1);
-            for (int i = 0; i < (int)UnitClassType.Max; i++)
-                PlayerPrefs.SetInt("TutorialUnitInfo" + i, 1);
-        }
-
-        // End turn, then wait through the AI's turn until the player may act again.
-        static void EndTurn(Session s)
-        {
-            s.Execute("click EndTurn");
-            for (int i = 0; i < 60; i++)
-            {
-                s.Run(1f);
-                if (SceneManager.Instance.CurFactionTurn == Faction.Self && InputManager.Instance.EnableMovingInput)
-                    return;
-            }
-            throw new Exception("the AI's turn did not end");
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -15,8 +14,8 @@ namespace Cosmo.Tests
         [Fact]
         public void AUnitPassingOverABonusPicksItUpAndAnotherComesThreeTurnsLater()
         {
-            Session s = Battle(BattleFeatures.BonusMission, UnitClassType.Airplane);
-            Unit scout = Self(0);
+            Session s = Game.Battle(BattleFeatures.BonusMission, UnitClassType.Airplane);
+            Unit scout = Game.Self(0);
             Bonus bonus = BonusManager.BonusObjects.First(b => b.MapPosition == new Point(2, 5));
             bonus.HideBonus = BonusInfoParam.Nitro;
             Assert.Contains("bonus cell (2, 5)", s.Execute("show"));
@@ -39,14 +38,14 @@ namespace Cosmo.Tests
             s.Execute("cell 2 7");
             s.Run(3f);
             Assert.Equal(6, scout.moveRadius);
-            EndTurn(s);
+            Game.EndTurn(s);
             s.Execute("cell 2 7");
             s.Execute("cell 1 9");
             s.Run(3f);
-            EndTurn(s);
+            Game.EndTurn(s);
             Assert.Equal(2, spawn.CurrentDelay);
             Assert.True(spawn.ControlledBonus == null);
-            EndTurn(s);
+            Game.EndTurn(s);
             Assert.Equal(0, spawn.CurrentDelay);
             Assert.Contains((Bonus)spawn.ControlledBonus, BonusManager.BonusObjects);
             Assert.Contains("bonus cell " + spawn.ControlledBonus.MapPosition, s.Execute("show"));
@@ -56,8 +55,8 @@ namespace Cosmo.Tests
         [Fact]
         public void ABonusBoughtInTheUnitInfoWindowIsPaidAndTheNextCostsTwice()
         {
-            Session s = Battle(0, UnitClassType.Airplane);
-            Unit scout = Self(0);
+            Session s = Game.Battle(0, UnitClassType.Airplane);
+            Unit scout = Game.Self(0);
             // The selected unit tapped again: its info window, where the scout at full health
             // and ammo cannot buy Heal or Reload; Explosion costs half again.
             s.Execute("cell 2 8");
@@ -99,8 +98,8 @@ namespace Cosmo.Tests
         [InlineData(BonusInfoParam.Disarm, "heavy 50 a1 d40 s1 m3 fire | scout 30 a2 m6 | ai 4 a10 h340")]
         public void EachBonusEffect(BonusInfoParam effect, string expected)
         {
-            Session s = Battle(2, UnitClassType.Airplane, UnitClassType.MeleeTank);
-            Unit scout = Self(0), heavy = Self(1);
+            Session s = Game.Battle(2, UnitClassType.Airplane, UnitClassType.MeleeTank);
+            Unit scout = Game.Self(0), heavy = Game.Self(1);
             scout.RestoreSavedState(30, 2, 0, scout.MoveDirection, 0);
             heavy.RestoreSavedState(50, 1, 0, heavy.MoveDirection, 1);
             heavy.GetBonusEffect(effect);
@@ -125,11 +124,11 @@ namespace Cosmo.Tests
         [InlineData(ActiveButton.ActiveTileType.changeTile, "Rim_6_9", 71)]
         public void ATriggerTileSetsOffItsEffectOnce(ActiveButton.ActiveTileType type, string effect, int health)
         {
-            Session s = Battle(BattleFeatures.BonusMission, UnitClassType.Airplane);
-            Unit scout = Self(0);
+            Session s = Game.Battle(BattleFeatures.BonusMission, UnitClassType.Airplane);
+            Unit scout = Game.Self(0);
             Point cell = BattleFeatures.TileCells[(int)type];
             Assert.Contains("tile " + type + " cell " + cell, s.Execute("show"));
-            s.Execute("cell " + cell.X + " " + cell.Y);
+            Game.TapCell(s, cell);
             for (int i = 0; i < 30 && Mission.Instance.UsedActiveTiles.Count == 0; i++)
                 s.Run(0.2f);
             Assert.Equal(new Point[] { cell }, Mission.Instance.UsedActiveTiles.Select(t => t.MapPosition));
@@ -152,8 +151,8 @@ namespace Cosmo.Tests
         [Fact]
         public void TheFlagIsCarriedByTheUnitThatStepsOnItAndDroppedWhereItDies()
         {
-            Session s = Battle(BattleFeatures.FlagMission, UnitClassType.MeleeTank, UnitClassType.Airplane, UnitClassType.Fighter);
-            Unit scout = Self(1);
+            Session s = Game.Battle(BattleFeatures.FlagMission, UnitClassType.MeleeTank, UnitClassType.Airplane, UnitClassType.Fighter);
+            Unit scout = Game.Self(1);
             FlagManager flag = FlagManager.Instance;
             Assert.Contains("flag cell (6, 6)", s.Execute("show"));
             Assert.False(flag.RespPointToActive[0].enabled);
@@ -188,9 +187,9 @@ namespace Cosmo.Tests
         [Fact]
         public void TheDamagedCubeHurtsItsCarrierAtTheStartOfEachTurn()
         {
-            Session s = Battle(BattleFeatures.CubeMission, UnitClassType.Airplane, UnitClassType.MeleeTank,
+            Session s = Game.Battle(BattleFeatures.CubeMission, UnitClassType.Airplane, UnitClassType.MeleeTank,
                 UnitClassType.RangeTank, UnitClassType.Fighter, UnitClassType.Arta);
-            Unit scout = Self(0);
+            Unit scout = Game.Self(0);
             FlagManager cube = FlagManager.Instance;
             s.Execute("cell 6 6");
             s.Run(3f);
@@ -209,8 +208,8 @@ namespace Cosmo.Tests
         [Fact]
         public void TheEnergyStationsShieldHoldsAUnitAndBlocksItsCellsUntilTheStationFalls()
         {
-            Session s = Battle(BattleFeatures.FlagMission, UnitClassType.MeleeTank, UnitClassType.Airplane, UnitClassType.Fighter);
-            Unit shielded = Self(3);
+            Session s = Game.Battle(BattleFeatures.FlagMission, UnitClassType.MeleeTank, UnitClassType.Airplane, UnitClassType.Fighter);
+            Unit shielded = Game.Self(3);
             Building station = (Building)SceneManager.Instance.factions[(int)Faction.AI].Buildings.First(b => b.name == "EnergyStation");
             string show = s.Execute("show");
             Assert.Contains("unit Self RangeTank Range1(Clone) cell (10, 8) health 80/80 ammo 3 locked", show);
@@ -223,7 +222,7 @@ namespace Cosmo.Tests
             s.Execute("cell 10 8");
             Assert.NotSame(shielded, InputManager.Instance.GetSelectedUnit());
             Assert.False(UIController.Instance.GetCellView(3).collider.enabled);
-            Unit fighter = Self(2);
+            Unit fighter = Game.Self(2);
             Assert.False(InputManager.CanReach(fighter, new Point(9, 8)));
 
             BaseUnit.flyTime = 0f;
@@ -241,9 +240,9 @@ namespace Cosmo.Tests
         [Fact]
         public void TheHostageBuildingsFallFreesTheLockedUnit()
         {
-            Session s = Battle(BattleFeatures.HostageMission, UnitClassType.Airplane, UnitClassType.MeleeTank,
+            Session s = Game.Battle(BattleFeatures.HostageMission, UnitClassType.Airplane, UnitClassType.MeleeTank,
                 UnitClassType.RangeTank, UnitClassType.Fighter);
-            Unit hostage = Self(4);
+            Unit hostage = Game.Self(4);
             Assert.Contains("unit Self MeleeTank Heavy1(Clone) cell (11, 4) health 110/110 ammo 3 locked", s.Execute("show"));
             s.Execute("cell 11 4");
             Assert.NotSame(hostage, InputManager.Instance.GetSelectedUnit());
@@ -262,10 +261,10 @@ namespace Cosmo.Tests
         [Fact]
         public void TheRadioStationsRespawnPointsCallReinforcementsUntilItFalls()
         {
-            Session s = Battle(BattleFeatures.RadioMission, UnitClassType.Airplane, UnitClassType.MeleeTank,
+            Session s = Game.Battle(BattleFeatures.RadioMission, UnitClassType.Airplane, UnitClassType.MeleeTank,
                 UnitClassType.RangeTank, UnitClassType.Fighter, UnitClassType.Arta);
             Building radio = (Building)SceneManager.Instance.factions[(int)Faction.AI].Buildings.First(b => b.name == "RadioStation");
-            EndTurn(s);
+            Game.EndTurn(s);
             string show = s.Execute("show");
             Assert.Contains("unit AI Airplane Scout2_AI(Clone) cell (3, 0)", show);
             Assert.Contains("unit AI Airplane Scout2_AI(Clone) cell (5, 0)", show);
@@ -275,7 +274,7 @@ namespace Cosmo.Tests
             radio.TakeDamage(200);
             s.Run(2f);
             Assert.All(radio.respownPoints, p => Assert.Equal(SpawnCondition.Never, p.spawnCondition));
-            EndTurn(s);
+            Game.EndTurn(s);
             Assert.Empty(SceneManager.Instance.RespawnPoints.Intersect(radio.respownPoints));
             Assert.Empty(Engine.Exceptions);
         }
@@ -283,52 +282,17 @@ namespace Cosmo.Tests
         [Fact]
         public void ABurningBuildingLosesHealthEachRoundUntilItFallsFromTheMap()
         {
-            Session s = Battle(0, UnitClassType.Airplane);
+            Session s = Game.Battle(0, UnitClassType.Airplane);
             Building building = (Building)SceneManager.Instance.factions[(int)Faction.AI].Buildings[0];
             // A restored battle with the building burning.
             building.RestoreSavedState(9, 1);
             Assert.Contains("building AI Building cell (6, 1) health 9/150 on fire", s.Execute("show"));
-            EndTurn(s);
+            Game.EndTurn(s);
             Assert.InRange(building.CurHealth, 4, 5);
-            EndTurn(s);
+            Game.EndTurn(s);
             Assert.DoesNotContain("building AI Building", s.Execute("show"));
             Assert.Null(MapManager.Instance.GetObjectByCellIndex(new Point(7, 1)));
             Assert.Empty(Engine.Exceptions);
-        }
-
-        static Unit Self(int i)
-        {
-            return SceneManager.Instance.factions[(int)Faction.Self].Units[i];
-        }
-
-        // A mission loaded as the squad screen's Play does, by a player past the tutorials.
-        public static Session Battle(int mission, params UnitClassType[] squad)
-        {
-            Session s = Game.Start();
-            foreach (string key in new[] { "TutorialBattle", "TutorialSelectMission", "TutorialSelectUnits", "TutorialUpgradeUnits" })
-                PlayerPrefs.SetInt(key, 1);
-            for (int i = 0; i < (int)UnitClassType.Max; i++)
-                PlayerPrefs.SetInt("TutorialUnitInfo" + i, 1);
-            UnityEngine.Random.InitState(4);
-            s.Execute("click Play");
-            SceneManager.selfUnitsType = squad;
-            MissionsInfo.CurMissionIndex = mission;
-            Engine.Load(MissionsInfo.CurMission.sceneName);
-            s.Run(5f);
-            return s;
-        }
-
-        // End turn, then wait through the AI's turn until the player may act again.
-        static void EndTurn(Session s)
-        {
-            s.Execute("click EndTurn");
-            for (int i = 0; i < 60; i++)
-            {
-                s.Run(1f);
-                if (SceneManager.Instance.CurFactionTurn == Faction.Self && InputManager.Instance.EnableMovingInput)
-                    return;
-            }
-            throw new Exception("the AI's turn did not end");
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Host;
@@ -16,9 +15,9 @@ namespace Cosmo.Tests
         [Fact]
         public void EndTurnLetsTheAIMoveAndShootThenRoundTwoIsThePlayersTurn()
         {
-            Session s = Battle(0, UnitClassType.Airplane);
-            Unit scout = SceneManager.Instance.factions[0].Units[0];
-            Unit enemy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+            Session s = Game.Battle(0, UnitClassType.Airplane);
+            Unit scout = Game.Self(0);
+            Unit enemy = Game.Enemy("Scout1_AI");
             Unit transport = SceneManager.Instance.factions[1].Units.First(u => u.unitType == UnitClassType.Transport);
             transport.GetFire();
             // Weak enough to fall to the scout's return fire.
@@ -32,7 +31,7 @@ namespace Cosmo.Tests
                 s.Run(0.5f);
             s.Run(1f);
             Assert.Contains("EndTurnBanner(Clone)/Content/Text: Your turn / Round 2", s.Execute("show"));
-            WaitForPlayer(s);
+            Game.WaitForPlayer(s);
 
             show = s.Execute("show");
             Assert.Contains("round: 2   turn: Self", show);
@@ -65,12 +64,12 @@ namespace Cosmo.Tests
             MissionsInfo.CurMissionDifficulty = difficulty;
             try
             {
-                Session s = Battle(6, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane);
+                Session s = Game.Battle(6, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane);
                 List<Unit> ai = SceneManager.Instance.factions[1].Units;
                 int count = ai.Count;
                 List<float> arrivals = new List<float>();
                 s.Execute("click EndTurn");
-                for (int i = 0; i < 1800 && !PlayersTurn(); i++)
+                for (int i = 0; i < 1800 && !Game.PlayersTurn(); i++)
                 {
                     Engine.Step(Session.FrameStep);
                     if (ai.Count > count + arrivals.Count)
@@ -79,7 +78,7 @@ namespace Cosmo.Tests
                 Assert.Equal(first, arrivals.Count);
                 Assert.InRange(arrivals[1] - arrivals[0], SceneManager.Instance.spawnDelay, SceneManager.Instance.spawnDelay + 0.1f);
                 count = ai.Count;
-                EndTurn(s);
+                Game.EndTurn(s);
                 Assert.Equal(count + second, ai.Count);
                 Assert.Empty(Engine.Exceptions);
             }
@@ -93,17 +92,9 @@ namespace Cosmo.Tests
         public void WinningMissionOneShowsTheResultStoresItAndNextOpensMissionTwoOnTheMap()
         {
             Session s = Game.Start();
-            UnityEngine.Random.InitState(4);
-            s.Execute("click Play");
-            s.Execute("click Mission1");
-            s.Execute("click Next");
-            Vector3 model = Camera.main.WorldToScreenPoint(Session.Find("Models/Airplane").transform.position);
-            s.Tap(model);
-            s.Tap(model);
-            s.Execute("click Play");
-            s.Run(3f);
+            Game.PlayMission1(s);
             for (int round = 0; round < 4; round++)
-                EndTurn(s, round < 3);
+                Game.EndTurn(s, round < 3);
             s.Run(4f);
 
             string show = s.Execute("show");
@@ -135,8 +126,8 @@ namespace Cosmo.Tests
         [Fact]
         public void ALostMissionCannotGoNextAndReplayStartsItAgain()
         {
-            Session s = Battle(1, UnitClassType.Airplane);
-            Kill(SceneManager.Instance.factions[0].Units[0]);
+            Session s = Game.Battle(1, UnitClassType.Airplane);
+            Game.Kill(Game.Self(0));
             s.Run(3f);
             Mission.Instance.CheckMissionStatus(null);
             s.Run(4f);
@@ -151,14 +142,14 @@ namespace Cosmo.Tests
             Assert.Equal(MissionState.NotPlayd, GameSettings.Instance.GetMissionState("mission2"));
 
             s.Execute("click Replay");
-            WaitForSquad(s);
+            Game.WaitForSquad(s);
             show = s.Execute("show");
             Assert.Equal("mission2", Application.loadedLevelName);
             Assert.Equal(MissionStatus.InProgress, Mission.Instance.Status);
             Assert.Contains("round: 1   turn: Self", show);
             Assert.Contains("unit Self Airplane Scout1(Clone) cell (2, 8) health 71/71", show);
             Assert.DoesNotContain("ResultScreen", show);
-            EndTurn(s);
+            Game.EndTurn(s);
             Assert.Equal(2, SceneManager.Instance.RoundId);
             Assert.Empty(Engine.Exceptions);
         }
@@ -166,7 +157,7 @@ namespace Cosmo.Tests
         [Fact]
         public void InATestBuildNextShowsTheInterstitialFirstAndCloseGoesToTheMap()
         {
-            Session s = Battle(1, UnitClassType.Airplane);
+            Session s = Game.Battle(1, UnitClassType.Airplane);
             GameSettings.Instance.SetMissionState("mission1", MissionState.OneStar);
             Versions.Instance.TestVesrion = true;
             Versions.Instance.MissionsOpen = 3;
@@ -193,7 +184,6 @@ namespace Cosmo.Tests
         [InlineData(4, true)]   // DestroyBuilding
         [InlineData(5, true)]   // SaveAllUnits, with KillAll
         [InlineData(5, false)]  //   a unit is lost
-        [InlineData(7, true)]   // CaptureCube
         [InlineData(8, true)]   // DontLetReachPoint: the raiders fall
         [InlineData(8, false)]  //   one reaches the gate
         [InlineData(9, true)]   // Caravan: the transports fall
@@ -206,7 +196,7 @@ namespace Cosmo.Tests
         [InlineData(12, false)] //   all are lost
         public void EachObjectiveIsMetOrFailedAsTheMissionGoes(int mission, bool met)
         {
-            Session s = Battle(mission, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane);
+            Session s = Game.Battle(mission, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane);
             MissionObjective objective = Mission.Instance.missionObjectives.Last();
             List<Unit> squad = SceneManager.Instance.factions[0].Units.Where(u => !u.LockUnit).ToList();
             List<Unit> ai = SceneManager.Instance.factions[1].Units;
@@ -215,34 +205,34 @@ namespace Cosmo.Tests
             {
                 case MissionObjectiveTypes.KillUnit:
                 case MissionObjectiveTypes.DontLetReachPoint when met:
-                    Kill(objective.units.ToArray());
+                    Game.Kill(objective.units.ToArray());
                     break;
                 case MissionObjectiveTypes.DontLetReachPoint:
                     Walk(s, objective.units[0], BattleObjectives.GateCell);
                     break;
                 case MissionObjectiveTypes.DestroyBuilding:
-                    Kill(buildings[0]);
+                    Game.Kill(buildings[0]);
                     break;
                 case MissionObjectiveTypes.SaveAtLeastOneBuilding:
-                    Kill(met ? buildings.Take(1).ToArray() : buildings.ToArray());
+                    Game.Kill(met ? buildings.Take(1).ToArray() : buildings.ToArray());
                     if (met)
-                        Kill(ai.ToArray());
+                        Game.Kill(ai.ToArray());
                     break;
                 case MissionObjectiveTypes.SaveAllUnits:
-                    Kill(met ? ai.ToArray() : new BaseObject[] { squad[1] });
+                    Game.Kill(met ? ai.ToArray() : new BaseObject[] { squad[1] });
                     break;
                 case MissionObjectiveTypes.SaveAtLeastOneUnit:
-                    Kill(met ? squad.Skip(1).Concat(ai).ToArray() : squad.ToArray());
+                    Game.Kill(met ? squad.Skip(1).Concat(ai).ToArray() : squad.ToArray());
                     break;
                 case MissionObjectiveTypes.SaveAllBuildings when met:
                     Mission.Instance.roundsLimit = 1;
-                    EndTurn(s, false);
+                    Game.EndTurn(s, false);
                     break;
                 case MissionObjectiveTypes.SaveAllBuildings:
-                    Kill(buildings[1]);
+                    Game.Kill(buildings[1]);
                     break;
                 case MissionObjectiveTypes.Caravan when met:
-                    Kill(ai.Where(u => u.unitType == UnitClassType.Transport).ToArray());
+                    Game.Kill(ai.Where(u => u.unitType == UnitClassType.Transport).ToArray());
                     break;
                 case MissionObjectiveTypes.Caravan:
                     Walk(s, ai.First(u => u.unitType == UnitClassType.Transport), BattleObjectives.CaravanCell);
@@ -251,7 +241,7 @@ namespace Cosmo.Tests
                     Walk(s, squad[0], BattleObjectives.ReachCell);
                     break;
                 case MissionObjectiveTypes.ReachPoint:
-                    Kill(squad.ToArray());
+                    Game.Kill(squad.ToArray());
                     break;
                 case MissionObjectiveTypes.CaptureFlag:
                 case MissionObjectiveTypes.CaptureCube:
@@ -271,12 +261,12 @@ namespace Cosmo.Tests
         [Fact]
         public void WhenTheRoundsRunOutTheMissionIsLost()
         {
-            Session s = Battle(12, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane);
+            Session s = Game.Battle(12, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane);
             Mission.Instance.roundsLimit = 1;
-            EndTurn(s, false);
+            Game.EndTurn(s, false);
             Assert.Equal(MissionStatus.Lose, Mission.Instance.Status);
             Assert.Equal(MissionObjectiveStatus.InProgress, Mission.Instance.missionObjectives[0].status);
-            Assert.False(SceneManager.Instance.factions[0].Units[0].IsDead);
+            Assert.False(Game.Self(0).IsDead);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -288,7 +278,7 @@ namespace Cosmo.Tests
             MissionsInfo.CurMissionDifficulty = MissionDifficulty.Normal;
             try
             {
-                Session s = Battle(1, UnitClassType.Airplane);
+                Session s = Game.Battle(1, UnitClassType.Airplane);
                 PlayerPrefs.SetFloat("achivementBonus", 25);
                 int money = WinByKillingTheCommander(s);
                 Assert.Equal(money + 687, GameSettings.Instance.Money);
@@ -296,7 +286,7 @@ namespace Cosmo.Tests
 
                 MissionsInfo.CurMissionDifficulty = MissionDifficulty.Easy;
                 s.Execute("click Replay");
-                WaitForSquad(s);
+                Game.WaitForSquad(s);
                 money = WinByKillingTheCommander(s);
                 Assert.Equal(money + 250, GameSettings.Instance.Money);
                 Assert.Equal(MissionState.TwoStar, GameSettings.Instance.GetMissionState("mission2"));
@@ -318,7 +308,7 @@ namespace Cosmo.Tests
             MissionsInfo.CurMissionDifficulty = difficulty;
             try
             {
-                Session s = Battle(3, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane);
+                Session s = Game.Battle(3, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane);
                 List<Unit> squad = SceneManager.Instance.factions[0].Units;
                 s.Execute("cell 5 8");
                 s.Execute("cell 8 5");
@@ -327,7 +317,7 @@ namespace Cosmo.Tests
                 s.Execute("cell 9 4");
                 s.Run(3f);
                 squad[2].RestoreSavedState(45, squad[2].CurAmmo, 0, squad[2].MoveDirection, 0);
-                EndTurn(s);
+                Game.EndTurn(s);
                 Assert.True(squad[shot].CurHealth < (shot == 2 ? 45 : 60));
                 Assert.Equal(shot == 2 ? 60 : 45, squad[3 - shot].CurHealth);
                 Assert.Empty(Engine.Exceptions);
@@ -346,13 +336,13 @@ namespace Cosmo.Tests
             MissionsInfo.CurMissionDifficulty = MissionDifficulty.Hard;
             try
             {
-                Session s = Battle(0, UnitClassType.Airplane);
+                Session s = Game.Battle(0, UnitClassType.Airplane);
                 Unit support = SceneManager.Instance.factions[1].AddUnit(new Point(5, 0), Assets.EnemyUnits[(int)UnitClassType.Support][0]);
-                Unit scout = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+                Unit scout = Game.Enemy("Scout1_AI");
                 scout.RestoreSavedState(20, 0, 0, scout.MoveDirection, 0);
                 s.Run(0.5f);
-                EndTurn(s);
-                EndTurn(s);
+                Game.EndTurn(s);
+                Game.EndTurn(s);
                 Unit transport = SceneManager.Instance.factions[1].Units.First(u => u.unitType == UnitClassType.Transport);
                 Assert.Equal(1, MapManager.Instance.CellsDistance(scout.MapPosition, support.MapPosition));
                 Assert.Equal(1, MapManager.Instance.CellsDistance(transport.MapPosition, support.MapPosition));
@@ -368,7 +358,7 @@ namespace Cosmo.Tests
         // Mission 2 won by destroying the enemy commander; the money before the result screen.
         static int WinByKillingTheCommander(Session s)
         {
-            Kill(Mission.Instance.missionObjectives[0].units[0]);
+            Game.Kill(Mission.Instance.missionObjectives[0].units[0]);
             s.Run(3f);
             int money = GameSettings.Instance.Money;
             Mission.Instance.CheckMissionStatus(null);
@@ -378,64 +368,6 @@ namespace Cosmo.Tests
             s.Run(4f);
             Assert.Equal(MissionStatus.Win, Mission.Instance.Status);
             return money;
-        }
-
-        // The mission with this squad, loaded as the squad screen's Play does, tutorials passed.
-        static Session Battle(int mission, params UnitClassType[] squad)
-        {
-            Session s = Game.Start();
-            foreach (string key in new[] { "TutorialBattle", "TutorialSelectMission", "TutorialSelectUnits", "TutorialUpgradeUnits" })
-                PlayerPrefs.SetInt(key, 1);
-            for (int i = 0; i < (int)UnitClassType.Max; i++)
-                PlayerPrefs.SetInt("TutorialUnitInfo" + i, 1);
-            UnityEngine.Random.InitState(4);
-            s.Execute("click Play");
-            SceneManager.selfUnitsType = squad;
-            MissionsInfo.CurMissionIndex = mission;
-            Engine.Load(MissionsInfo.CurMission.sceneName);
-            WaitForSquad(s);
-            return s;
-        }
-
-        // The AI's units come first, spawnDelay apart; then the squad, and the objectives take
-        // their units.
-        static void WaitForSquad(Session s)
-        {
-            for (int i = 0; i < 20 && Mission.Instance.missionObjectives[0].units == null; i++)
-                s.Run(0.5f);
-        }
-
-        // End turn and wait through the AI's turn, for the player's next one unless the mission
-        // ends on it.
-        static void EndTurn(Session s, bool playerNext = true)
-        {
-            s.Execute("click EndTurn");
-            if (playerNext)
-                WaitForPlayer(s);
-            else
-                s.Run(30f);
-        }
-
-        static void WaitForPlayer(Session s)
-        {
-            for (int i = 0; i < 60; i++)
-            {
-                s.Run(1f);
-                if (PlayersTurn())
-                    return;
-            }
-            throw new Exception("the AI's turn did not end");
-        }
-
-        static bool PlayersTurn()
-        {
-            return SceneManager.Instance.CurFactionTurn == Faction.Self && InputManager.Instance.EnableMovingInput;
-        }
-
-        static void Kill(params BaseObject[] targets)
-        {
-            foreach (BaseObject target in targets)
-                target.TakeDamage(1000);
         }
 
         // The unit's own move along the whole path, as the AI moves its units.

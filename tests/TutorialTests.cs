@@ -50,23 +50,23 @@ namespace Cosmo.Tests
         public void TheSquadScreenShowsTheDragThenUpgradeThenTheNewUnitEachPassedByDoingIt()
         {
             // Select units: the drag hint from the model to the slot; a unit in the slot passes it.
-            Session s = Squad(0);
+            Session s = Game.Squad(0);
             Assert.Contains(Text("TutorialSelectUnits"), s.Execute("show"));
             Assert.NotNull(Session.Find("TutorialDrag(Clone)"));
-            s.Drag(Model("Airplane"), Slot(0));
+            s.Drag(Game.Model("Airplane"), Game.Slot(0));
             Assert.True(Tutorial.Instance.isTutorialSelectUnitsPassed);
             Assert.Contains(Text("TutorialSelectUnitsPlay"), s.Execute("show"));
             Assert.Null(Session.Find("TutorialDrag(Clone)"));
 
             // Upgrade, from the second mission on: an arrow to Upgrade; an upgrade passes it.
-            s = Squad(1, Game.PrefsFile);
+            s = Game.Squad(1, Game.PrefsFile);
             Assert.Contains(Text("TutorialUpgradeUnits"), s.Execute("show"));
             s.Execute("click Upgrade");
             Assert.True(Tutorial.Instance.isTutorialUpgradeUnitsPassed);
             Assert.DoesNotContain("Tutorial", s.Execute("show"));
 
             // The new class of mission 3: selected and told about; the models wait for the tap.
-            s = Squad(2, Game.PrefsFile);
+            s = Game.Squad(2, Game.PrefsFile);
             string info = string.Format(LocalizationManager.GetText("TutorialNewUnit"),
                 LocalizationManager.GetText("RangeTankUnit"), LocalizationManager.GetText("RangeTank"));
             Assert.Contains("/Text: " + info.Replace("\n", " / "), s.Execute("show"));
@@ -84,10 +84,8 @@ namespace Cosmo.Tests
         {
             Session s = Game.Start();
             UnityEngine.Random.InitState(4);
-            s.Execute("click Play");
-            s.Execute("click Mission1");
-            s.Execute("click Next");
-            s.Drag(Model("Airplane"), Slot(0));
+            Game.ToSquadScreen(s);
+            s.Drag(Game.Model("Airplane"), Game.Slot(0));
             s.Execute("click Play");
             s.Run(3f);
             string shown = s.Execute("show");
@@ -107,26 +105,6 @@ namespace Cosmo.Tests
             Assert.True(Tutorial.Instance.isTutorialBattlePassed);
             Assert.Contains("turn: Self", s.Execute("show"));
             Assert.Empty(Engine.Exceptions);
-        }
-
-        // The squad screen of mission index i, loaded straight after the start.
-        static Session Squad(int mission, string prefs = null)
-        {
-            Session s = Game.Start(prefs);
-            MissionsInfo.CurMissionIndex = mission;
-            Engine.Load("ChooseUnitsScene");
-            s.Run(Session.SettleTime);
-            return s;
-        }
-
-        static Vector3 Model(string name)
-        {
-            return Camera.main.WorldToScreenPoint(Session.Find("Models/" + name).transform.position);
-        }
-
-        static Vector3 Slot(int i)
-        {
-            return Camera.main.WorldToScreenPoint(ChooseUnitsManager.Instance.EmptyUnitCellsList[i].transform.position);
         }
     }
 }

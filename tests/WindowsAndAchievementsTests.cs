@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Host;
 using UnityEngine;
 using melritec.unity;
@@ -18,9 +17,10 @@ namespace Cosmo.Tests
         {
             // A player with nine kills; the enemy scout, hit before, falls to one shot.
             Session s = Game.Start();
+            Game.PassTutorials();
             PlayerPrefs.SetInt("killedUnits", 9);
-            Battle(s);
-            Unit enemy = SceneManager.Instance.factions[1].Units.First(u => u.name == "Scout1_AI");
+            Game.Battle(s, 0, UnitClassType.Airplane);
+            Unit enemy = Game.Enemy("Scout1_AI");
             enemy.RestoreSavedState(5, enemy.CurAmmo, 0, enemy.MoveDirection, 0);
             s.Execute("cell 2 4");
             s.Run(2f);
@@ -54,8 +54,7 @@ namespace Cosmo.Tests
         [Fact]
         public void AnAchievementOpensOnceAtItsMarkAddsItsBonusOnceAndQueuedOnesShowInTurn()
         {
-            Session s = Game.Start();
-            Battle(s);
+            Session s = Game.Battle(0, UnitClassType.Airplane);
             AchivementType fighter = Achivement.Instance.allAchivements[3];
             for (int i = 1; i < fighter.reachValue; i++)
                 Achivement.Instance.killedUnitsFighter = 1;
@@ -87,7 +86,8 @@ namespace Cosmo.Tests
         public void EscapeClosesOnlyTheTopWindowAndElseOpensThePause()
         {
             Session s = Game.Start();
-            Battle(s, false);
+            PlayerPrefs.SetInt("TutorialSelectMission", 1);
+            Game.Battle(s, 0, UnitClassType.Airplane);
             Assert.NotNull(Session.Find("TutorialWndTop(Clone)"));
             s.Execute("key Escape");
             Assert.Contains("GUI/Camera/PauseWindow(Clone)/Title: Pause", s.Execute("show"));
@@ -116,8 +116,7 @@ namespace Cosmo.Tests
         [Fact]
         public void OnTheMapEscapeClosesTheVersionTooltipBeforeTheMap()
         {
-            Session s = Game.Start();
-            Battle(s);
+            Session s = Game.Battle(0, UnitClassType.Airplane);
             Versions.Instance.TestVesrion = true;
             Versions.Instance.MissionsOpen = 1;
             GameSettings.Instance.SetMissionState("mission1", MissionState.OneStar);
@@ -135,8 +134,7 @@ namespace Cosmo.Tests
         [Fact]
         public void EachDebugButtonSwitchesItsGroupOffAndOnAgain()
         {
-            Session s = Game.Start();
-            Battle(s);
+            Session s = Game.Battle(0, UnitClassType.Airplane);
             GameObject unit = SceneManager.Instance.factions[1].Units[0].gameObject;
             Animation anim = unit.GetComponentInChildren<Animation>();
             GameObject gui = GameObject.Find("GUI"), back = GameObject.Find("Background");
@@ -155,7 +153,7 @@ namespace Cosmo.Tests
             // The battle goes on: the scout moves.
             s.Execute("cell 2 6");
             s.Run(2f);
-            Assert.Equal(new Point(2, 6), SceneManager.Instance.factions[0].Units[0].MapPosition);
+            Assert.Equal(new Point(2, 6), Game.Self(0).MapPosition);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -183,20 +181,6 @@ namespace Cosmo.Tests
             {
                 LocalizationManager.CurrentLanguage = 0;
             }
-        }
-
-        // Mission 1 with a scout, loaded as the squad screen's Play does.
-        static void Battle(Session s, bool tutorialsPassed = true)
-        {
-            PlayerPrefs.SetInt("TutorialSelectMission", 1);
-            if (tutorialsPassed)
-                PlayerPrefs.SetInt("TutorialBattle", 1);
-            UnityEngine.Random.InitState(4);
-            s.Execute("click Play");
-            SceneManager.selfUnitsType = new[] { UnitClassType.Airplane };
-            MissionsInfo.CurMissionIndex = 0;
-            Engine.Load(MissionsInfo.CurMission.sceneName);
-            s.Run(3f);
         }
     }
 }

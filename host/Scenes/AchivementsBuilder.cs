@@ -14,8 +14,7 @@ namespace Host
 
         public static void Build()
         {
-            GameObject root = Ui.Root("Achivements");
-            root.transform.GetChild(0).gameObject.tag = "MainCamera";
+            GameObject root = Ui.Root("Achivements", true);
             AchivementWindow window = root.AddComponent<AchivementWindow>();
             window.o = root.GetComponent<UIRoot>();
             // The Achivement singleton with its 20 achievements, made by the window's Awake.

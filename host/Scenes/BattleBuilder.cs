@@ -118,14 +118,14 @@ namespace Host
             // prefab of the chosen class (unitToSpawn stays null here).
             int squad = Mathf.Min(MissionsInfo.CurMission.unitsCount, SquadCells.Length);
             for (int k = 0; k < squad; k++)
-                Respawn(tiles[SquadCells[k].X, SquadCells[k].Y], Faction.Self, null, 0);
+                Respawn(tiles, SquadCells[k], Faction.Self, null, SpawnCondition.Once, 0);
 
             // The AI's respawn points.
-            Respawn(tiles[AiRespawnCell.X, AiRespawnCell.Y], Faction.AI,
-                Assets.EnemyUnits[(int)UnitClassType.Transport][aiLevel], 0);
+            Respawn(tiles, AiRespawnCell, Faction.AI,
+                Assets.EnemyUnits[(int)UnitClassType.Transport][aiLevel], SpawnCondition.Once, 0);
             if (missionIndex >= 4)
-                Respawn(tiles[AiLateRespawnCell.X, AiLateRespawnCell.Y], Faction.AI,
-                    Assets.EnemyUnits[(int)UnitClassType.Scout][aiLevel], 2);
+                Respawn(tiles, AiLateRespawnCell, Faction.AI,
+                    Assets.EnemyUnits[(int)UnitClassType.Scout][aiLevel], SpawnCondition.Once, 2);
 
             // The main camera with the background behind the map.
             GameObject camObj = Inactive("Main Camera");
@@ -323,15 +323,16 @@ namespace Host
             return go;
         }
 
-        static void Respawn(Tile tile, Faction faction, GameObject unit, int startingFrom)
+        public static RespawnPoint Respawn(Tile[,] tiles, Point cell, Faction faction, GameObject unit, SpawnCondition condition, int startingFrom)
         {
-            RespawnPoint point = tile.gameObject.AddComponent<RespawnPoint>();
+            RespawnPoint point = tiles[cell.X, cell.Y].gameObject.AddComponent<RespawnPoint>();
             point.faction = faction;
             point.unitToSpawn = unit;
-            point.spawnCondition = SpawnCondition.Once;
+            point.spawnCondition = condition;
             point.startingFrom = startingFrom;
             point.difficulty = MissionDifficulty.Easy;
             point.unitsToCheckAlive = new GameObject[0];
+            return point;
         }
 
         static FactionManager Side(Faction faction, string name)

@@ -62,7 +62,7 @@ namespace Host
                     break;
                 case FlagMission:
                     // The flag calls an AI scout when it is taken.
-                    RespawnPoint reinforcement = Respawn(tiles, FlagRespawnCell, Faction.AI,
+                    RespawnPoint reinforcement = BattleBuilder.Respawn(tiles, FlagRespawnCell, Faction.AI,
                         Assets.EnemyUnits[(int)UnitClassType.Scout][aiLevel], SpawnCondition.Once, 0);
                     reinforcement.enabled = false;
                     Flag(root, tiles, false).RespPointToActive = new[] { reinforcement };
@@ -85,13 +85,13 @@ namespace Host
                             shield.shield.Add(field);
                         }
                     }
-                    Respawn(tiles, ShieldedUnitCell, Faction.Self,
+                    BattleBuilder.Respawn(tiles, ShieldedUnitCell, Faction.Self,
                         Assets.PlayerUnits[(int)UnitClassType.RangeTank][0], SpawnCondition.Once, 0).lockUnit = true;
                     break;
                 case HostageMission:
                     scene.hasHostage = true;
                     NewBuilding(root, "Prison", tiles, HostageBuildingCell, 60).isHostage = true;
-                    Respawn(tiles, HostageCell, Faction.Self,
+                    BattleBuilder.Respawn(tiles, HostageCell, Faction.Self,
                         Assets.PlayerUnits[(int)UnitClassType.MeleeTank][0], SpawnCondition.Once, 0).lockUnit = true;
                     break;
                 case RadioMission:
@@ -99,7 +99,7 @@ namespace Host
                     radio.radiostation = true;
                     // Reinforcements every other round from the end of the AI's first turn.
                     foreach (Point p in RadioRespawnCells)
-                        radio.respownPoints.Add(Respawn(tiles, p, Faction.AI,
+                        radio.respownPoints.Add(BattleBuilder.Respawn(tiles, p, Faction.AI,
                             Assets.EnemyUnits[(int)UnitClassType.Scout][aiLevel], SpawnCondition.TwoRounds, 2));
                     break;
                 case CubeMission:
@@ -223,18 +223,6 @@ namespace Host
             building.ObstacleKind = ObstacleType.Hill;
             building.occupiedTiles = new[] { tiles[cell.X, cell.Y].gameObject };
             return building;
-        }
-
-        static RespawnPoint Respawn(Tile[,] tiles, Point cell, Faction faction, GameObject unit, SpawnCondition condition, int startingFrom)
-        {
-            RespawnPoint point = tiles[cell.X, cell.Y].gameObject.AddComponent<RespawnPoint>();
-            point.faction = faction;
-            point.unitToSpawn = unit;
-            point.spawnCondition = condition;
-            point.startingFrom = startingFrom;
-            point.difficulty = MissionDifficulty.Easy;
-            point.unitsToCheckAlive = new GameObject[0];
-            return point;
         }
 
         // The prefabs, once for the session: the bonus on the map, an icon of each effect, the

@@ -86,7 +86,7 @@ namespace Host
                         break;
                     case MissionObjectiveTypes.KillUnit:
                         objective.unitsRespawn = new[] {
-                            Respawn(tiles, CommanderCell, Enemy(UnitClassType.RangeTank, aiLevel), SpawnCondition.Once, 0) };
+                            BattleBuilder.Respawn(tiles, CommanderCell, Faction.AI, Enemy(UnitClassType.RangeTank, aiLevel), SpawnCondition.Once, 0) };
                         break;
                     case MissionObjectiveTypes.ReachPoint:
                         objective.unitsRespawn = Squad(tiles);
@@ -95,12 +95,12 @@ namespace Host
                     case MissionObjectiveTypes.DontLetReachPoint:
                         objective.unitsRespawn = new RespawnPoint[RaiderCells.Length];
                         for (int k = 0; k < RaiderCells.Length; k++)
-                            objective.unitsRespawn[k] = Respawn(tiles, RaiderCells[k], Enemy(UnitClassType.MeleeTank, aiLevel), SpawnCondition.Once, 0);
+                            objective.unitsRespawn[k] = BattleBuilder.Respawn(tiles, RaiderCells[k], Faction.AI, Enemy(UnitClassType.MeleeTank, aiLevel), SpawnCondition.Once, 0);
                         objective.points = new[] { Marker(root, tiles, GateCell, "Gate", true) };
                         break;
                     case MissionObjectiveTypes.DestroyBuilding:
                         objective.buildingsObjects = new[] { aiBuilding };
-                        Respawn(tiles, GuardCell, Enemy(UnitClassType.MeleeTank, aiLevel), SpawnCondition.Once, 0).DefendNearestBuilding = true;
+                        BattleBuilder.Respawn(tiles, GuardCell, Faction.AI, Enemy(UnitClassType.MeleeTank, aiLevel), SpawnCondition.Once, 0).DefendNearestBuilding = true;
                         break;
                     case MissionObjectiveTypes.SaveAllBuildings:
                     case MissionObjectiveTypes.SaveAtLeastOneBuilding:
@@ -111,12 +111,12 @@ namespace Host
                     case MissionObjectiveTypes.Survive:
                         if (missionIndex == 0)
                             break;
-                        Respawn(tiles, WaveCell, Enemy(UnitClassType.Scout, aiLevel), SpawnCondition.TwoRounds, 2);
-                        Respawn(tiles, NormalWaveCell, Enemy(UnitClassType.Scout, aiLevel), SpawnCondition.EachRound, 2).difficulty = MissionDifficulty.Normal;
+                        BattleBuilder.Respawn(tiles, WaveCell, Faction.AI, Enemy(UnitClassType.Scout, aiLevel), SpawnCondition.TwoRounds, 2);
+                        BattleBuilder.Respawn(tiles, NormalWaveCell, Faction.AI, Enemy(UnitClassType.Scout, aiLevel), SpawnCondition.EachRound, 2).difficulty = MissionDifficulty.Normal;
                         break;
                     case MissionObjectiveTypes.Caravan:
                         foreach (Point cell in CaravanCells)
-                            Respawn(tiles, cell, Enemy(UnitClassType.Transport, aiLevel), SpawnCondition.Once, 0);
+                            BattleBuilder.Respawn(tiles, cell, Faction.AI, Enemy(UnitClassType.Transport, aiLevel), SpawnCondition.Once, 0);
                         mission.CutMoveRadius = CaravanStep;
                         objective.points = new[] { Marker(root, tiles, CaravanCell, "CaravanPoint", true) };
                         break;
@@ -146,18 +146,6 @@ namespace Host
                     points.Add(point);
             }
             return points.ToArray();
-        }
-
-        static RespawnPoint Respawn(Tile[,] tiles, Point cell, GameObject unit, SpawnCondition condition, int startingFrom)
-        {
-            RespawnPoint point = tiles[cell.X, cell.Y].gameObject.AddComponent<RespawnPoint>();
-            point.faction = Faction.AI;
-            point.unitToSpawn = unit;
-            point.spawnCondition = condition;
-            point.startingFrom = startingFrom;
-            point.difficulty = MissionDifficulty.Easy;
-            point.unitsToCheckAlive = new GameObject[0];
-            return point;
         }
 
         // A point's marker on its cell.

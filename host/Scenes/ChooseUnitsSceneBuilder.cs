@@ -40,9 +40,7 @@ namespace Host
 
         public static void Build()
         {
-            GameObject root = Ui.Root("ChooseUnitsScene");
-            GameObject camObj = root.transform.GetChild(0).gameObject;
-            camObj.tag = "MainCamera";
+            GameObject root = Ui.Root("ChooseUnitsScene", true);
 
             ChooseUnitsManager cu = root.AddComponent<ChooseUnitsManager>();
             cu.settingsPrefab = Assets.GameSettings;
@@ -54,15 +52,7 @@ namespace Host
             cu.ClosedCellPrefab = ClosedCell();
 
             // The achievement pop-up's camera: windows come down from above it.
-            GameObject achCam = Ui.Node(root, "AchivementCamera", 0, 0);
-            achCam.transform.localPosition = new Vector3(0, 0, -100);
-            Camera ac = achCam.AddComponent<Camera>();
-            ac.orthographic = true;
-            ac.orthographicSize = Screen.height / 2f;
-            ac.nearClipPlane = 0.1f;
-            ac.farClipPlane = 2000f;
-            ac.depth = 2;
-            cu.AchivementCamera = ac;
+            cu.AchivementCamera = Ui.Camera(root, "AchivementCamera", 2, 2000f);
 
             AudioSource sound = Ui.Node(root, "AddRemoveUnitSound", 0, 0).AddComponent<AudioSource>();
             sound.playOnAwake = false;

@@ -23,9 +23,8 @@ namespace Host
 
         public static void Build()
         {
-            GameObject root = Ui.Root("SelectMission");
+            GameObject root = Ui.Root("SelectMission", true);
             GameObject camObj = root.transform.GetChild(0).gameObject;
-            camObj.tag = "MainCamera";
             Camera cam = camObj.GetComponent<Camera>();
 
             SelectMission sm = root.AddComponent<SelectMission>();

@@ -9,8 +9,7 @@ namespace Host
     {
         public static void Build()
         {
-            GameObject root = Ui.Root("StartScene");
-            root.transform.GetChild(0).gameObject.tag = "MainCamera";
+            GameObject root = Ui.Root("StartScene", true);
             StartScene start = root.AddComponent<StartScene>();
             start.parent = root;
             Ui.Label(root, "Title", "Cosmo", 0, 200);

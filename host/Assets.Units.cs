@@ -133,7 +133,11 @@ namespace Host
             Animation anim = Clips(go, "passive_idle", 1f, "active_idle", 1f, "move", 1f, "shoot", 1f, "hit", 1f, "got_powerup", 0.5f);
             anim.clip = anim["passive_idle"].clip;
 
-            Unit unit = spec.Type == UnitClassType.Support ? go.AddComponent<HealUnit>() : go.AddComponent<Unit>();
+            // The support heals; the fighter's shots may set their target on fire.
+            Unit unit = spec.Type == UnitClassType.Support ? go.AddComponent<HealUnit>()
+                : spec.Type == UnitClassType.Fighter ? go.AddComponent<LightUnit>() : go.AddComponent<Unit>();
+            if (unit is LightUnit)
+                ((LightUnit)unit).FireChance = 30;
             if (spec.Heal != null)
                 ((HealUnit)unit).addHP = spec.Heal[level];
             unit.unitType = spec.Type;

@@ -111,9 +111,9 @@ namespace Host
             wnd.UnitName = Ui.Label(go, "UnitName", "Unit", -260, -20);
             wnd.UnitLevel = Ui.Label(go, "UnitLevel", "I", -160, -20);
             wnd.health = Ui.Label(go, "HealthTitle", "Health", -300, -70);
-            wnd.hValue = Ui.Label(go, "HealthValue", "0", -200, -70);
+            wnd.hValue = Ui.Label(go, "HealthValue", "", -200, -70);
             wnd.bonus = Ui.Label(go, "BonusTitle2", "Bonus", -300, -110);
-            wnd.bValue = Ui.Label(go, "BonusValue", "0", -200, -110);
+            wnd.bValue = Ui.Label(go, "BonusValue", "", -200, -110);
 
             // Stat rows: name, value and the bonus in brackets; shown as SetUnit fills them.
             UnitInfoPrams rows = new UnitInfoPrams();

@@ -55,16 +55,10 @@ namespace melritec.unity {
         /// The cell whose hexagon holds the map-local point (x right, y down); null outside the map.
         /// </summary>
         public HexagonCell FindCellByPosition(float x, float y) {
-            if (float.IsNaN(x) || float.IsNaN(y) || float.IsInfinity(x) || float.IsInfinity(y))
-                return null;
-
             double px = x - m_cellSize;
             double py = y - s_sqrt3 / 2.0 * m_cellSize;
             double q = (2.0 / 3.0 * px) / m_cellSize;
             double r = (-1.0 / 3.0 * px + s_sqrt3 / 3.0 * py) / m_cellSize;
-            double limit = 2.0 * (iCount + jCount) + 4.0;
-            if (Math.Abs(q) > limit || Math.Abs(r) > limit)
-                return null;
 
             int cx, cz;
             CubeRound(q, -q - r, r, out cx, out cz);

@@ -1,5 +1,4 @@
 namespace melritec.unity {
-    using System;
     using UnityEngine;
 
     public static class Log {
@@ -23,11 +22,7 @@ namespace melritec.unity {
             if (args == null || args.Length == 0) {
                 return format;
             }
-            try {
-                return string.Format(format, args);
-            } catch (FormatException) {
-                return format + " [" + string.Join(", ", Array.ConvertAll(args, a => a == null ? "null" : a.ToString())) + "]";
-            }
+            return string.Format(format, args);
         }
     }
 }

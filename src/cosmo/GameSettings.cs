@@ -57,7 +57,7 @@ namespace melritec.unity.cosmo
 
         public void RemoveMoney(int amount)
         {
-            PlayerPrefs.SetInt(MoneyKey, Mathf.Max(0, Money - amount));
+            PlayerPrefs.SetInt(MoneyKey, Money - amount);
         }
 
         // A mission's state is its number of stars.

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace melritec.unity.cosmo
 {
-	// Scene change; the camera is for a transition, which this build does not draw.
+	// Scene change; the camera is for a transition.
 	public class LevelLoader : MonoBehaviour
 	{
 		public static LevelLoader Instance;

@@ -4,13 +4,13 @@ namespace melritec.unity.cosmo
 {
 	public class OptionsWindows : BaseWindow
 	{
-		// Vibrates when the option allows; there is no device to shake here, so it is logged.
+		// Vibrates when the option allows.
 		public static void TryVibrate()
 		{
 			if (PlayerPrefs.GetInt("Vibration", 1) == 0)
 				return;
 
-			Log.message("Vibrate");
+			Handheld.Vibrate();
 		}
 	}
 }

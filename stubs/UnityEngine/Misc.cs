@@ -1,5 +1,5 @@
 // Stand-in for small parts of the Unity engine: Debug (to standard error), Gizmos (no-ops),
-// UnityException, SendMessageOptions and the inspector attributes. Written for this project.
+// UnityException, SendMessageOptions, Handheld (vibration to standard error) and the inspector attributes. Written for this project.
 using System;
 
 namespace UnityEngine
@@ -100,5 +100,11 @@ namespace UnityEngine
         public readonly int minLines, maxLines;
         public TextAreaAttribute() { minLines = 3; maxLines = 3; }
         public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; }
+    }
+
+    // The device's vibration: there is no device to shake, so each call is written to standard error.
+    public static class Handheld
+    {
+        public static void Vibrate() { Console.Error.WriteLine("Vibrate"); }
     }
 }

@@ -46,6 +46,19 @@ namespace Cosmo.Tests
         }
 
         [Fact]
+        public void ARestoredBattleIsWonByDestroyingItsTargetUnit()
+        {
+            Session s = Game.Battle(1, UnitClassType.Airplane);
+            Game.EndTurn(s);
+
+            s = Game.Battle(Game.Start(Game.PrefsFile), 1);
+            Game.Kill(Game.Enemy("Range1_AI(Clone)"));
+            Game.EndTurn(s, false);
+            Assert.Equal(MissionStatus.Win, Mission.Instance.Status);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
         public void ADestroyedBuildingStaysDownAndASpawnedUnitKeepsItsPickedBonuses()
         {
             Session s = Game.Battle(0, UnitClassType.Airplane);

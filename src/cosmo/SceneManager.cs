@@ -229,6 +229,14 @@ namespace melritec.unity.cosmo
                             addedUnit = factions[faction].AddUnit(unitSaved.mapPosition, curObj, unitSaved.health <= 0);
                             addedUnit.FactionId = (Faction)faction;
                             addedUnit.RestoreSavedState(unitSaved.health, unitSaved.ammo, unitSaved.isDefender, unitSaved.moveDirection, unitSaved.isOnFire);
+                            // Its respawn point, for the objectives: the first of its side still
+                            // without a unit that spawns its prefab (given by the saved class, level
+                            // and side), or a squad point, whose prefab is chosen on a fresh start
+                            // only. Units are saved in the order they spawned, the order of the list.
+                            RespawnPoint spawnedBy = respPoints.Find(p => p.faction == addedUnit.factionId && p.UnitInstance == null &&
+                                                                         (p.unitToSpawn == curObj || p.unitToSpawn == null));
+                            if (spawnedBy != null)
+                                spawnedBy.UnitInstance = addedUnit;
 
                             if (addedUnit.factionId == Faction.Self)
                             {

@@ -84,12 +84,8 @@ namespace melritec.unity.cosmo
             }
             if (!m_ArraysFilled)
             {
-                // Round 1 fills them once both sides have spawned; a restored battle is past it.
-                if (scene.RoundId <= 1)
-                {
-                    return true;
-                }
-                FillArrays();
+                // Round 1 fills them once both sides have spawned, a restore as it sets up.
+                return true;
             }
             // A restored battle resumes at a player turn.
             m_RoundsPlayed = Mathf.Max(m_RoundsPlayed, scene.RoundId - 1);

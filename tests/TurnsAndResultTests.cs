@@ -154,13 +154,20 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // The start scene holds the gate, so the first map visit already keeps mission 4 locked
+        // with missions 1-3 won.
         [Fact]
         public void InATestBuildNextShowsTheInterstitialFirstAndCloseGoesToTheMap()
         {
-            Session s = Game.Battle(1, UnitClassType.Airplane);
-            GameSettings.Instance.SetMissionState("mission1", MissionState.OneStar);
+            Session s = Game.Start();
+            Game.PassTutorials();
             Versions.Instance.TestVesrion = true;
             Versions.Instance.MissionsOpen = 3;
+            for (int i = 1; i <= 3; i++)
+                PlayerPrefs.SetInt("MissionState_mission" + i, (int)MissionState.OneStar);
+            s.Execute("click Play");
+            Assert.Contains("SelectMission/Map/Mission4/Locked/Label: locked", s.Execute("show"));
+            Game.Battle(s, 1, UnitClassType.Airplane);
             ChartboostSDK.Chartboost.calls.Clear();
             WinByKillingTheCommander(s);
 

@@ -139,9 +139,11 @@ namespace Cosmo.Tests
             Animation anim = unit.GetComponentInChildren<Animation>();
             GameObject gui = GameObject.Find("GUI"), back = GameObject.Find("Background");
             GameObject rocks = GameObject.Find("StaticObjects"), ground = GameObject.Find("Ground");
+            Light light = GameObject.Find("Directional Light").GetComponent<Light>();
             var groups = new (string Button, Func<bool> On)[] {
                 ("OffUI", () => gui.activeSelf), ("OffBG", () => back.activeSelf), ("OffDecor", () => rocks.activeSelf),
-                ("OffGround", () => ground.activeSelf), ("OffUnits", () => unit.activeSelf), ("OffAnims", () => anim.enabled) };
+                ("OffGround", () => ground.activeSelf), ("OffUnits", () => unit.activeSelf), ("OffAnims", () => anim.enabled),
+                ("OffLights", () => light.enabled) };
             foreach (var group in groups)
             {
                 s.Execute("click " + group.Button);

@@ -149,6 +149,11 @@ namespace Host
             camManager.zMin = -depth / 2f - CameraHeight / 1.7f - 2f;
             camManager.zMax = depth / 2f - CameraHeight / 1.7f;
 
+            // The scene's light: one directional light, as a new Unity scene has.
+            GameObject lightObj = new GameObject("Directional Light");
+            lightObj.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
+            lightObj.AddComponent<Light>();
+
             // The map, at the map's origin.
             GameObject mapObj = Inactive("MapManager");
             mapObj.transform.position = origin;

@@ -48,7 +48,13 @@ namespace melritec.unity.cosmo
 
         void OffLight()
         {
-            
+            // As OffAnims: the first light's state sets the direction for all of them.
+            Light[] lights = FindObjectsOfType(typeof(Light)) as Light[];
+            bool offOn = lights[0].enabled;
+            for (int i = 0; i < lights.Length; i++)
+            {
+                lights[i].enabled = !offOn;
+            }
         }
 
         List<BaseObject> UnitObjs;

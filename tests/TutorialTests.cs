@@ -58,8 +58,23 @@ namespace Cosmo.Tests
             Assert.Contains(Text("TutorialSelectUnitsPlay"), s.Execute("show"));
             Assert.Null(Session.Find("TutorialDrag(Clone)"));
 
+            // Mission 1 won and Next: the map points at Next of mission 2, with the panel closed at
+            // the mission, and at Next again when the mission is tapped.
+            s = Game.Start();
+            Game.PlayMission1(s);
+            for (int round = 0; round < 4; round++)
+                Game.EndTurn(s, round < 3);
+            s.Run(4f);
+            s.Execute("click Next");
+            s.Run(2f);
+            Assert.Contains("MissionInfo/TutorialWndTop(Clone)" + Text("TutorialSelectMissionNext"), s.Execute("show"));
+            s.Execute("tap 300 150");
+            Assert.Contains("Map/TutorialWndTop(Clone)" + Text("TutorialSecondMission"), s.Execute("show"));
+            s.Execute("click Mission2");
+            Assert.Contains("MissionInfo/TutorialWndTop(Clone)" + Text("TutorialSelectMissionNext"), s.Execute("show"));
+
             // Upgrade, from the second mission on: an arrow to Upgrade; an upgrade passes it.
-            s = Game.Squad(1, Game.PrefsFile);
+            s.Execute("click Next");
             Assert.Contains(Text("TutorialUpgradeUnits"), s.Execute("show"));
             s.Execute("click Upgrade");
             Assert.True(Tutorial.Instance.isTutorialUpgradeUnitsPassed);

@@ -109,7 +109,7 @@ namespace melritec.unity.cosmo.tutorial
 
         IEnumerator ShowMissionHints(SelectMission sm)
         {
-            // Coming back from the squad screen, the map opens the mission's panel 0.1 s after its Start.
+            // Coming back from the squad or result screen, the map opens the mission's panel 0.1 s later.
             yield return new WaitForSeconds(0.2f);
             if (sm == null || m_MissionStep == 0)
             {
@@ -146,7 +146,7 @@ namespace melritec.unity.cosmo.tutorial
             ShowText(TutorialManager.Direction.Top, "TutorialSelectMissionNext", sm.MissionInfoParent.gameObject, new Vector3(0, -60, 0));
         }
 
-        // Runs after the map's own handler, so the mission's panel is already open.
+        // Runs after the map's own handler, which may open the mission's panel 0.1 s later.
         private void OnMissionTapped()
         {
             SelectMission sm = SelectMission.Instance;
@@ -158,10 +158,7 @@ namespace melritec.unity.cosmo.tutorial
             {
                 SetPassed(SelectMissionKey);
             }
-            if (sm.MissionInfoParent.gameObject.activeSelf)
-            {
-                ShowNextHint(sm);
-            }
+            StartCoroutine(ShowMissionHints(sm));
         }
 
         // A tap on the map closes the panel: Next is gone. The first-mission tutorial is over

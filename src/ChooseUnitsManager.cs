@@ -651,6 +651,7 @@ public class ChooseUnitsManager: BaseSceneWindow
             {
                 m_EmptyUnitCellsList[i].Unit = ChooseUnitsModelsManager.Instance.SelectedUnit;
                 m_EmptyUnitCellsList[i].UnitIcon.mainTexture = PrefabsLibrary.Instance.GetUnitBG(ChooseUnitsModelsManager.Instance.SelectedUnit.unitType);
+                m_EmptyUnitCellsList[i].UpdateLevel();
             }			
         }
 

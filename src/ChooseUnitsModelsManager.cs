@@ -311,8 +311,8 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 
 		m_UnitInfoLines [index].Init (index,
 		                              PrefabsLibrary.Instance.GetLocalizationParamName (paramInfo),
-		                              m_ParamsBoxIndex / PrefabsLibrary.Instance.GetMaxParamValue(paramInfo) * val,
-		                              m_ParamsBoxIndex / PrefabsLibrary.Instance.GetMaxParamValue(paramInfo) * upValue,
+		                              m_ParamsBoxIndex / (float)PrefabsLibrary.Instance.GetMaxParamValue(paramInfo) * val,
+		                              m_ParamsBoxIndex / (float)PrefabsLibrary.Instance.GetMaxParamValue(paramInfo) * upValue,
 		                              upgradeCost, val);
 		m_UnitInfoLines [index].Enable (true);
 	}

@@ -1,6 +1,8 @@
+using System.Linq;
 using Host;
 using UnityEngine;
 using melritec.unity.cosmo;
+using melritec.unity.cosmo.chooseUnitsScene;
 using Xunit;
 
 namespace Cosmo.Tests
@@ -31,12 +33,19 @@ namespace Cosmo.Tests
         public void UpgradeTakesItsCostFromTheMoneyAndRaisesTheLevelOnlyWhenAffordable()
         {
             Session s = Game.Squad(0);
+            Game.DoubleTap(s, Game.Model("Airplane"));
+            // Health 60 of the most 150 fills 3 of the 8 boxes; the next level's 70 one more.
+            UnitInfoLine health = Session.Find("Stats/UnitInfoLine(Clone)").GetComponent<UnitInfoLine>();
+            Assert.Equal("Health", health.paramName.text);
+            Assert.Equal(3, health.paramBox.Count(box => box.spriteName == "PowerBar - Blue"));
+            Assert.Equal(1, health.paramBox.Count(box => box.spriteName == "PowerBar - Green"));
             int cost = PrefabsLibrary.Instance.GetUnitPrefab(UnitClassType.Airplane).GetComponent<Unit>().nextUpgradeCost;
             int money = GameSettings.Instance.Money;
             Assert.True(cost > 0 && cost <= money);
             s.Execute("click Upgrade");
             Assert.Equal(money - cost, GameSettings.Instance.Money);
             Assert.Equal(1, GameSettings.Instance.GetUnitLevel(UnitClassType.Airplane));
+            Assert.Contains("Squad/CaptainCell(Clone)/Level: II\n", s.Execute("show"));
 
             // Too little money: the button is off and nothing changes.
             GameSettings.Instance.RemoveMoney(GameSettings.Instance.Money);

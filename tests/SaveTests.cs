@@ -64,7 +64,7 @@ namespace Cosmo.Tests
             Assert.Equal(1, scout.PickedBonuses[BonusInfoParam.DoubleDamage]);
             Assert.Equal(picked, scout.GetPickedBonus());
             Assert.Empty(SceneManager.Instance.factions[1].Buildings);
-            Assert.Null(GameObject.FindWithTag("Building"));
+            Assert.Empty(GameObject.FindGameObjectsWithTag("Building"));
             Assert.Null(MapManager.Instance.GetObjectByCellIndex(BattleBuilder.BuildingCell));
             Assert.Empty(Engine.Exceptions);
         }

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using Host;
 using melritec.unity.cosmo;
@@ -47,16 +45,8 @@ namespace Cosmo.Tests
             Assert.Contains(Panel + "RewardValue: $ 150", shown);
             Assert.Empty(Engine.Exceptions);
 
-            // Until the squad screen is registered, the engine only reports the request.
-            StringWriter log = new StringWriter();
-            TextWriter stderr = Console.Error;
-            Console.SetError(log);
-            try { session.Execute("click Next"); }
-            finally { Console.SetError(stderr); }
-            if (Engine.SceneNames.Contains("ChooseUnitsScene"))
-                Assert.Equal("ChooseUnitsScene", Application.loadedLevelName);
-            else
-                Assert.Contains("Level 'ChooseUnitsScene'", log.ToString());
+            session.Execute("click Next");
+            Assert.Equal("ChooseUnitsScene", Application.loadedLevelName);
         }
 
         [Fact]

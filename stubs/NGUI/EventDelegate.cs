@@ -7,27 +7,9 @@ public class EventDelegate
 
     readonly Callback mCallback;
 
-    public EventDelegate(Callback callback)
-    {
-        mCallback = callback;
-    }
-
     public void Execute()
     {
         if (mCallback != null) mCallback();
-    }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback)
-    {
-        EventDelegate d = new EventDelegate(callback);
-        list.Add(d);
-        return d;
-    }
-
-    public static EventDelegate Set(List<EventDelegate> list, Callback callback)
-    {
-        list.Clear();
-        return Add(list, callback);
     }
 
     public static void Execute(List<EventDelegate> list)

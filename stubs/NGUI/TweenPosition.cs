@@ -23,11 +23,6 @@ public class TweenPosition : UITweener
         value = from + (to - from) * factor;
     }
 
-    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
-    {
-        return Begin(go, duration, pos, false);
-    }
-
     public static TweenPosition Begin(GameObject go, float duration, Vector3 pos, bool worldSpace)
     {
         TweenPosition comp = Begin<TweenPosition>(go, duration);

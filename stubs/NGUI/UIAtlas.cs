@@ -7,12 +7,6 @@ public class UIAtlas : MonoBehaviour
     UIAtlas mReplacement;
     Material mMaterial;
 
-    public UIAtlas replacement
-    {
-        get { return mReplacement; }
-        set { mReplacement = value == this ? null : value; }
-    }
-
     public Material spriteMaterial
     {
         get { return Target().mMaterial; }

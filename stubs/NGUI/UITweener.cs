@@ -19,12 +19,6 @@ public abstract class UITweener : MonoBehaviour
     bool mStarted;
     float mWait;
 
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Clamp01(value); }
-    }
-
     static float Clamp01(float v) { return Math.Max(0f, Math.Min(1f, v)); }
 
     protected abstract void OnUpdate(float factor, bool isFinished);
@@ -71,23 +65,6 @@ public abstract class UITweener : MonoBehaviour
             EventDelegate.Execute(onFinished);
         }
         else Sample(mFactor, false);
-    }
-
-    public void Play(bool forward)
-    {
-        mSign = forward ? 1f : -1f;
-        enabled = true;
-    }
-
-    public void PlayForward() { Play(true); }
-
-    public void PlayReverse() { Play(false); }
-
-    public void ResetToBeginning()
-    {
-        mStarted = false;
-        mFactor = mSign > 0f ? 0f : 1f;
-        Sample(mFactor, false);
     }
 
     public static T Begin<T>(GameObject go, float duration) where T : UITweener

@@ -26,6 +26,4 @@ public class UIWidget : UIRect
         width = w;
         height = h;
     }
-
-    public void MarkAsChanged() { }
 }

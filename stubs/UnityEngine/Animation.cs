@@ -127,8 +127,6 @@ namespace UnityEngine
             States.RemoveAll(s => s.name == name);
         }
 
-        public int GetClipCount() { return m_Clips.Count; }
-
         public AnimationState this[string name]
         {
             get
@@ -158,8 +156,6 @@ namespace UnityEngine
         public bool Play() { return Play(PlayMode.StopSameLayer); }
 
         public bool Play(PlayMode mode) { return m_Clip != null && Play(m_Clip.name, mode); }
-
-        public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 
         public bool Play(string animation, PlayMode mode)
         {
@@ -193,17 +189,9 @@ namespace UnityEngine
 
         public AnimationState CrossFadeQueued(string animation) { return Queue(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
 
-        public AnimationState CrossFadeQueued(string animation, float fadeLength) { return Queue(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
-
         public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { return Queue(animation, queue, PlayMode.StopSameLayer); }
 
-        public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue, PlayMode mode) { return Queue(animation, queue, mode); }
-
         public AnimationState PlayQueued(string animation) { return Queue(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
-
-        public AnimationState PlayQueued(string animation, QueueMode queue) { return Queue(animation, queue, PlayMode.StopSameLayer); }
-
-        public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode) { return Queue(animation, queue, mode); }
 
         AnimationState Queue(string animation, QueueMode queue, PlayMode mode)
         {
@@ -212,21 +200,6 @@ namespace UnityEngine
             if (queue == QueueMode.PlayNow || !isPlaying) Start(s, mode);
             else m_Queue.Add(new KeyValuePair<AnimationState, PlayMode>(s, mode));
             return s;
-        }
-
-        public void Stop()
-        {
-            m_Queue.Clear();
-            foreach (AnimationState s in States) { s.enabled = false; s.time = 0f; }
-        }
-
-        public void Stop(string name)
-        {
-            AnimationState s = this[name];
-            if (s == null) return;
-            s.enabled = false;
-            s.time = 0f;
-            m_Queue.RemoveAll(p => p.Key == s);
         }
 
         internal override void EngineEnable()

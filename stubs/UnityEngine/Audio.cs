@@ -25,7 +25,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         [NonSerialized] float m_Time;
         [NonSerialized] bool m_Playing;
@@ -51,15 +50,6 @@ namespace UnityEngine
             m_Playing = false;
             m_Time = 0f;
             m_OneShotLeft = 0f;
-        }
-
-        public void Pause() { m_Playing = false; }
-
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-            if (clip != null) m_OneShotLeft = Math.Max(m_OneShotLeft, clip.length);
         }
 
         internal override void EngineEnable() { if (playOnAwake) Play(); }

@@ -29,8 +29,6 @@ namespace UnityEngine
             set { gameObjectRef.tag = value; }
         }
 
-        public bool CompareTag(string tag) { return gameObjectRef.tag == tag; }
-
         // What the engine calls as the component comes alive, is enabled, disabled, destroyed,
         // and once per frame; MonoBehaviour turns these into script messages.
         internal virtual bool EnabledSelf { get { return true; } }
@@ -41,19 +39,11 @@ namespace UnityEngine
         internal virtual void EngineTick(float dt) { }
         internal virtual void AfterClone(Component original) { }
 
-        public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return gameObjectRef.GetComponent<T>(); }
-        public Component GetComponent(string type) { return gameObjectRef.GetComponent(type); }
-        public Component[] GetComponents(Type type) { return gameObjectRef.GetComponents(type); }
         public T[] GetComponents<T>() where T : Component { return gameObjectRef.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type) { return gameObjectRef.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() where T : Component { return gameObjectRef.GetComponentInChildren<T>(); }
-        public Component[] GetComponentsInChildren(Type type) { return gameObjectRef.GetComponentsInChildren(type); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return gameObjectRef.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() where T : Component { return gameObjectRef.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return gameObjectRef.GetComponentInParent(type); }
-        public T GetComponentInParent<T>() where T : Component { return gameObjectRef.GetComponentInParent<T>(); }
 
         public Renderer renderer { get { return gameObjectRef.renderer; } }
         public Collider collider { get { return gameObjectRef.collider; } }
@@ -63,17 +53,6 @@ namespace UnityEngine
         public GUITexture guiTexture { get { return gameObjectRef.guiTexture; } }
 
         public void SendMessage(string methodName) { gameObjectRef.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { gameObjectRef.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { gameObjectRef.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectRef.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName) { gameObjectRef.SendMessageUpwards(methodName); }
-        public void SendMessageUpwards(string methodName, object value) { gameObjectRef.SendMessageUpwards(methodName, value); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { gameObjectRef.SendMessageUpwards(methodName, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { gameObjectRef.SendMessageUpwards(methodName, value, options); }
-        public void BroadcastMessage(string methodName) { gameObjectRef.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object value) { gameObjectRef.BroadcastMessage(methodName, value); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObjectRef.BroadcastMessage(methodName, options); }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { gameObjectRef.BroadcastMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component

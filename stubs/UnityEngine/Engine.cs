@@ -26,8 +26,6 @@ namespace UnityEngine
             s_SceneBuilders[name] = build;
         }
 
-        public static IList<string> SceneNames { get { return s_SceneNames.AsReadOnly(); } }
-
         public static void LoadFirst(string name) { Load(name); }
 
         public static void Load(string name)
@@ -86,8 +84,6 @@ namespace UnityEngine
             if (parent != null) go.transform.AttachSilently(parent.transform);
             return go;
         }
-
-        public static bool IsAsset(GameObject go) { return go != null && go.isAsset; }
 
         // Frames.
 
@@ -413,11 +409,9 @@ namespace UnityEngine
         public static int loadedLevel { get { return loadedLevelValue; } }
 
         public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
-        public static void Quit() { Engine.QuitRequested = true; }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static int targetFrameRate { get; set; } = -1;
     }
 }

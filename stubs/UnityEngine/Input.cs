@@ -18,8 +18,6 @@ namespace UnityEngine
 
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -77,13 +75,9 @@ namespace UnityEngine
             s_Pressed[button] = pressed;
         }
 
-        public static void SetMousePosition(Vector3 position) { s_MousePosition = position; }
-
         public static void SetTouches(params Touch[] touches) { s_PendingTouches = touches ?? new Touch[0]; }
 
         public static void PressKey(KeyCode key) { s_PendingKeys.Add(key); }
-
-        public static void SetAxis(string axisName, float value) { s_PendingAxes[axisName] = value; }
 
         internal static void BeginFrame()
         {
@@ -142,7 +136,6 @@ namespace UnityEngine
 
         public static int touchCount { get { return s_Touches.Length; } }
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
-        public static Touch GetTouch(int index) { return s_Touches[index]; }
 
         // "Mouse X"/"Mouse Y": the mouse movement of this frame in pixels times 0.1 (Unity's default
         // sensitivity), unless the host set the axis for this frame.
@@ -156,11 +149,6 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode key) { return KeyDown(key); }
-        public static bool GetKey(KeyCode key)
-        {
-            if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2) return s_Pressed[key - KeyCode.Mouse0];
-            return s_KeysDown.Contains(key);
-        }
 
         public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key) || (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2 && s_Up[key - KeyCode.Mouse0]); }
 
@@ -169,21 +157,10 @@ namespace UnityEngine
             if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2) return s_Down[key - KeyCode.Mouse0];
             return s_KeysDown.Contains(key);
         }
-
-        public static bool anyKeyDown
-        {
-            get { return s_KeysDown.Count > 0 || s_Down[0] || s_Down[1] || s_Down[2]; }
-        }
-
-        public static bool anyKey
-        {
-            get { return s_KeysDown.Count > 0 || s_Pressed[0] || s_Pressed[1] || s_Pressed[2]; }
-        }
     }
 
     public sealed class SleepTimeout
     {
-        public const int NeverSleep = -1;
         public const int SystemSetting = -2;
     }
 
@@ -194,12 +171,6 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; }
 
         static Screen() { ResetState(); }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
 
         internal static void ResetState()
         {

@@ -16,20 +16,6 @@ namespace UnityEngine
         public float width { get { return m_width; } set { m_width = value; } }
         public float height { get { return m_height; } set { m_height = value; } }
 
-        public float xMin { get { return Math.Min(m_x, m_x + m_width); } set { float old = xMax; m_x = value; m_width = old - m_x; } }
-        public float yMin { get { return Math.Min(m_y, m_y + m_height); } set { float old = yMax; m_y = value; m_height = old - m_y; } }
-        public float xMax { get { return Math.Max(m_x, m_x + m_width); } set { m_width = value - m_x; } }
-        public float yMax { get { return Math.Max(m_y, m_y + m_height); } set { m_height = value - m_y; } }
-
-        public Vector2 center { get { return new Vector2(m_x + m_width / 2f, m_y + m_height / 2f); } }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
-
-        public bool Contains(Vector3 point) { return Contains(new Vector2(point.x, point.y)); }
-
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_x, m_y, m_width, m_height);
@@ -56,25 +42,7 @@ namespace UnityEngine
             m_center = lo + m_extents;
         }
 
-        public bool Contains(Vector3 p)
-        {
-            Vector3 lo = min, hi = max;
-            return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-        }
-
         public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-
-        public void Encapsulate(Bounds b)
-        {
-            Encapsulate(b.min);
-            Encapsulate(b.max);
-        }
-
-        public bool Intersects(Bounds b)
-        {
-            Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-            return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-        }
 
         public bool IntersectRay(Ray ray)
         {
@@ -108,9 +76,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool operator ==(Bounds a, Bounds b) { return a.m_center == b.m_center && a.m_extents == b.m_extents; }
-        public static bool operator !=(Bounds a, Bounds b) { return !(a == b); }
-
         public override bool Equals(object other)
         {
             if (!(other is Bounds)) return false;
@@ -134,8 +99,6 @@ namespace UnityEngine
         public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
         public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
 
-        public Vector3 GetPoint(float distance) { return m_origin + m_direction * distance; }
-
         public override string ToString() { return "Origin: " + m_origin + ", Dir: " + m_direction; }
     }
 
@@ -151,37 +114,8 @@ namespace UnityEngine
             m_distance = -Vector3.Dot(m_normal, inPoint);
         }
 
-        public Plane(Vector3 inNormal, float d)
-        {
-            m_normal = inNormal.normalized;
-            m_distance = d;
-        }
-
-        public Plane(Vector3 a, Vector3 b, Vector3 c)
-        {
-            m_normal = Vector3.Cross(b - a, c - a).normalized;
-            m_distance = -Vector3.Dot(m_normal, a);
-        }
-
         public Vector3 normal { get { return m_normal; } set { m_normal = value; } }
         public float distance { get { return m_distance; } set { m_distance = value; } }
-
-        public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(m_normal, point) + m_distance; }
-
-        public bool GetSide(Vector3 point) { return GetDistanceToPoint(point) > 0f; }
-
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float along = Vector3.Dot(ray.direction, m_normal);
-            float toPlane = -Vector3.Dot(ray.origin, m_normal) - m_distance;
-            if (Mathf.Approximately(along, 0f))
-            {
-                enter = 0f;
-                return false;
-            }
-            enter = toPlane / along;
-            return enter > 0f;
-        }
 
         public override string ToString()
         {

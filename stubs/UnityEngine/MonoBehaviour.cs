@@ -24,8 +24,6 @@ namespace UnityEngine
             Messages.Call(this, "OnDestroy");
         }
 
-        public static void print(object message) { Debug.Log(message); }
-
         // Coroutines.
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Begin(routine, null); }
@@ -67,17 +65,6 @@ namespace UnityEngine
                 if (c.methodName == methodName) c.Stop();
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-                if (ReferenceEquals(c.routine, routine)) c.Stop();
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this) routine.Stop();
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines.ToArray()) c.Stop();
@@ -89,19 +76,6 @@ namespace UnityEngine
         {
             invokes.Add(new InvokeEntry { methodName = methodName, due = Time.time + time });
         }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            invokes.Add(new InvokeEntry { methodName = methodName, due = Time.time + time, rate = repeatRate, repeat = true });
-        }
-
-        public void CancelInvoke() { invokes.Clear(); }
-
-        public void CancelInvoke(string methodName) { invokes.RemoveAll(e => e.methodName == methodName); }
-
-        public bool IsInvoking() { return invokes.Count > 0; }
-
-        public bool IsInvoking(string methodName) { return invokes.Exists(e => e.methodName == methodName); }
 
         internal void RunInvokes()
         {
@@ -143,8 +117,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -279,8 +251,6 @@ namespace UnityEngine
             if (withArgument) return m[1] ?? m[0];
             return m[0] ?? m[1];
         }
-
-        internal static bool Has(Type type, string name) { return Lookup(type, name)[0] != null; }
 
         internal static object Convert(object value, Type to)
         {

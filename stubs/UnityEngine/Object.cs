@@ -10,10 +10,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int s_NextId = 1;
-
         internal bool destroyed;
-        readonly int m_InstanceId = s_NextId++;
         string m_Name = "";
 
         public virtual string name
@@ -21,8 +18,6 @@ namespace UnityEngine
             get { return m_Name; }
             set { m_Name = value; }
         }
-
-        public int GetInstanceID() { return m_InstanceId; }
 
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
@@ -87,14 +82,6 @@ namespace UnityEngine
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
 
         public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            Engine.DestroyNow(obj);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -139,18 +139,5 @@ namespace UnityEngine
             EnsureLoaded();
             if (key != null && s_Values.Remove(key)) Write();
         }
-
-        public static void DeleteAll()
-        {
-            EnsureLoaded();
-            s_Values.Clear();
-            Write();
-        }
-
-        public static void Save()
-        {
-            EnsureLoaded();
-            Write();
-        }
     }
 }

@@ -75,12 +75,6 @@ namespace UnityEngine
             set { SetTextureOffset("_MainTex", value); }
         }
 
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale("_MainTex"); }
-            set { SetTextureScale("_MainTex", value); }
-        }
-
         // A blank shader has the properties that were set, plus the main colour and texture.
         public bool HasProperty(string propertyName)
         {
@@ -99,12 +93,6 @@ namespace UnityEngine
 
         public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
 
-        public float GetFloat(string propertyName)
-        {
-            float f;
-            return m_Floats.TryGetValue(propertyName, out f) ? f : 0f;
-        }
-
         public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 
         public Texture GetTexture(string propertyName)
@@ -119,14 +107,6 @@ namespace UnityEngine
         {
             Vector2 v;
             return m_Offsets.TryGetValue(propertyName, out v) ? v : Vector2.zero;
-        }
-
-        public void SetTextureScale(string propertyName, Vector2 scale) { m_Scales[propertyName] = scale; }
-
-        public Vector2 GetTextureScale(string propertyName)
-        {
-            Vector2 v;
-            return m_Scales.TryGetValue(propertyName, out v) ? v : Vector2.one;
         }
     }
 
@@ -228,8 +208,6 @@ namespace UnityEngine
         {
             get { Bounds l = LocalBounds; return Collider.BoxToWorld(transform, l.center, l.size); }
         }
-
-        public bool isVisible { get { return enabled && !gameObject.isAsset && gameObject.activeInHierarchy; } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -244,12 +222,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-
-        public Mesh mesh
-        {
-            get { return sharedMesh; }
-            set { sharedMesh = value; }
-        }
     }
 
     public class GUIElement : Behaviour
@@ -285,14 +257,11 @@ namespace UnityEngine
         public float startDelay;
         public float startSpeed = 5f;
         public float startSize = 1f;
-        public Color startColor = Color.white;
         public bool enableEmission = true;
         public bool loop = true;
         public bool playOnAwake = true;
         [NonSerialized] bool m_Playing;
         [NonSerialized] float m_Time;
-
-        public bool isPlaying { get { return m_Playing; } }
 
         internal override void EngineEnable() { if (playOnAwake) Play(false); }
         internal override void EngineDisable() { m_Playing = false; }
@@ -304,29 +273,11 @@ namespace UnityEngine
             if (!loop && m_Time >= startDelay + duration) m_Playing = false;
         }
 
-        public void Play() { Play(true); }
-
         public void Play(bool withChildren)
         {
             m_Playing = true;
             m_Time = 0f;
             if (withChildren) foreach (ParticleSystem p in Children()) p.Play(false);
-        }
-
-        public void Stop() { Stop(true); }
-
-        public void Stop(bool withChildren)
-        {
-            m_Playing = false;
-            if (withChildren) foreach (ParticleSystem p in Children()) p.Stop(false);
-        }
-
-        public void Clear() { Clear(true); }
-
-        public void Clear(bool withChildren)
-        {
-            m_Time = 0f;
-            if (withChildren) foreach (ParticleSystem p in Children()) p.Clear(false);
         }
 
         List<ParticleSystem> Children()

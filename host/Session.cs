@@ -31,8 +31,6 @@ namespace Host
         public void Run(float seconds)
         {
             Engine.Run(seconds, FrameStep);
-            if (Engine.QuitRequested)
-                Ended = true;
         }
 
         public string Execute(string line)

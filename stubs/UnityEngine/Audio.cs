@@ -28,7 +28,6 @@ namespace UnityEngine
         public bool playOnAwake = true;
         [NonSerialized] float m_Time;
         [NonSerialized] bool m_Playing;
-        [NonSerialized] float m_OneShotLeft;
 
         public float time
         {
@@ -36,7 +35,7 @@ namespace UnityEngine
             set { m_Time = value; }
         }
 
-        public bool isPlaying { get { return m_Playing || m_OneShotLeft > 0f; } }
+        public bool isPlaying { get { return m_Playing; } }
 
         public void Play()
         {
@@ -49,7 +48,6 @@ namespace UnityEngine
         {
             m_Playing = false;
             m_Time = 0f;
-            m_OneShotLeft = 0f;
         }
 
         internal override void EngineEnable() { if (playOnAwake) Play(); }
@@ -59,7 +57,6 @@ namespace UnityEngine
         internal override void EngineTick(float dt)
         {
             float step = dt * Math.Abs(pitch);
-            if (m_OneShotLeft > 0f) m_OneShotLeft = Math.Max(0f, m_OneShotLeft - step);
             if (!m_Playing || clip == null) return;
             m_Time += step;
             if (m_Time < clip.length) return;

@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
-        public static bool QuitRequested { get; internal set; }
-
         // Scenes.
 
         public static void RegisterScene(string name, Action build)
@@ -345,7 +343,6 @@ namespace UnityEngine
             s_SceneBuilders.Clear();
             s_PendingLevel = null;
             Exceptions.Clear();
-            QuitRequested = false;
             Application.loadedLevelNameValue = "";
             Application.loadedLevelValue = -1;
             Application.targetFrameRate = -1;

@@ -52,7 +52,6 @@ namespace UnityEngine
         static readonly bool[] s_Pressed = new bool[3];
         static Touch[] s_PendingTouches;
         static HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
-        static Dictionary<string, float> s_PendingAxes = new Dictionary<string, float>();
 
         // What the game reads this frame.
         static Vector3 s_LastMousePosition;
@@ -63,7 +62,6 @@ namespace UnityEngine
         static Touch[] s_Touches = new Touch[0];
         static HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
-        static Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         // Host side.
 
@@ -91,8 +89,6 @@ namespace UnityEngine
             s_PendingTouches = null;
             s_KeysDown = s_PendingKeys;
             s_PendingKeys = new HashSet<KeyCode>();
-            s_Axes = s_PendingAxes;
-            s_PendingAxes = new Dictionary<string, float>();
         }
 
         internal static void EndFrame()
@@ -108,7 +104,6 @@ namespace UnityEngine
             s_Touches = new Touch[0];
             s_KeysUp = s_KeysDown;
             s_KeysDown = new HashSet<KeyCode>();
-            s_Axes = new Dictionary<string, float>();
         }
 
         internal static void ResetState()
@@ -122,8 +117,6 @@ namespace UnityEngine
             s_PendingKeys = new HashSet<KeyCode>();
             s_KeysDown = new HashSet<KeyCode>();
             s_KeysUp = new HashSet<KeyCode>();
-            s_PendingAxes = new Dictionary<string, float>();
-            s_Axes = new Dictionary<string, float>();
         }
 
         // Game side.
@@ -138,11 +131,9 @@ namespace UnityEngine
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
 
         // "Mouse X"/"Mouse Y": the mouse movement of this frame in pixels times 0.1 (Unity's default
-        // sensitivity), unless the host set the axis for this frame.
+        // sensitivity).
         public static float GetAxis(string axisName)
         {
-            float v;
-            if (s_Axes.TryGetValue(axisName, out v)) return v;
             if (axisName == "Mouse X") return s_MouseDelta.x * 0.1f;
             if (axisName == "Mouse Y") return s_MouseDelta.y * 0.1f;
             return 0f;

@@ -83,8 +83,7 @@ namespace UnityEngine
             {
                 if (destroyed) return;
                 if (!invokes.Contains(e) || Time.time < e.due) continue;
-                if (e.repeat && e.rate > 0f) e.due += e.rate;
-                else invokes.Remove(e);
+                invokes.Remove(e);
                 if (!Messages.Call(this, e.methodName))
                     Debug.LogError("Trying to Invoke method: " + GetType().Name + "." + e.methodName + " couldn't be called.");
             }
@@ -104,8 +103,6 @@ namespace UnityEngine
     {
         public string methodName;
         public float due;
-        public float rate;
-        public bool repeat;
     }
 
     public class YieldInstruction { }

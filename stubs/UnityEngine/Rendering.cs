@@ -31,7 +31,6 @@ namespace UnityEngine
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
-        readonly Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
 
         public Shader shader { get; set; }
         public int renderQueue { get; set; }
@@ -52,7 +51,6 @@ namespace UnityEngine
             foreach (KeyValuePair<string, float> p in source.m_Floats) m_Floats[p.Key] = p.Value;
             foreach (KeyValuePair<string, Texture> p in source.m_Textures) m_Textures[p.Key] = p.Value;
             foreach (KeyValuePair<string, Vector2> p in source.m_Offsets) m_Offsets[p.Key] = p.Value;
-            foreach (KeyValuePair<string, Vector2> p in source.m_Scales) m_Scales[p.Key] = p.Value;
         }
 
         internal override Object CloneObject() { return new Material(this); }
@@ -80,7 +78,7 @@ namespace UnityEngine
         {
             return propertyName == "_Color" || propertyName == "_MainTex" || m_Colors.ContainsKey(propertyName)
                 || m_Floats.ContainsKey(propertyName) || m_Textures.ContainsKey(propertyName)
-                || m_Offsets.ContainsKey(propertyName) || m_Scales.ContainsKey(propertyName);
+                || m_Offsets.ContainsKey(propertyName);
         }
 
         public void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }

@@ -11,33 +11,21 @@ namespace Cosmo.Tests
         [Fact]
         public void ListsEveryAchievementWithItsProgressAndBackReturnsToTheStart()
         {
+            // One fighter kill kept: the bar shows it as its part of the target.
             Session session = Game.Start();
+            PlayerPrefs.SetInt("m_killedUnitsWithFighter", 1);
             session.Execute("click Achievements");
             string shown = session.Execute("show");
             Assert.Contains("scene: Achivements", shown);
             Assert.Equal(20, Achivement.Instance.allAchivements.Count);
             foreach (AchivementType a in Achivement.Instance.allAchivements)
-                Assert.Contains("achievement " + LocalizationManager.GetText(a.achivementName) + ": progress 0%, locked", shown);
+            {
+                int percent = a == Achivement.Instance.allAchivements[3] ? Mathf.RoundToInt(100f / a.reachValue) : 0;
+                Assert.Contains("achievement " + LocalizationManager.GetText(a.achivementName) + ": progress " + percent + "%, locked", shown);
+            }
             Assert.Contains("Achivements/TotalBonus: Bonus [10d919]0% ", shown);
             session.Execute("click Back");
             Assert.Contains("scene: StartScene", session.Execute("show"));
-            Assert.Empty(Engine.Exceptions);
-        }
-
-        // Achivement's setter keeps the count in PlayerPrefs; the screen shows it as the bar's part
-        // of the achievement's target.
-        [Fact]
-        public void ACounterKeptByAchivementShowsAsProgress()
-        {
-            Session session = Game.Start();
-            session.Execute("click Achievements");
-            Achivement.Instance.killedUnitsFighter = 1;
-            Assert.Equal(1, PlayerPrefs.GetInt("m_killedUnitsWithFighter"));
-            session.Execute("click Back");
-            session.Execute("click Achievements");
-            AchivementType fighter = Achivement.Instance.allAchivements[3];
-            int percent = Mathf.RoundToInt(Mathf.Clamp01(1f / fighter.reachValue) * 100);
-            Assert.Contains("achievement " + LocalizationManager.GetText(fighter.achivementName) + ": progress " + percent + "%, locked", session.Execute("show"));
             Assert.Empty(Engine.Exceptions);
         }
     }

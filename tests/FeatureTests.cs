@@ -148,6 +148,24 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // The collapsing floor's 500 destroys what stands on it: here the AI's scout, put on the
+        // floor before the player's scout steps on the floor's trigger.
+        [Fact]
+        public void TheCollapsingFloorDestroysTheUnitStandingOnIt()
+        {
+            Session s = Game.Battle(BattleFeatures.BonusMission, UnitClassType.Airplane);
+            Unit enemy = Game.Enemy("Scout1_AI");
+            enemy.transform.position = MapManager.Instance.GetPositionByCellIndex(BattleFeatures.FloorCells[0], true);
+            MapManager.Instance.MoveObject(enemy);
+
+            Game.TapCell(s, BattleFeatures.TileCells[(int)ActiveButton.ActiveTileType.changeTile]);
+            s.Run(8f);
+            Assert.True(enemy.IsDead);
+            Assert.Equal(71, Game.Self(0).CurHealth);
+            Assert.DoesNotContain("Scout1_AI", s.Execute("show"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void TheFlagIsCarriedByTheUnitThatStepsOnItAndDroppedWhereItDies()
         {

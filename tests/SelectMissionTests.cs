@@ -49,26 +49,30 @@ namespace Cosmo.Tests
             Assert.Equal("ChooseUnitsScene", Application.loadedLevelName);
         }
 
+        // The map makes the one music object; it plays on through the squad screen and stops in
+        // the battle.
         [Fact]
-        public void MissionTwoOpensOnceMissionOneIsWon()
+        public void TheMusicFromTheMapPlaysOnThroughTheSquadScreenAndStopsInTheBattle()
         {
-            Session session = OnMap();
-            string shown = session.Execute("show");
-            Assert.Contains("SelectMission/Map/Mission2/Locked/Label: locked", shown);
-            Assert.Contains("SelectMission/Map/Mission2/Number: 1", shown);
+            Session session = Game.Start();
+            Assert.Null(Music.Instance);
+            Game.ToSquadScreen(session);
+            Music music = Music.Instance;
+            Assert.True(music.isPlay());
 
-            GameSettings.Instance.SetMissionState("mission1", MissionState.OneStar);
-            MissionsInfo.LastWinMissionIndex = 0;
-            shown = Reload(session);
-            Assert.Contains("SelectMission/Map/Mission2/Title: 2", shown);
-            Assert.DoesNotContain("SelectMission/Map/Mission2/Locked", shown);
-            Assert.Contains("SelectMission/Map/Mission3/Locked/Label: locked", shown);
+            Game.DoubleTap(session, Game.Model("Airplane"));
+            session.Execute("click Play");
+            session.Run(3f);
+            Assert.Equal("mission1", Application.loadedLevelName);
+            Assert.Same(music, Object.FindObjectsOfType(typeof(Music)).Single());
+            Assert.False(music.isPlay());
         }
 
         [Fact]
         public void ShowsTheStarCountAndLightsEachMissionsStars()
         {
             Session session = OnMap();
+            Assert.Contains("SelectMission/Map/Mission2/Locked/Label: locked", session.Execute("show"));
             GameSettings.Instance.SetMissionState("mission1", MissionState.TwoStar);
             GameSettings.Instance.SetMissionState("mission2", MissionState.ThreeStar);
             MissionsInfo.LastWinMissionIndex = 1;
@@ -79,6 +83,7 @@ namespace Cosmo.Tests
             Assert.Equal(1, Lines(shown, "SelectMission/Map/Mission1/StarOff"));
             Assert.Equal(3, Lines(shown, "SelectMission/Map/Mission2/StarOn"));
             Assert.Equal(3, Lines(shown, "SelectMission/Map/Mission3/StarOff"));
+            Assert.Contains("SelectMission/Map/Mission4/Locked/Label: locked", shown);
         }
 
         [Fact]

@@ -55,7 +55,7 @@ namespace Cosmo.Tests
         public void TheMusicFromTheMapPlaysOnThroughTheSquadScreenAndStopsInTheBattle()
         {
             Session session = Game.Start();
-            Assert.Null(Music.Instance);
+            Assert.Empty(Object.FindObjectsOfType(typeof(Music)));
             Game.ToSquadScreen(session);
             Music music = Music.Instance;
             Assert.True(music.isPlay());

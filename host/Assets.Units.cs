@@ -130,7 +130,11 @@ namespace Host
 
             GameObject firePos = Child(go, "firePos", 0, size.y * 0.7f, size.z / 2f);
 
-            Animation anim = Clips(go, "passive_idle", 1f, "active_idle", 1f, "move", 1f, "shoot", 1f, "hit", 1f, "got_powerup", 0.5f);
+            // A hit must land before the shooter's shoot delay ends (Unit.getShooting orders the return
+            // fire then): shots fly at rockSpeed 25, and the laser turret, whose ray adds
+            // Range.deltaFlyTime with no extra delay, has a 2 s shoot clip.
+            float shoot = spec.Type == UnitClassType.LaserTuret ? 2f : 1f;
+            Animation anim = Clips(go, "passive_idle", 1f, "active_idle", 1f, "move", 1f, "shoot", shoot, "hit", 1f, "got_powerup", 0.5f);
             anim.clip = anim["passive_idle"].clip;
 
             // The support heals; the fighter's shots may set their target on fire.
@@ -155,7 +159,7 @@ namespace Host
             unit.ObstacleKind = spec.Fly ? ObstacleType.UnitFly : ObstacleType.Unit;
             unit.moveSpeed = 6f;
             unit.maxRadiansDelta = 10f;
-            unit.rockSpeed = 10f;
+            unit.rockSpeed = 25f;
             unit.AvaliableBonuses = Bonuses(spec.Type);
 
             UnitAnimationManager ani = go.AddComponent<UnitAnimationManager>();

@@ -54,6 +54,28 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // Mission 3 with an AI laser turret five cells from the player's weak artillery, which
+        // could fire back: the turret's hit lands before the return fire would be ordered, so the
+        // AI's turn ends. The AI's scout has no ammo, so the turret's is the shot.
+        [Fact]
+        public void ALethalShotOnAUnitThatCouldFireBackEndsTheAIsTurn()
+        {
+            Session s = Game.Battle(2, UnitClassType.Airplane, UnitClassType.Arta);
+            Unit arta = Game.Self(1);
+            arta.RestoreSavedState(5, arta.CurAmmo, 0, arta.MoveDirection, 0);
+            Unit scout = Game.Enemy("Scout1_AI");
+            scout.RestoreSavedState(scout.CurHealth, 0, 0, scout.MoveDirection, 0);
+            Unit turret = SceneManager.Instance.factions[1].AddUnit(new Point(7, 4), Assets.EnemyUnits[(int)UnitClassType.LaserTuret][1]);
+            s.Run(2f);
+            Assert.True(arta.CanBackShoot(turret));
+
+            Game.EndTurn(s);
+            Assert.True(arta.IsDead);
+            Assert.Equal(turret.health, turret.CurHealth);
+            Assert.Contains("round: 2   turn: Self", s.Execute("show"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
         // Mission 7: a scout at (0, 0) from the AI's first turn's end, one at (11, 3) every other
         // round, and from Normal on one at (0, 3) every round; spawnDelay apart.
         [Theory]
@@ -298,8 +320,9 @@ namespace Cosmo.Tests
             }
         }
 
-        // Mission 4: two scouts in the gun turret's reach, the second hurt. On Normal the turret
-        // shoots the weakest in range; on Easy the first it finds.
+        // Mission 4: two scouts in the gun turret's reach, the second hurt and selected at End
+        // turn. On Normal the turret shoots the weakest in range, and kills it; on Easy the first
+        // it finds. The next turn starts with a unit that can act.
         [Theory]
         [InlineData(MissionDifficulty.Normal, 2)]
         [InlineData(MissionDifficulty.Easy, 1)]
@@ -316,10 +339,11 @@ namespace Cosmo.Tests
                 s.Execute("cell 8 8");
                 s.Execute("cell 9 4");
                 s.Run(3f);
-                squad[2].RestoreSavedState(45, squad[2].CurAmmo, 0, squad[2].MoveDirection, 0);
+                squad[2].RestoreSavedState(20, squad[2].CurAmmo, 0, squad[2].MoveDirection, 0);
                 Game.EndTurn(s);
-                Assert.True(squad[shot].CurHealth < (shot == 2 ? 45 : 60));
-                Assert.Equal(shot == 2 ? 60 : 45, squad[3 - shot].CurHealth);
+                Assert.True(squad[shot].CurHealth < (shot == 2 ? 20 : 60));
+                Assert.Equal(shot == 2 ? 60 : 20, squad[3 - shot].CurHealth);
+                Assert.False(((Unit)InputManager.Instance.GetSelectedUnit()).IsDead);
                 Assert.Empty(Engine.Exceptions);
             }
             finally

@@ -262,7 +262,7 @@ namespace melritec.unity.cosmo
                 return;
             BreakUndo();
             EnableMovingInput = false;
-            // The next turn starts with this unit selected again.
+            // The next turn starts with this unit selected again, if it lives through the AI's turn.
             SceneManager.Instance.PrevUnit = selectedUnit as Unit;
             SceneManager.Instance.EndCurrentFactTurn();
         }

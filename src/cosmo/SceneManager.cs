@@ -868,7 +868,12 @@ namespace melritec.unity.cosmo
                     }
                 }
 
-                UIController.Instance.SelectFirstUnit(m_PrevStartPos, m_PrevUnit);
+                // A unit handed on by End turn that died in the AI's turn gives way to the first
+                // unit that can act.
+                if (m_PrevUnit != null && m_PrevUnit.IsDead)
+                    UIController.Instance.SelectFirstUnit();
+                else
+                    UIController.Instance.SelectFirstUnit(m_PrevStartPos, m_PrevUnit);
                 InputManager.Instance.EnableMovingInput = true;
 
                 // The game is saved at the start of each player turn, after any flag damage, so a

@@ -49,6 +49,34 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // A player with four back-shot kills; the enemy scout, hit before, shoots the player's
+        // scout and falls to its return fire.
+        [Fact]
+        public void AReturnShotThatDestroysTheAttackerCountsForTheBackShotAchievement()
+        {
+            Session s = Game.Start();
+            Game.PassTutorials();
+            PlayerPrefs.SetInt("m_killedUnitsWithBackShoot", 4);
+            Game.Battle(s, 0, UnitClassType.Airplane);
+            Unit enemy = Game.Enemy("Scout1_AI");
+            enemy.RestoreSavedState(5, enemy.CurAmmo, 0, enemy.MoveDirection, 0);
+            s.Execute("click EndTurn");
+            for (int i = 0; i < 60 && Session.Find("AchiveWindow(Clone)") == null; i++)
+                s.Run(0.5f);
+
+            AchivementType backShot = Achivement.Instance.allAchivements[4];
+            Assert.Contains("GUI/Camera/AchiveWindow(Clone)/Name: " + LocalizationManager.GetText(backShot.achivementName), s.Execute("show"));
+            Assert.Equal(5, PlayerPrefs.GetInt("m_killedUnitsWithBackShoot"));
+            Game.WaitForPlayer(s);
+            Assert.True(enemy.IsDead);
+            s.Execute("key Escape");
+            s.Execute("click Exit");
+            s.Execute("click Back");
+            s.Execute("click Achievements");
+            Assert.Contains("achievement " + LocalizationManager.GetText(backShot.achivementName) + ": progress 100%, unlocked", s.Execute("show"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
         // A counter opens its achievement on the report that reaches the mark and never again;
         // achievements reached together show one after another.
         [Fact]

@@ -284,6 +284,7 @@ namespace melritec.unity.cosmo {
 			HealUnit.SupportDemage = inflictedDmg;
 			if (enemyUnit != null && enemyUnit.CurHealth <= inflictedDmg) {
 				StatisticsManager.UnitKilled(this, enemyUnit);
+				if (isBackShoot && !IsEnemy) RiseOnBackshootKill();
 			} else if (enemyBuilding != null && enemyBuilding.CurHealth <= inflictedDmg) {
 				StatisticsManager.BuildingKilled(this, enemyBuilding);
 			}

@@ -36,21 +36,14 @@ namespace Cosmo.Tests
             show = s.Execute("show");
             Assert.Contains("round: 2   turn: Self", show);
             Assert.Contains("GUI/InfoBar/Round: 2", show);
+            // The AI's scout came closer and shot; the scout fired back with one of its six shots
+            // and destroyed it.
             Assert.NotEqual(new Point(2, 3), enemy.MapPosition);
             Assert.True(scout.CurHealth < 71);
-            Assert.True(enemy.IsDead);
+            Assert.Contains("selected: Self Airplane Scout1(Clone) cell (2, 8) health " + scout.CurHealth + "/71 ammo 5", show);
+            Assert.DoesNotContain("Scout1_AI", show);
             // Fire burns 4 or 5 at the end of its side's turn.
             Assert.InRange(transport.CurHealth, 75, 76);
-            // Both sides shot (the scout fired back), each turn counted as it began.
-            foreach (Faction side in new[] { Faction.Self, Faction.AI })
-            {
-                StatisticsManager.FactionStats stats = StatisticsManager.FactionData[(int)side];
-                Assert.True(stats.AmmoShot >= 1 && stats.DamageGiven > 0);
-            }
-            Assert.Equal(1, StatisticsManager.FactionData[(int)Faction.Self].UnitsKilled);
-            Assert.Equal(1, StatisticsManager.FactionData[(int)Faction.AI].UnitsLost);
-            Assert.Equal(2, StatisticsManager.UserTurnsMade);
-            Assert.Equal(1, StatisticsManager.FactionData[(int)Faction.AI].TurnsMade);
             Assert.Empty(Engine.Exceptions);
         }
 

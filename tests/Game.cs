@@ -126,6 +126,19 @@ namespace Cosmo.Tests
             return SceneManager.Instance.factions[(int)Faction.AI].Units.First(u => u.name == name);
         }
 
+        // Mission 1 for a player past the tutorials whose achievement counter stands at count; the
+        // enemy scout, hit before, falls to one shot.
+        public static Session WeakEnemyScout(string counter, int count)
+        {
+            Session s = Start();
+            PassTutorials();
+            PlayerPrefs.SetInt(counter, count);
+            Battle(s, 0, UnitClassType.Airplane);
+            Unit enemy = Enemy("Scout1_AI");
+            enemy.RestoreSavedState(5, enemy.CurAmmo, 0, enemy.MoveDirection, 0);
+            return s;
+        }
+
         public static void TapCell(Session s, Point cell)
         {
             s.Execute("cell " + cell.X + " " + cell.Y);

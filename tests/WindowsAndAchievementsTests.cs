@@ -16,12 +16,7 @@ namespace Cosmo.Tests
         public void TheTenthKillShowsItsPopUpWhichHoldsTheInputAndTheAchievementsScreenShowsItUnlocked()
         {
             // A player with nine kills; the enemy scout, hit before, falls to one shot.
-            Session s = Game.Start();
-            Game.PassTutorials();
-            PlayerPrefs.SetInt("killedUnits", 9);
-            Game.Battle(s, 0, UnitClassType.Airplane);
-            Unit enemy = Game.Enemy("Scout1_AI");
-            enemy.RestoreSavedState(5, enemy.CurAmmo, 0, enemy.MoveDirection, 0);
+            Session s = Game.WeakEnemyScout("killedUnits", 9);
             s.Execute("cell 2 4");
             s.Run(2f);
             s.Execute("cell 2 3");
@@ -54,12 +49,8 @@ namespace Cosmo.Tests
         [Fact]
         public void AReturnShotThatDestroysTheAttackerCountsForTheBackShotAchievement()
         {
-            Session s = Game.Start();
-            Game.PassTutorials();
-            PlayerPrefs.SetInt("m_killedUnitsWithBackShoot", 4);
-            Game.Battle(s, 0, UnitClassType.Airplane);
+            Session s = Game.WeakEnemyScout("m_killedUnitsWithBackShoot", 4);
             Unit enemy = Game.Enemy("Scout1_AI");
-            enemy.RestoreSavedState(5, enemy.CurAmmo, 0, enemy.MoveDirection, 0);
             s.Execute("click EndTurn");
             for (int i = 0; i < 60 && Session.Find("AchiveWindow(Clone)") == null; i++)
                 s.Run(0.5f);

@@ -126,9 +126,12 @@ namespace melritec.unity
                     cameraMoveSpeed = 8.0f;                    
                     toMove = dir * cameraMoveSpeed * Time.deltaTime;
                 }
-                // toMove from the phases above is computed here, but it is Move(true) that
-                // actually shifts the camera by mouse-axis drag.
-                Move(true); 
+                // A glide to a target takes the step from the phases above; otherwise Move(true)
+                // shifts the camera by mouse-axis drag.
+                if (targetObject != null)
+                    transform.position += toMove;
+                else
+                    Move(true); 
 
                 if (Input.GetMouseButtonUp(0))
                 {

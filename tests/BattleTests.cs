@@ -160,5 +160,22 @@ namespace Cosmo.Tests
             Assert.Equal(moved, heavy.MapPosition);
             Assert.Empty(Engine.Exceptions);
         }
+
+        // SetTarget glides the camera, at its height, over the target's x and z.
+        [Fact]
+        public void TheCameraGlidesToItsTarget()
+        {
+            Session s = Game.Battle(0, UnitClassType.Airplane);
+            Vector3 start = CameraManager.Instance.transform.position;
+            GameObject target = new GameObject("Target");
+            target.transform.position = new Vector3(start.x + 2f, 0f, start.z);
+            CameraManager.Instance.SetTarget(target);
+            s.Run(12f);
+            Vector3 end = CameraManager.Instance.transform.position;
+            Assert.InRange(end.x, start.x + 1.99f, start.x + 2.01f);
+            Assert.Equal(start.y, end.y, 3);
+            Assert.Equal(start.z, end.z, 3);
+            Assert.Empty(Engine.Exceptions);
+        }
     }
 }

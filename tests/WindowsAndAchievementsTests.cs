@@ -126,6 +126,15 @@ namespace Cosmo.Tests
             Assert.Null(Session.Find("UnitInfoWindow(Clone)"));
             Assert.Empty(WindowsManager.Instance.ActiveWindows);
             Assert.NotNull(Session.Find("TutorialWndTop(Clone)"));
+
+            // The info window closed under the pause leaves the pause on top for Escape.
+            s.Execute("cell 2 8");
+            s.Execute("click Pause");
+            s.Execute("click UnitInfoWindow(Clone)/Close");
+            Assert.Same(PauseScreen.Instance, WindowsManager.Instance.GetTopWindow());
+            s.Execute("key Escape");
+            Assert.Null(Session.Find("PauseWindow(Clone)"));
+            Assert.Empty(WindowsManager.Instance.ActiveWindows);
             Assert.Equal("mission1", Application.loadedLevelName);
             Assert.Empty(Engine.Exceptions);
         }

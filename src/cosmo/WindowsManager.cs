@@ -143,7 +143,13 @@ namespace melritec.unity.cosmo
         {
             if (ActiveWindows.Contains(wnd))
             {
+                // The windows above it are lifted off and put back in their order.
+                Stack<BaseWindow> above = new Stack<BaseWindow>();
+                while (ActiveWindows.Peek() != wnd)
+                    above.Push(ActiveWindows.Pop());
                 ActiveWindows.Pop();
+                while (above.Count > 0)
+                    ActiveWindows.Push(above.Pop());
             }
         }
 

@@ -161,6 +161,31 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // The collapsed squad panel shows one unit: a dead one there is not selected by a tap, and
+        // a living one swapped in after it does not look dead.
+        [Fact]
+        public void TheCollapsedSquadPanelShowsTheUnitSwappedInAsItIs()
+        {
+            Session s = Game.Battle(2, UnitClassType.Airplane, UnitClassType.MeleeTank);
+            Unit heavy = Game.Self(1);
+            UnitView view = UIController.Instance.MinimizedUnitView;
+            s.Execute("click Maximize");
+            s.Run(1f);
+            s.Execute("cell 5 8");
+            Assert.Same(heavy, view.UnitReference);
+            Game.Kill(heavy);
+            s.Run(1f);
+            s.Execute("tap 5 715");
+            s.Execute("click MinimizedUnitView");
+            Assert.Null(InputManager.Instance.GetSelectedUnit());
+
+            s.Execute("cell 2 8");
+            Assert.Same(Game.Self(0), view.UnitReference);
+            Assert.False(view.IsDeath);
+            Assert.False(view.DeathIcon.gameObject.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         // SetTarget glides the camera, at its height, over the target's x and z.
         [Fact]
         public void TheCameraGlidesToItsTarget()

@@ -44,6 +44,8 @@ namespace melritec.unity.cosmo {
 		private Vector3	m_DestScalePos = Vector3.zero;
 		
 		private Unit m_Unit;
+		// The minimized view's copy of its icon material, destroyed when the next one is made.
+		private Material m_MinimizedIconMaterial;
 		
 		/// <summary>
 		/// Index in this list equals the button param set in AddUnit, which OnClick uses to find
@@ -410,12 +412,23 @@ namespace melritec.unity.cosmo {
 		{
 			MinimizedUnitView.UnitReference = unit;
 			MinimizedUnitView.UnitLevelLavel.text = GameSettings.Instance.UnitLevelsArray[unit.level];
+			Material shownBefore = m_MinimizedIconMaterial;
 			MinimizedUnitView.UnitIcon.material = new Material(MinimizedUnitView.UnitIcon.material);
+			m_MinimizedIconMaterial = MinimizedUnitView.UnitIcon.material;
+			if (shownBefore != null) {
+				Destroy(shownBefore);
+			}
 			MinimizedUnitView.UnitIcon.material.mainTexture = PrefabsLibrary.Instance.GetUnitBG(unit.unitType);
 			
-			// The star is only ever turned on here; SelectUnit sets it for the actual unit.
-			if (unit.isCaptain) {
-				MinimizedUnitView.CaptainStar.gameObject.SetActive(true);
+			MinimizedUnitView.CaptainStar.gameObject.SetActive(unit.isCaptain);
+			
+			// The death look of the unit shown before is taken off; UpdateHealth puts it back on
+			// for a dead unit.
+			if (MinimizedUnitView.IsDeath) {
+				MinimizedUnitView.IsDeath = false;
+				MinimizedUnitView.UnitIcon.GetComponent<UITexture>().color = Color.white;
+				MinimizedUnitView.UnitIconBG.spriteName="Unit View BG";
+				MinimizedUnitView.DeathIcon.gameObject.SetActive(false);
 			}
 			
 			UpdateAmmo(unit);
@@ -457,9 +470,8 @@ namespace melritec.unity.cosmo {
 		}
 		
 		private void MinimizeUnitViewClickHandler() {
-			// The dead check reads the list entry from the shared static index, while the unit
-			// selected is the minimized view's.
-			if ((InputManager.Instance.EnableMovingInput) && (!UnitsViewList[(int)UIButtonClick.difficultyLevel].IsDeath)) {
+			// A dead unit in the minimized view is not selected.
+			if ((InputManager.Instance.EnableMovingInput) && (!MinimizedUnitView.IsDeath)) {
 					Unit unit = MinimizedUnitView.UnitReference;
 				if (!unit.UnitOnCamera()) {
 					unit.MoveCameraToUnit();

@@ -28,6 +28,9 @@ public class UnitsInfoScreen : BaseWindow {
 	
 	public UnitInfoPrams InfoParams;
 	
+	// The copy of the icon's material that SetUnit makes; destroyed with the window.
+	Material m_IconMaterial;
+	
 	public delegate void CloseHandler();
 	public event CloseHandler OnCloseEvent;
 	
@@ -57,6 +60,7 @@ public class UnitsInfoScreen : BaseWindow {
 		
 		// The material is copied, so setting the texture does not change the shared material.
 		UnitIcon.material = new Material(UnitIcon.material);
+		m_IconMaterial = UnitIcon.material;
 		UnitIcon.mainTexture = PrefabsLibrary.Instance.GetUnitBG(unit.unitType);
 		
 		UnitName.text = LocalizationManager.GetText(unit.unitType.ToString() + "Unit");
@@ -213,6 +217,9 @@ public class UnitsInfoScreen : BaseWindow {
 	}
 
 	void OnDestroy(){
+		if (m_IconMaterial != null) {
+			Destroy(m_IconMaterial);
+		}
 		if(OnCloseEvent != null)
 		{
 			// The event is cleared after firing so it runs at most once.

@@ -193,6 +193,12 @@ namespace melritec.unity
                     updateInputClick(2);
                 }                
             }
+            else if (Input.touchCount == 0 && buttonState == ButtonState.pushed)
+            {
+                // Every finger is up and no release reached the button (a canceled touch, or the
+                // pressing finger lifted beside another one): it is let go without a callback.
+                setButtonState(ButtonState.normal);
+            }
             // Reset every frame, even without a touch, so the next frame tests again.
             hitTestResult = -1;
         }

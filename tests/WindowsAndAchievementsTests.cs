@@ -212,5 +212,43 @@ namespace Cosmo.Tests
                 LocalizationManager.CurrentLanguage = 0;
             }
         }
+
+        // The background picture is dimmed by its level, not blacked out.
+        [Fact]
+        public void TheBackgroundIsDimmedByItsLevel()
+        {
+            Session s = Game.Start();
+            s.Execute("click Play");
+            UITexture picture = new GameObject("Background").AddComponent<UITexture>();
+            picture.gameObject.AddComponent<Background>().level = 0.25f;
+            s.Run(0.1f);
+            Assert.Equal(new Color(0.75f, 0.75f, 0.75f, 1f), picture.color);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // A touch on a GUITexture button that is canceled lets the button go, so the next touch
+        // pushes it again.
+        [Fact]
+        public void AButtonWhoseTouchIsCanceledTakesTheNextTouch()
+        {
+            Game.Start();
+            GameObject go = new GameObject("Button");
+            go.SetActive(false);
+            go.AddComponent<GUITexture>().pixelInset = new Rect(0, 0, 100, 100);
+            ButtonController button = go.AddComponent<ButtonController>();
+            button.buttonStates = new Texture[0];
+            int pushes = 0;
+            button.AddPushCallback((state, prm) => { if (state == ButtonState.pushed) pushes++; });
+            go.SetActive(true);
+
+            foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Canceled, TouchPhase.Began })
+            {
+                Input.SetTouches(new Touch(0, new Vector2(50, 50), phase));
+                Engine.Step(Session.FrameStep);
+                Engine.Step(Session.FrameStep);
+            }
+            Assert.Equal(2, pushes);
+            Assert.Empty(Engine.Exceptions);
+        }
     }
 }

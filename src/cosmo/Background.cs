@@ -3,7 +3,7 @@ using UnityEngine;
 namespace melritec.unity.cosmo
 {
 /// <summary>
-/// Sets the in-game background material and dims it with a black tint whose alpha is level.
+/// Sets the in-game background material and dims it as a black overlay whose alpha is level would.
 /// </summary>
 public class Background : MonoBehaviour
 {
@@ -12,8 +12,8 @@ public class Background : MonoBehaviour
     private void Start() 
     {
 		PrefabsLibrary.Instance.materialManager.SetMaterial(GetComponent<UITexture>(), PrefabsLibrary.Instance.materialManager.InGameBackgroundMaterial);
-		// level is the alpha of a black overlay: 0.5 darkens the picture by half.
-		GetComponent<UITexture>().color = new Color(0, 0, 0, level); 
+		// The tint multiplies the picture: level 0.5 darkens it by half.
+		GetComponent<UITexture>().color = new Color(1 - level, 1 - level, 1 - level, 1); 
 		
 		
 		if(GetComponent<AudioSource>() != null) {

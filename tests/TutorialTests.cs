@@ -107,6 +107,10 @@ namespace Cosmo.Tests
             // The battle's own start was skipped: the tutorial set it up.
             Assert.Contains("selected: Self Airplane", shown);
             Assert.Contains(Text("TutorialBattleMove"), shown);
+            // The red arrow stands on top of the enemy nearest the squad.
+            GameObject enemy = Game.Enemy("Scout1_AI").gameObject;
+            Renderer arrow = Session.Find("Arrow3DRed(Clone)").GetComponent<Renderer>();
+            Assert.Equal(melritec.unity.Utils.GetRendererRecursively(enemy.transform).bounds.max.y, arrow.bounds.min.y, 3);
 
             s.Execute("cell 2 6");
             s.Run(2f);

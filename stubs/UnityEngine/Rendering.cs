@@ -202,9 +202,14 @@ namespace UnityEngine
             }
         }
 
+        // A prefab's renderer is in no scene: its bounds are empty, as in Unity.
         public Bounds bounds
         {
-            get { Bounds l = LocalBounds; return Collider.BoxToWorld(transform, l.center, l.size); }
+            get
+            {
+                if (gameObject.isAsset) return new Bounds(Vector3.zero, Vector3.zero);
+                Bounds l = LocalBounds; return Collider.BoxToWorld(transform, l.center, l.size);
+            }
         }
     }
 

@@ -116,9 +116,10 @@ public class TutorialManager: MonoBehaviour {
 		Vector3 arrowOffset = obj.transform.position;
 		
 		Renderer rend1 = Utils.GetRendererRecursively(obj.transform);
-		// Measures the prefab, not an instance, so the size is known before anything is
-		// instantiated.
-		Renderer rend2 = Utils.GetRendererRecursively(Arrow3DPrefabs[(int)arrowType].transform);
+		// The arrow type's integer value indexes Arrow3DPrefabs, so that array must keep the
+		// enum's order. The arrow is measured on its instance: a prefab's renderer has empty bounds.
+		m_Arrow3DInstance = Instantiate(Arrow3DPrefabs[(int)arrowType], arrowOffset, Quaternion.identity) as GameObject;
+		Renderer rend2 = Utils.GetRendererRecursively(m_Arrow3DInstance.transform);
 		
 		switch(dir) {
 			case Direction.Top :
@@ -129,9 +130,7 @@ public class TutorialManager: MonoBehaviour {
 					break;
 		}
 		
-		// The arrow type's integer value indexes Arrow3DPrefabs, so that array must keep the
-		// enum's order.
-		m_Arrow3DInstance = Instantiate(Arrow3DPrefabs[(int)arrowType], arrowOffset, Quaternion.identity) as GameObject;
+		m_Arrow3DInstance.transform.position = arrowOffset;
 		
 		m_Arrow3DInstance.animation.CrossFadeQueued("arrow_idle");
 	}
@@ -201,8 +200,10 @@ public class TutorialManager: MonoBehaviour {
 	
 	public void ShowDragEffect(GameObject parent, Vector3 from, Vector3 to)
 	{
-		// The previous drag effect is not destroyed here; call HideDragEffect before showing a new
-		// one.
+		if (m_DragEffect != null) {
+			HideDragEffect();
+		}
+		
 		m_DragEffect = NGUITools.AddChild(parent, DragPrefab);
 		
 		m_DragEffect.transform.position = from;

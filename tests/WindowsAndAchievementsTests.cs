@@ -139,6 +139,21 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // Under a GUI scaled as NGUI's UIRoot scales it, the pause, unit info and tooltip windows
+        // are drawn at their own size.
+        [Fact]
+        public void TheBattlesWindowsKeepTheirSizeUnderTheScaledGUI()
+        {
+            Session s = Game.Battle(0, UnitClassType.Airplane);
+            GameObject.Find("GUI").transform.localScale = Vector3.one * (2f / Screen.height);
+            s.Execute("click Pause");
+            Assert.Equal(Vector3.one, PauseScreen.Instance.transform.localScale);
+            GameObject parent = InputManager.Instance.camera_;
+            Assert.Equal(Vector3.one, WindowsManager.Instance.ShowUnitInfoWindow(parent).transform.localScale);
+            Assert.Equal(Vector3.one, WindowsManager.Instance.ShowToolTipWindow(parent).transform.localScale);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         // On the map of a test build with every allowed mission won, the version tooltip opens
         // on the stack: Escape closes it, then the map itself.
         [Fact]

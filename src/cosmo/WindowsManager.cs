@@ -94,6 +94,7 @@ namespace melritec.unity.cosmo
         {
             var wnd = Instantiate(PausePrefab) as BaseWindow;
             wnd.transform.parent = parent.transform;
+            wnd.transform.localScale = Vector3.one;
             return wnd;
         }
 
@@ -101,6 +102,7 @@ namespace melritec.unity.cosmo
         {
             var wnd = Instantiate(UnitInfoPrefab) as BaseWindow;
             wnd.transform.parent = parent.transform;
+            wnd.transform.localScale = Vector3.one;
             return wnd;
         }
 
@@ -108,6 +110,7 @@ namespace melritec.unity.cosmo
         {
             var wnd = Instantiate(ToolTipPrefab) as BaseWindow;
             wnd.transform.parent = parent.transform;
+            wnd.transform.localScale = Vector3.one;
             return wnd;
         }
 

@@ -62,7 +62,7 @@ namespace melritec.unity
 
         protected virtual void Start()
         {
-            curCameraZoom = 10;
+            curCameraZoom = 1;
         }
 
         private float cameraCurZoomSpeed = 0f;

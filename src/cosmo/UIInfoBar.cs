@@ -30,9 +30,8 @@ namespace melritec.unity.cosmo
 			RefreshMoney();
 			string tmp = LocalizationManager.GetText("mission");
 			int curMissionId = MissionsInfo.CurMissionIndex + 1;
-			// Replace swaps every occurrence of the first character, not only the first one, for
-			// its upper-case form.
-			CurrentMissionText.text = tmp.Replace(tmp[0], char.ToUpper(tmp[0]));
+			// Only the first character is put in its upper-case form.
+			CurrentMissionText.text = char.ToUpper(tmp[0]) + tmp.Substring(1);
 			// The mission number shown is one-based and capped at 99.
 			CurrentMission.text = (curMissionId < 99 ? curMissionId : 99).ToString();
 			TurnNum = SceneManager.Instance.RoundId;

@@ -138,6 +138,27 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // Missions 1-4 won with a star each: the win of mission 5 brings the fifth, and mission 6
+        // needs six, so Next stays off.
+        [Fact]
+        public void NextIsOffWhileTheNextMissionNeedsMoreStarsThanTheWinBrings()
+        {
+            Session s = Game.Start();
+            Game.PassTutorials();
+            for (int i = 1; i <= 4; i++)
+                GameSettings.Instance.SetMissionState("mission" + i, MissionState.OneStar);
+            Game.Battle(s, 4, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane);
+            Game.Kill(Mission.Instance.missionObjectives[0].buildings[0]);
+            s.Run(3f);
+            Mission.Instance.CheckMissionStatus(null);
+            s.Run(4f);
+
+            Assert.Equal(MissionStatus.Win, Mission.Instance.Status);
+            Assert.Equal(5, GameSettings.Instance.Stars);
+            Assert.Equal("Next takes no taps\n", s.Execute("click Next"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void ALostMissionCannotGoNextAndReplayStartsItAgain()
         {

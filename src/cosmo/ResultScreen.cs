@@ -112,12 +112,13 @@ namespace melritec.unity.cosmo
             int tmpIndex = MissionsInfo.CurMissionIndex;
             if (Mission.Instance.Status == MissionStatus.Win)
 			{
-				// Post-increment: the lookup uses the current mission index, and tmpIndex is
-				// advanced only afterwards, so the star requirement checked is the current
-				// mission's entry in missionsInfo.
-				MissionInfo tmpMissionInfo = MissionsInfo.missionsInfo[tmpIndex++];
+				// Pre-increment: the star requirement checked is the next mission's (the last
+				// mission stands for itself), against the stars owned with those this win brings,
+				// which are stored further down.
+				MissionInfo tmpMissionInfo = MissionsInfo.missionsInfo[Mathf.Min(++tmpIndex, MissionsInfo.missionsInfo.Length - 1)];
+				int winStars = Mathf.Max(0, (int)MissionsInfo.CurMissionDifficulty + 1 - (int)GameSettings.Instance.GetMissionState(MissionsInfo.CurMission.sceneName));
 
-                if (tmpMissionInfo.requireStars > GameSettings.Instance.Stars)
+                if (tmpMissionInfo.requireStars > GameSettings.Instance.Stars + winStars)
                 {
                     Next.GetComponentInChildren<UISprite>().spriteName = "Button - OK(non_active)";
                     NextLabel.alpha = 0.5f;

@@ -283,9 +283,9 @@ namespace melritec.unity.cosmo
             {
                 if (GameSettings.Instance.ShowCB)
                 {
-                    // Clamped to Mission.Count so the slot index stays valid when the last mission
-                    // is won.
-                    ShowCBMission(Mathf.Min(MissionsInfo.LastWinMissionIndex + 1, Mission.Count)); // для одновременного врывава с Unselect Info
+                    // Clamped to the last mission so the slot index stays valid when the last
+                    // mission is won.
+                    ShowCBMission(Mathf.Min(MissionsInfo.LastWinMissionIndex + 1, Mission.Count - 1)); // для одновременного врывава с Unselect Info
                 }
                 OnMissionSelect();
             }

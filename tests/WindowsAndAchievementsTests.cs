@@ -96,6 +96,44 @@ namespace Cosmo.Tests
             Assert.Null(Session.Find("AchiveWindow(Clone)"));
             Assert.Empty(Achivement.Instance.achivStack);
             Assert.Equal(fighter.achiveValue + art.achiveValue, PlayerPrefs.GetFloat("achivementBonus"));
+
+            // The money counter passes its mark while another pop-up is up, and opens only once.
+            AchivementType bomb = Achivement.Instance.allAchivements[14];
+            AchivementType money = Achivement.Instance.allAchivements[17];
+            PlayerPrefs.SetInt("m_bomb", bomb.reachValue - 1);
+            Achivement.Instance.bomb = 1;
+            Achivement.Instance.player = money.reachValue;
+            Achivement.Instance.player = 1;
+            Assert.Equal(fighter.achiveValue + art.achiveValue + bomb.achiveValue + money.achiveValue, PlayerPrefs.GetFloat("achivementBonus"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // The tenth kill wins mission 2, and the player leaves through the pause while its pop-up
+        // is up; the first upgrade's pop-up on the squad screen then closes with no result screen.
+        [Fact]
+        public void APopUpLeftWithTheWonBattleBringsNoResultScreenToTheSquadScreen()
+        {
+            Session s = Game.Start();
+            Game.PassTutorials();
+            PlayerPrefs.SetInt("killedUnits", 9);
+            Game.Battle(s, 1, UnitClassType.Airplane);
+            Game.Kill(Mission.Instance.missionObjectives[0].units[0]);
+            s.Run(0.2f);
+            Mission.Instance.CheckMissionStatus(null);
+            s.Run(0.5f);
+            Assert.NotNull(Session.Find("AchiveWindow(Clone)"));
+            s.Execute("click Pause");
+            s.Execute("click Exit");
+            s.Execute("click Mission1");
+            s.Execute("click Next");
+            s.Execute("click Upgrade");
+            s.Run(1f);
+            Assert.Contains("AchiveWindow(Clone)/Name: " + LocalizationManager.GetText("FirstUpgrade"), s.Execute("show"));
+            s.Run(7f);
+            string shown = s.Execute("show");
+            Assert.Equal("ChooseUnitsScene", Application.loadedLevelName);
+            Assert.DoesNotContain("AchiveWindow", shown);
+            Assert.DoesNotContain("ResultScreen", shown);
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -212,9 +212,9 @@ namespace melritec.unity.cosmo.achivements{
 		
 		public int caravan{
 			get{
-				// Unlike the other counters, this getter returns the field, which holds the saved
-				// value once CheckAchivements has run.
-				return m_caravan;	
+				// Unlike the other counters, this getter returns the saved total, which the setter
+				// keeps up to date.
+				return PlayerPrefs.GetInt("m_caravan");	
 			}
 			set{
 				ShowInGame(m_caravan,value,"m_caravan",allAchivements[16]);
@@ -241,10 +241,10 @@ namespace melritec.unity.cosmo.achivements{
 					{		
 						var a = achivStack.Peek();
 						StartCoroutine(ShowScreen(a.achivementName,a.reachValue.ToString(),a.texture,a.googlePlayID));
-						// The flag is set only when this call starts the window. If another pop-up
-						// is already queued, it stays 0 and a later set can grant the bonus again.
-						PlayerPrefs.SetInt("m_gOpen",1);
 					}										
+					// Set whether this call starts the window or the pop-up waits in the queue, so
+					// a later set never grants the bonus again.
+					PlayerPrefs.SetInt("m_gOpen",1);
 					Show(allAchivements[17]);									
 				}
 			}

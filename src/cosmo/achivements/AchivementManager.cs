@@ -77,9 +77,8 @@ namespace melritec.unity.cosmo.achivements{
 				// The last pop-up clears the stack, so the next unlock with count 1 starts a fresh
 				// chain.
 				Achivement.Instance.achivStack.Clear();			
-				// Mission.Instance is used here without the null check made elsewhere in this
-				// class.
-				if(Mission.Instance.achiveScreen)
+				// Outside a mission there is no result screen waiting.
+				if(Mission.Instance != null && Mission.Instance.achiveScreen)
 				{
 					Mission.Instance.ShowResultScreen();	
 				}

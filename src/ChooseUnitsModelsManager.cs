@@ -61,6 +61,7 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 	private float m_CurRotDeg;
 	private Vector3 m_SelectedUnitPos;
 	private Quaternion m_SelectedUnitRot;
+	private Material m_DragMaterial;
 	/// <summary>
 	/// Pre-sized with one null entry per ShowUnitsOrder value so Start can assign by index; the
 	/// list is indexed by display order, not by UnitClassType.
@@ -572,6 +573,10 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 									// cell's unit with the selected one.
 									ChooseUnitsManager.Instance.RemoveUnitFromBar(place.index);
 									ChooseUnitsManager.Instance.AddUnitToBar(SelectedUnit);
+									if (OnEndUnitDrag != null)
+									{
+										OnEndUnitDrag(this);
+									}
 								}
 							}
 							else
@@ -679,9 +684,9 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 				                                             Camera.main.ScreenToWorldPoint(Input.mousePosition).y, 
 				                                             DragUnitObj.transform.position.z);
 
-				// Copies the material so that changing the icon texture does not affect other
-				// widgets that share the original.
-				DragUnitObj.material = new Material(DragUnitObj.material);
+				// Copies the material once so that changing the icon texture does not affect
+				// other widgets that share the original; later drags reuse the copy.
+				if (m_DragMaterial == null) DragUnitObj.material = m_DragMaterial = new Material(DragUnitObj.material);
 				DragUnitObj.mainTexture = PrefabsLibrary.Instance.GetUnitBG(SelectedUnit.unitType);
 				DragUnitObj.enabled = true;
 				
@@ -715,7 +720,7 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 				                                             Camera.main.ScreenToWorldPoint(Input.mousePosition).y, 
 				                                             DragUnitObj.transform.position.z);
 
-				DragUnitObj.material = new Material(DragUnitObj.material);
+				if (m_DragMaterial == null) DragUnitObj.material = m_DragMaterial = new Material(DragUnitObj.material);
 				DragUnitObj.mainTexture = place.UnitIcon.mainTexture;
 				DragUnitObj.enabled = true;
 				

@@ -94,6 +94,15 @@ namespace Cosmo.Tests
             s.Drag(Game.Slot(1), Game.Slot(1) + new Vector3(0, -120, 0));
             Assert.Null(cu.EmptyUnitCellsList[1].Unit);
             Assert.Equal(2, cu.EachUnitTypeAvailableCount[(int)UnitClassType.Airplane]);
+
+            // A model dropped on a filled slot takes its place, and its drag ends as it began.
+            int starts = 0, ends = 0;
+            ChooseUnitsModelsManager.Instance.OnStartUnitDrag += sender => starts++;
+            ChooseUnitsModelsManager.Instance.OnEndUnitDrag += sender => ends++;
+            s.Drag(Game.Model("RangeTank"), Game.Slot(0));
+            Assert.Equal(UnitClassType.RangeTank, cu.EmptyUnitCellsList[0].Unit.unitType);
+            Assert.Equal(1, starts);
+            Assert.Equal(1, ends);
         }
     }
 }

@@ -69,6 +69,8 @@ public class ScrollMap : MonoBehaviour {
 
     void Update() {
         if (Input.GetMouseButtonDown(0)) {
+            // A press starts with no speed, so only a drag of this press can start momentum.
+            m_MapScrollSpeed = 0.0f;
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
 
@@ -121,11 +123,11 @@ public class ScrollMap : MonoBehaviour {
         }
 
         if (m_MomentumMovement) {
-            // The map is clamped before each momentum step, so the overshoot from a step is
-            // corrected on the next frame.
-            CheckCameraOnBorder();
-
             transform.Translate(new Vector3(m_MapScrollSpeed, 0, 0));
+
+            // The map is clamped after each momentum step, so even the last step never leaves
+            // it beyond its range.
+            CheckCameraOnBorder();
 
             // Speed falls linearly from its release value to zero over 0.2 seconds.
             m_MapScrollSpeed = Mathf.Lerp(m_MomentumStartSpeed, 0.0f, m_CurMomentumTime / m_MomentumTotalTime);

@@ -110,6 +110,11 @@ namespace Cosmo.Tests
             float start = ScrollMap.Instance.transform.localPosition.x;
             session.Execute("drag 300 150 100 150");
             Assert.True(ScrollMap.Instance.transform.localPosition.x < start - 150);
+            // A later tap off the map's own surface, on a mission, starts no glide.
+            float dragged = ScrollMap.Instance.transform.localPosition.x;
+            Vector3 at = Camera.main.WorldToScreenPoint(SelectMission.Instance.Mission[0].transform.position);
+            session.Tap(new Vector3(at.x, at.y, 0));
+            Assert.Equal(dragged, ScrollMap.Instance.transform.localPosition.x, 2);
             session.Execute("key Alpha1");
             Assert.Equal(start, ScrollMap.Instance.transform.localPosition.x, 2);
             Assert.Empty(Engine.Exceptions);

@@ -380,7 +380,7 @@ public class Vehicles3D : MonoBehaviour
 		
 		// This compares against the new unit's next cost, so the button is hidden when what would
 		// be left after this purchase does not cover the following upgrade.
-		if (m - cost <= m_SelectedUnit.nextUpgradeCost){
+		if (m - cost < m_SelectedUnit.nextUpgradeCost){
 			ChooseUnits.Instance.ButtonUpgrade.gameObject.SetActive(false);
 		}
 		if (cost == 0) {
@@ -676,6 +676,7 @@ public class Vehicles3D : MonoBehaviour
                             SelectUnit(change.Unit);
                             foreach (var s in ChooseUnits.Instance.UnitsCellsSelectionList)
                                     s.gameObject.SetActive(false);
+                            ChooseUnits.selectionRamIndex = -1;
                             ChooseUnits.selUnit = m_SelectedUnit;
                             // The collider was switched off when the drag began so the drop
                             // raycast hits the cell underneath; it is switched back on here.
@@ -711,6 +712,8 @@ public class Vehicles3D : MonoBehaviour
             }
             if (m_MoveUnitIcon != null)
             {
+                // Every path below destroys the icon, so its own material copy goes with it.
+                Destroy(m_MoveUnitIcon.GetComponent<UITexture>().material);
                 var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                 RaycastHit rayHit;
                 if (Physics.Raycast(ray, out rayHit))
@@ -719,6 +722,7 @@ public class Vehicles3D : MonoBehaviour
                     if (rayHit.collider.gameObject.GetComponent<ChooseUnitCell>())
                     {
                         var selectedCell = rayHit.collider.gameObject.GetComponent<ChooseUnitCell>();
+                        var draggedUnit = ChooseUnits.selUnit;
                         ChooseUnits.selectedInBarUnit = selectedCell.barIndex;
 
                         SelectUnit(selectedCell.Unit);
@@ -727,9 +731,12 @@ public class Vehicles3D : MonoBehaviour
                         // removed first, then the dragged unit is added.
                         ChooseUnits.Instance.RemoveUnitFormBar();
                         Destroy(m_MoveUnitIcon);
-                        ChooseUnits.selUnit = m_MoveUnitIcon.GetComponent<ChooseUnitCell>().Unit;
+                        ChooseUnits.selUnit = draggedUnit;
                         SelectUnit(ChooseUnits.selUnit);
                         ChooseUnits.Instance.AddUnitToBar(ChooseUnits.selUnit);
+                        if (OnEndUnitDrag != null) {
+							OnEndUnitDrag(this);
+						}
                     }
                     else
                     {
@@ -854,7 +861,7 @@ public class Vehicles3D : MonoBehaviour
         // OnUnitCellClick reframes the cell and sets selUnit, which is then replaced so the cell's
         // own unit is the one RemoveUnitFormBar takes off.
         SelectUnit(ChooseUnits.Instance.SelectedUnitsList[change.barIndex]);
-        OnUnitCellClick(ChooseUnits.selUnit, change.barIndex);
+        OnUnitCellClick(ChooseUnits.Instance.SelectedUnitsList[change.barIndex], change.barIndex);
         ChooseUnits.selUnit = ChooseUnits.Instance.SelectedUnitsList[change.barIndex];
         ChooseUnits.Instance.RemoveUnitFormBar();
     }

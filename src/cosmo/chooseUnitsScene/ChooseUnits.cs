@@ -309,8 +309,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                     label.text = LibraryUnitsCount[(int)unit.unitType].ToString();
 
                     int removeMoney = (unit == null || unit.nextUpgradeUnit == null) ? 0 : unit.nextUpgradeCost;
-                    // Here upgrading is allowed when cost equals the money, unlike
-                    // CheckUnitUpgrade, which needs strictly more.
+                    // Upgrading is allowed when cost equals the money, as in CheckUnitUpgrade.
                     ButtonUpgrade.gameObject.SetActive((removeMoney != 0 && removeMoney <= GameSettings.Instance.Money));
                     if (ButtonUpgrade.gameObject.activeSelf)
                     {
@@ -427,7 +426,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
             int removeMoney = (unit == null || unit.nextUpgradeUnit == null) ? 0 : unit.nextUpgradeCost;
             UpgradeCostLabel.text = removeMoney.ToString();
             TotalMoneyLabel.text = GameSettings.Instance.Money.ToString();
-            ButtonUpgrade.gameObject.SetActive((removeMoney != 0 && removeMoney < GameSettings.Instance.Money && unit.nextUpgradeCost > 0));
+            ButtonUpgrade.gameObject.SetActive((removeMoney != 0 && removeMoney <= GameSettings.Instance.Money && unit.nextUpgradeCost > 0));
             if (ButtonUpgrade.gameObject.activeSelf)
             {
                 ButtonUpgradeNotActive.gameObject.SetActive(false);

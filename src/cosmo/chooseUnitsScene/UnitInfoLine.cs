@@ -52,8 +52,8 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                 value = maxBoxCount;
             if (upValue > maxBoxCount)
             {
-                upValue = maxBoxCount;
                 Log.error("UnitInfoLine.Init wrong upValue {0} fUpValue={1}", upValue, fUpValue);
+                upValue = maxBoxCount;
             }
 
             Vector3 v3 = initTextPos;

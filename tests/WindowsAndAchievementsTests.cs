@@ -109,9 +109,8 @@ namespace Cosmo.Tests
         }
 
         // The tenth kill wins mission 2, and the player leaves through the pause while its pop-up
-        // is up; the first upgrade's pop-up on the squad screen then closes with no result screen.
-        [Fact]
-        public void APopUpLeftWithTheWonBattleBringsNoResultScreenToTheSquadScreen()
+        // is up.
+        static Session LeaveTheWonBattleDuringItsPopUp()
         {
             Session s = Game.Start();
             Game.PassTutorials();
@@ -124,6 +123,14 @@ namespace Cosmo.Tests
             Assert.NotNull(Session.Find("AchiveWindow(Clone)"));
             s.Execute("click Pause");
             s.Execute("click Exit");
+            return s;
+        }
+
+        // The first upgrade's pop-up on the squad screen then closes with no result screen.
+        [Fact]
+        public void APopUpLeftWithTheWonBattleBringsNoResultScreenToTheSquadScreen()
+        {
+            Session s = LeaveTheWonBattleDuringItsPopUp();
             s.Execute("click Mission1");
             s.Execute("click Next");
             s.Execute("click Upgrade");
@@ -134,6 +141,21 @@ namespace Cosmo.Tests
             Assert.Equal("ChooseUnitsScene", Application.loadedLevelName);
             Assert.DoesNotContain("AchiveWindow", shown);
             Assert.DoesNotContain("ResultScreen", shown);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        // The next won mission shows its result screen.
+        [Fact]
+        public void APopUpLeftWithItsBattleKeepsTheNextWinFromWaiting()
+        {
+            Session s = LeaveTheWonBattleDuringItsPopUp();
+            Game.Battle(s, 1, UnitClassType.Airplane);
+            Game.Kill(Mission.Instance.missionObjectives[0].units[0]);
+            s.Run(3f);
+            Mission.Instance.CheckMissionStatus(null);
+            s.Run(5f);
+            Assert.Equal(MissionStatus.Win, Mission.Instance.Status);
+            Assert.Contains("ResultScreen(Clone)/TitleLabel: Mission complete", s.Execute("show"));
             Assert.Empty(Engine.Exceptions);
         }
 

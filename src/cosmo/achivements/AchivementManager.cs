@@ -20,6 +20,7 @@ namespace melritec.unity.cosmo.achivements{
 		public UILabel Reach;
 		public Shader c;
 		public string HeyzapID;
+		bool m_Closed;
 		
 		void Start () {			
 			Instance = this;
@@ -64,6 +65,7 @@ namespace melritec.unity.cosmo.achivements{
 		
 		public void OnClose()
 		{			
+			m_Closed = true;
 			// More than one entry means others are waiting. The pop, not the top item, is the one
 			// shown next, so after the first the queue runs newest first.
 			if(Achivement.Instance.achivStack.Count > 1)
@@ -98,6 +100,14 @@ namespace melritec.unity.cosmo.achivements{
 			DestroyObject(gameObject);
 		}
 		
-		
+		// A pop-up destroyed with its scene before it closed takes the queue with it, so the end
+		// of the next mission does not wait for pop-ups that will never show.
+		void OnDestroy()
+		{
+			if(!m_Closed && Achivement.Instance != null)
+			{
+				Achivement.Instance.achivStack.Clear();
+			}
+		}
 	}
 }

@@ -280,6 +280,34 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // Goals of one kind from two objectives: the AI's turn leaves each objective's list as it
+        // was, and raiders head for their own gate in a caravan mission.
+        [Fact]
+        public void TheAIsTurnKeepsEachObjectivesUnitsAndPoints()
+        {
+            UnitClassType[] squad = { UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane, UnitClassType.Airplane };
+            Session s = Game.Battle(12, squad);
+            MissionObjective captain = new MissionObjective();
+            captain.missionObjectiveType = MissionObjectiveTypes.SaveAllUnits;
+            captain.units = new List<Unit> { Game.Self(0) };
+            Mission.Instance.missionObjectives.Insert(0, captain);
+            Game.EndTurn(s, false);
+            Assert.Equal(new[] { Game.Self(0) }, captain.units);
+
+            s = Game.Battle(s, 9, squad);
+            Unit heavy = SceneManager.Instance.factions[1].Units.First(u => u.unitType == UnitClassType.MeleeTank);
+            MissionObjective raid = new MissionObjective();
+            raid.missionObjectiveType = MissionObjectiveTypes.DontLetReachPoint;
+            raid.units = new List<Unit> { heavy };
+            raid.points = new[] { new GameObject("Gate") };
+            raid.points[0].transform.position = MapManager.Instance.GetPositionByCellIndex(BattleObjectives.GateCell);
+            Mission.Instance.missionObjectives.Insert(0, raid);
+            int distance = MapManager.Instance.CellsDistance(heavy.MapPosition, BattleObjectives.GateCell);
+            Game.EndTurn(s);
+            Assert.Equal(distance - heavy.moveRadius, MapManager.Instance.CellsDistance(heavy.MapPosition, BattleObjectives.GateCell));
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void WhenTheRoundsRunOutTheMissionIsLost()
         {
@@ -377,6 +405,23 @@ namespace Cosmo.Tests
             {
                 MissionsInfo.CurMissionDifficulty = MissionDifficulty.Easy;
             }
+        }
+
+        // Mission 3: the AI's scout, out of ammo next to the player's outpost that it is to
+        // destroy, leaves it for its support.
+        [Fact]
+        public void AnAIUnitOutOfAmmoNextToItsTargetBuildingGoesToItsSupport()
+        {
+            Session s = Game.Battle(2, UnitClassType.Airplane, UnitClassType.Airplane);
+            Unit support = SceneManager.Instance.factions[1].AddUnit(new Point(5, 0), Assets.EnemyUnits[(int)UnitClassType.Support][0]);
+            Unit scout = Game.Enemy("Scout1_AI");
+            scout.RestoreSavedState(scout.CurHealth, 0, 0, scout.MoveDirection, 0);
+            scout.transform.position = MapManager.Instance.GetPositionByCellIndex(new Point(0, 8), true);
+            MapManager.Instance.MoveObject(scout);
+            s.Run(0.5f);
+            Game.EndTurn(s);
+            Assert.Equal(1, MapManager.Instance.CellsDistance(scout.MapPosition, support.MapPosition));
+            Assert.Empty(Engine.Exceptions);
         }
 
         // Mission 2 won by destroying the enemy commander; the money before the result screen.

@@ -28,6 +28,7 @@ namespace melritec.unity.cosmo {
 		private List<Unit> _allMovers;
 
 		private List<List<Unit>> _caravanMovers;
+		private List<Point> _caravanTargets;
 		
 		private List<BaseBuilding> _bldToKill;
 		private List<BaseBuilding> _bldToSave;
@@ -90,6 +91,7 @@ namespace melritec.unity.cosmo {
 			// goal", so they must stay null rather than empty when a goal is absent.
 			_movers = null;
 			_caravanMovers = null;
+			_caravanTargets = null;
 			_allMovers = null;
 			_targets = null;
 			_toKill = null;
@@ -108,9 +110,9 @@ namespace melritec.unity.cosmo {
 					case MissionObjectiveTypes.SaveAtLeastOneUnit:
 						if (m.units != null) {
 							if (_toKill == null) {
-								// The first matching objective's list is used by reference, so the
-								// later merges append into that objective's own list.
-								_toKill = m.units;
+								// A copy of the first matching objective's list, so the later merges
+								// leave that objective's own list as it is.
+								_toKill = new List<Unit>(m.units);
 							} else {
 								AddRangeNoDuplicate(_toKill, m.units);
 							}
@@ -119,7 +121,7 @@ namespace melritec.unity.cosmo {
 					case MissionObjectiveTypes.KillUnit:
 						if (m.units != null) {
 							if (_toSave == null) {
-								_toSave = m.units;
+								_toSave = new List<Unit>(m.units);
 							} else {
 								AddRangeNoDuplicate(_toSave, m.units);
 							}
@@ -128,7 +130,7 @@ namespace melritec.unity.cosmo {
 					case MissionObjectiveTypes.ReachPoint:
 						if (m.units != null) {
 							if (_toKill == null) {
-								_toKill = m.units;
+								_toKill = new List<Unit>(m.units);
 							} else {
 								AddRangeNoDuplicate(_toKill, m.units);
 							}
@@ -151,14 +153,14 @@ namespace melritec.unity.cosmo {
 								_targets.Add(Point.Unspecified);
 							}
 							if (_toSave == null) {
-								_toSave = m.units;
+								_toSave = new List<Unit>(m.units);
 							}
 						}
 						break;
 					case MissionObjectiveTypes.DestroyBuilding:
 						if (m.buildings != null) {
 							if (_bldToSave == null) {
-								_bldToSave = m.buildings;
+								_bldToSave = new List<BaseBuilding>(m.buildings);
 							} else {
 								AddRangeNoDuplicate(_bldToSave, m.buildings);
 							}
@@ -168,7 +170,7 @@ namespace melritec.unity.cosmo {
 					case MissionObjectiveTypes.SaveAtLeastOneBuilding:
 						if (m.buildings != null) {
 							if (_bldToKill == null) {
-								_bldToKill = m.buildings;
+								_bldToKill = new List<BaseBuilding>(m.buildings);
 							} else {
 								AddRangeNoDuplicate(_bldToKill, m.buildings);
 							}
@@ -186,16 +188,15 @@ namespace melritec.unity.cosmo {
 						if (m.points != null) {
 							if (_caravanMovers == null) {
 								_caravanMovers = new List<List<Unit>>();
-								// This replaces any _targets list built for DontLetReachPoint
-								// movers, so the two goal types share one target list only when
-								// they do not appear together.
-								_targets = new List<Point>();
+								// Caravan points have their own list, indexed in step with
+								// _caravanMovers, apart from the DontLetReachPoint movers' _targets.
+								_caravanTargets = new List<Point>();
 							}
 							_caravanMovers.Add(_faction.Units);
 							if (m.points.Length > 0) {
-								_targets.Add(MapManager.Instance.GetCellIndexByPosition(m.points[0].transform.position));
+								_caravanTargets.Add(MapManager.Instance.GetCellIndexByPosition(m.points[0].transform.position));
 							} else {
-								_targets.Add(Point.Unspecified);
+								_caravanTargets.Add(Point.Unspecified);
 							}
 						}
 						break;
@@ -311,8 +312,8 @@ namespace melritec.unity.cosmo {
 								// A transport heads to its caravan point only once within 2 cells;
 								// otherwise it and every other unit step along the x axis by
 								// CutMoveRadius.
-								if (MapManager.Instance.CellsDistance(_targets[a], u.MapPosition) <= 2) { //  дальше не идет
-									movePt = _targets[a];
+								if (MapManager.Instance.CellsDistance(_caravanTargets[a], u.MapPosition) <= 2) { //  дальше не идет
+									movePt = _caravanTargets[a];
 								}
 								break;
 							}
@@ -329,10 +330,10 @@ namespace melritec.unity.cosmo {
 					bool outOfAmmo = false;
 					if (path == null && u.CurAmmo == 0) {
 						outOfAmmo = true;
-						// An out-of-ammo unit walks toward the first Support in the list, then to
-						// the nearest bonus.
+						// An out-of-ammo unit walks toward the first living Support in the list,
+						// then to the nearest bonus.
 						for (int a = 0; a < _faction.Units.Count; a++) {
-							if (_faction.Units[a].unitType == UnitClassType.Support) {
+							if (_faction.Units[a] != null && !_faction.Units[a].IsDead && _faction.Units[a].unitType == UnitClassType.Support) {
 								path = GetPathToMoveTarget(u, _faction.Units[a].MapPosition);
 								break;
 							}
@@ -491,6 +492,9 @@ namespace melritec.unity.cosmo {
 		}
 		
 		private static BaseBuilding GetShootTarget(Unit u, IEnumerable<BaseBuilding> enemyBlds) {
+			if (u.CurAmmo == 0) {
+				return null;
+			}
 			BaseBuilding target = null;
 			foreach (BaseBuilding bld in enemyBlds) {
 				if (bld == null || bld.IsDead) {

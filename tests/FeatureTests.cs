@@ -264,6 +264,9 @@ namespace Cosmo.Tests
             Assert.Contains("unit Self MeleeTank Heavy1(Clone) cell (11, 4) health 110/110 ammo 3 locked", s.Execute("show"));
             s.Execute("cell 11 4");
             Assert.NotSame(hostage, InputManager.Instance.GetSelectedUnit());
+            // A second held unit, its icon greyed: freed with its own icon.
+            Game.Self(0).LockUnit = true;
+            UIController.Instance.UnitIsLocked(UIController.Instance.GetCellView(0), Game.Self(0));
 
             BaseUnit.flyTime = 0f;
             SceneManager.Instance.factions[(int)Faction.AI].Buildings.First(b => b.name == "Prison").TakeDamage(100);
@@ -271,8 +274,17 @@ namespace Cosmo.Tests
             string show = s.Execute("show");
             Assert.DoesNotContain("Prison", show);
             Assert.Contains("unit Self MeleeTank Heavy1(Clone) cell (11, 4) health 110/110 ammo 3\n", show);
+            Assert.True(UIController.Instance.GetCellView(0).collider.enabled);
             s.Execute("cell 11 4");
             Assert.Same(hostage, InputManager.Instance.GetSelectedUnit());
+
+            // With no unit held any more, the fallen prison leaves the scene all the same.
+            s = Game.Battle(BattleFeatures.HostageMission, UnitClassType.Airplane, UnitClassType.MeleeTank,
+                UnitClassType.RangeTank, UnitClassType.Fighter);
+            Game.Self(4).LockUnit = false;
+            SceneManager.Instance.factions[(int)Faction.AI].Buildings.First(b => b.name == "Prison").TakeDamage(100);
+            s.Run(4f);
+            Assert.Null(Session.Find("Prison"));
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -107,9 +107,9 @@ using achivements;
                 achivements.Achivement.Instance.hostageMake = 1;
             }
 			
-			// Uses the UI cell of the faction's last unit as the slot for the freed unit.
+			// The freed unit's own UI cell, at its index in the faction's list.
 			UIController.Instance.UnitIsLocked(
-			UIController.Instance.GetCellView(SceneManager.Instance.factions[(int)unit.factionId].Units.Count - 1),
+			UIController.Instance.GetCellView(SceneManager.Instance.factions[(int)unit.factionId].Units.IndexOf(unit as Unit)),
 			unit);
 		}
 
@@ -188,8 +188,9 @@ using achivements;
 			
 			if (isHostage) {
 				// Every locked or shielded unit of faction 0 is freed, each with its own camera
-				// move.
+				// move; with none to free, the building is destroyed right away.
 				Unit unitToRelease = SceneManager.Instance.factions[0].Units[0];
+				bool released = false;
 				//hasHostage будет стоять в том случае, если на момент убийства hostage'a на сцене все еще есть юниты, 
 				//подлежащие освобождению
 				if(SceneManager.Instance.hasHostage) {
@@ -203,10 +204,12 @@ using achivements;
 							StartCoroutine(waitAnimationTime(1.5f));
 							GetComponentInChildren<SkinnedMeshRenderer>().enabled = false;
 							ReleaseHostage(unitToRelease);
-						
+							released = true;
 						}
 					}
 				}
+				if (!released)
+					Destroy(gameObject);
 		
 // -------------------------------------------------------------------
 			}

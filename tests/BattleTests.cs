@@ -88,6 +88,7 @@ namespace Cosmo.Tests
             Assert.Equal(new Point(2, 8), scout.MapPosition);
 
             // From (1, 5) the hill on (1, 4) hides the enemy on (2, 3), 3 cells away.
+            Assert.Equal(TileType.Unpassable, MapManager.Instance.GetTile(1, 4).tileType);
             s.Execute("cell 1 5");
             s.Run(2f);
             Assert.Equal(new Point(1, 5), scout.MapPosition);

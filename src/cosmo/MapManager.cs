@@ -47,9 +47,9 @@ namespace melritec.unity.cosmo
         }
 
         public Tile GetTile(int x, int y) {
-            // Assumes tiles come back from GetComponentsInChildren in row order with mapSize.x per
-            // row; x=2, y=3 on a 10-wide map reads index 23.
-            return m_TileMap[(int)(x * GroundManager.Instance.mapSize.x + y)];
+            // Assumes tiles come back from GetComponentsInChildren in column order with mapSize.y
+            // per column; x=2, y=3 on a map 10 high reads index 23.
+            return m_TileMap[(int)(x * GroundManager.Instance.mapSize.y + y)];
         }
     }
 }

@@ -37,8 +37,7 @@ namespace melritec.unity
 
         /// <summary>
         /// Depth-first search for the first child carrying a MeshRenderer or SkinnedMeshRenderer;
-        /// both fields are overwritten on every child checked, so they end up holding only what the
-        /// last visited child had.
+        /// the search stops at the first child, or child of a child, that has either.
         /// </summary>
         protected void FindMeshRenderer(Transform trans)
         { 
@@ -51,6 +50,8 @@ namespace melritec.unity
                 else if (trans.childCount > 0)
                 {
                     FindMeshRenderer(trans.GetChild(i));
+                    if (Model != null || Model_ != null)
+                        break;
                 }
             }
         }
@@ -85,8 +86,8 @@ namespace melritec.unity
         }
 		
 		/// <summary>
-		/// Damage is applied after flyTime seconds, so a projectile can land first; the IsDead
-		/// check only covers hits that arrive after death, not ones already in flight.
+		/// Damage is applied after flyTime seconds, so a projectile can land first; a hit still in
+		/// flight when the building dies is dropped when it lands.
 		/// </summary>
 		public void TakeDamage(int damage, float flyTime)
         {
@@ -102,6 +103,8 @@ namespace melritec.unity
             int disp = (int)(d * 0.1f);
             d += UnityEngine.Random.Range(-disp, disp);
             yield return new WaitForSeconds(flyTime);
+            if (IsDead)
+                yield break;
             // The popup shows at most the remaining health, so overkill is not displayed.
             ShowPopUpText("-" + Mathf.Min(d,curHealth), Color.red);
             curHealth -= d;
@@ -171,11 +174,12 @@ namespace melritec.unity
 
         public void RestoreSavedState(int pHealth, int onFire)
         {
-            // A saved health of zero or less replays full damage, which runs through the delayed
-            // path and triggers OnDeath.
+            // A saved health of zero or less replays twice the full health as damage, so the
+            // spread of about 10 percent still kills; it runs through the delayed path and
+            // triggers OnDeath.
             if (pHealth <= 0)
             {
-                TakeDamage(health);
+                TakeDamage(2 * health);
             }
             else
             {

@@ -206,7 +206,10 @@ namespace melritec.unity
                     if (trans.GetChild(i).childCount > 0)
                     {
                         FindMeshRenderer(trans.GetChild(i));
-                        break;
+                        if (Model != null)
+                        {
+                            break;
+                        }
                     }
                  
                 }
@@ -478,11 +481,11 @@ namespace melritec.unity
 
         /// <summary>
         /// x follows the mesh bounds centre, y is replaced outright by healthYOffset, and z is
-        /// pulled back by healthZOffset.
+        /// pulled back by healthZOffset. Does nothing when no Model was found.
         /// </summary>
         public void UpdateHealthBarPos()
         {
-            if (healthBar == null || !healthBar.activeSelf)
+            if (healthBar == null || Model == null || !healthBar.activeSelf)
             {
                 return;
             }

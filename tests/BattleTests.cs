@@ -132,6 +132,36 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // A unit and a building put on the field whose mesh comes after, or under, a child with
+        // children of its own: the health bar stands over it.
+        [Fact]
+        public void HealthBarsStandOverTheirModels()
+        {
+            Session s = Game.Battle(0, UnitClassType.Airplane);
+            GameObject prefab = Assets.EnemyUnits[(int)UnitClassType.Scout][0];
+            Transform model = prefab.transform.Find("model");
+            model.parent = null;
+            model.parent = prefab.transform;
+            Unit scout = SceneManager.Instance.factions[1].AddUnit(new Point(0, 0), prefab);
+
+            GameObject shed = new GameObject("Shed");
+            shed.SetActive(false);
+            GameObject frame = new GameObject("frame"), door = new GameObject("door");
+            frame.transform.parent = shed.transform;
+            door.transform.parent = shed.transform;
+            GameObject roof = new GameObject("roof");
+            roof.transform.parent = frame.transform;
+            roof.AddComponent<MeshRenderer>();
+            shed.transform.position = MapManager.Instance.GetPositionByCellIndex(new Point(0, 9));
+            Building building = shed.AddComponent<Building>();
+            building.occupiedTiles = new[] { MapManager.Instance.GetTile(0, 9).gameObject };
+            shed.SetActive(true);
+            s.Run(0.5f);
+            Assert.Equal(scout.transform.position.x, scout.healthBar.transform.position.x, 2);
+            Assert.Equal(shed.transform.position.x, building.healthBar.transform.position.x, 2);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void AShotBreaksTheUndoOfTheMoveBeforeIt()
         {

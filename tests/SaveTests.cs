@@ -82,6 +82,22 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // A building saved at zero health comes back dead, whatever the spread of the damage that
+        // replays its fall.
+        [Fact]
+        public void ABuildingSavedAtZeroHealthIsRestoredDead()
+        {
+            Session s = Game.Battle(0, UnitClassType.Airplane);
+            BaseBuilding building = SceneManager.Instance.factions[1].Buildings[0];
+            // A seed whose spread falls below full health.
+            UnityEngine.Random.InitState(1);
+            building.RestoreSavedState(0, 0);
+            s.Run(2f);
+            Assert.True(building.IsDead);
+            Assert.Empty(SceneManager.Instance.factions[1].Buildings);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         [Fact]
         public void ACapturedFlagComesBackOnItsCarrier()
         {

@@ -99,8 +99,9 @@ namespace melritec.unity
         {
             if (isInit)
             {
-                // Once a UITexture is set it takes priority over the renderer.
-                if (NGUIElement == null) 
+                // Once a UITexture is set it takes priority over the renderer; with neither, only
+                // the scale blinks.
+                if (NGUIElement == null && renderer != null) 
                     renderer.material.SetColor(m_PropertyName, Color.Lerp(m_Begin, m_End, m_Time / Speed));
                 else if (NGUIElement != null)
                     NGUIElement.material.SetColor(m_PropertyName, Color.Lerp(m_Begin, m_End, m_Time / Speed));

@@ -112,6 +112,15 @@ namespace Cosmo.Tests
 
             s = Game.Battle(Game.Start(Game.PrefsFile), BattleFeatures.FlagMission);
             Assert.Equal(before, BattleLines(s.Execute("show")));
+
+            // Carried to another cell and restored again: the flag's first cell is free.
+            Game.TapCell(s, flag);
+            Game.TapCell(s, new Point(7, 7));
+            s.Run(4f);
+            Game.EndTurn(s);
+            s = Game.Battle(Game.Start(Game.PrefsFile), BattleFeatures.FlagMission);
+            Assert.Contains("Scout1(Clone) cell (7, 7)", s.Execute("show"));
+            Assert.Equal(MiscType.None, MapManager.Instance.GetMiscType(flag));
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -431,11 +431,11 @@ namespace melritec.unity.cosmo
                     Vector3 pos = MapManager.Instance.GetPositionByCellIndex(GameSettings.Instance.SavedFlag.MapPosition);
                     pos.y = FlagManager.Instance.transform.position.y;
 
-                    // The flag is taken out of the active tiles and its old cell is cleared. It is
-                    // then moved and its cell is marked again. Both SetMiscBusy calls use
-                    // prevPoint, which is the saved position the flag is moved to.
+                    // The flag is taken out of the active tiles and the cell it stands on in the
+                    // scene is cleared. It is then moved to prevPoint, the saved cell, which is
+                    // marked.
                     Mission.Instance.RemoveActiveTile(FlagManager.Instance);
-                    MapManager.Instance.SetMiscBusy(prevPoint, MiscType.None);
+                    MapManager.Instance.SetMiscBusy(MapManager.Instance.GetCellIndexByPosition(FlagManager.Instance.transform.position), MiscType.None);
                     FlagManager.Instance.transform.position = pos;
                     FlagManager.Instance.InitPosition();
                     MapManager.Instance.SetMiscBusy(prevPoint, MiscType.Flag);
@@ -725,12 +725,12 @@ namespace melritec.unity.cosmo
             }
             if (hasHostage)
             {
-                lockUnit = PlayerPrefs.GetInt("lockUnit");
+                lockUnit = PlayerPrefs.GetInt("lockUnit", -1);
                 for (int i = 0; i < factions[(int)Faction.Self].Units.Count; i++)
                 {
-                    // A stored index of 0 never locks a unit, because of the lockUnit > 0 test. It
-                    // has to be a valid index into the Self unit list.
-                    if (lockUnit > 0 && SceneManager.Instance.factions[0].Units[lockUnit] == SceneManager.Instance.factions[0].Units[i])
+                    // The stored index, 0 included, has to be a valid index into the Self unit
+                    // list; with none stored (-1) no unit is locked.
+                    if (lockUnit >= 0 && SceneManager.Instance.factions[0].Units[lockUnit] == SceneManager.Instance.factions[0].Units[i])
                     {
                         factions[(int)Faction.Self].Units[i].LockUnit = true;
                     }

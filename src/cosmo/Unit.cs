@@ -507,9 +507,11 @@ namespace melritec.unity.cosmo {
 		protected override void DestroyTarget() {
       
       if (factionId == Faction.AI) {
-        Achivement.Instance.killedUnits = 1;
+        if (Achivement.Instance != null) {
+          Achivement.Instance.killedUnits = 1;
+        }
         
-        if (shootingUnit != null) {
+        if (shootingUnit != null && Achivement.Instance != null) {
           
           if (shootingUnit.unitType == UnitClassType.Fighter) {
             Achivement.Instance.killedUnitsFighter = 1;
@@ -720,7 +722,9 @@ namespace melritec.unity.cosmo {
 
               if (factionId == Faction.Human) {
                 Effects.Instance.PlayGameEffect(Effects.Instance.bonusPickUp);
-                Achivement.Instance.collectBonus = 1;
+                if (Achivement.Instance != null) {
+                  Achivement.Instance.collectBonus = 1;
+                }
                 ShowPopUpText(pickedBonusIcon.GetComponent<BonusInfo>().Type.ToString(), Color.green);
                 InputManager.Instance.BreakUndo();
               }

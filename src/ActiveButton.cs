@@ -132,22 +132,19 @@ public class ActiveButton: BaseActiveTile
     }
 	
     /// <summary>
-    /// Runs once per tile index, but every run damages objects on all tiles, so an object can be
-    /// hit once per coroutine.
+    /// Runs once per tile index and damages only what stands on that tile, so an object is hit
+    /// once.
     /// </summary>
     private IEnumerator tileMove(float time, int index)
     {
         yield return new WaitForSeconds(time);
 		BaseUnit.flyTime = 0;
 		
-        for (int i = 0; i < tile.Count; i++)
+        BaseObject obj = MapManager.Instance.GetObjectByCellIndex(tile[index].MapPosition);
+        if (obj != null)
         {
-            BaseObject obj = MapManager.Instance.GetObjectByCellIndex(tile[i].MapPosition);
-            if (obj != null)
-            {
-				// 500 damage is meant to destroy anything standing on the collapsing ground.
-				DamageUnit(obj, 500);
-            }
+			// 500 damage is meant to destroy anything standing on the collapsing ground.
+			DamageUnit(obj, 500);
         }
 		yield return new WaitForSeconds(0.1f);
 		
@@ -216,10 +213,10 @@ public class ActiveButton: BaseActiveTile
 	{
 		for (int i = 0; i < count;i++)
 		{
-			// Random.Range with ints excludes the upper bound, so the last reachable point is
-			// never picked; an empty list throws here.
+			// Random.Range with ints excludes the upper bound, so any reachable point can be
+			// picked; an empty list throws here.
 			position = MapManager.Instance.GetPositionByCellIndex(reachablePoints[Random.Range(0, 
-				reachablePoints.Count - 1)]);
+				reachablePoints.Count)]);
 			GameObject meteorit = Instantiate(meteorite, 
 				position, Quaternion.identity) as GameObject;
 			
@@ -275,7 +272,7 @@ public class ActiveButton: BaseActiveTile
 			objectToDamage = MapManager.Instance.GetObjectByCellIndex(radius1[i]);
 			
 			if (objectToDamage != null) {
-				// The centre cell also takes damageRange; damageCenter is not used in this method.
+				// The ring around the centre takes damageRange; the centre cell takes damageCenter.
 				DamageUnit(objectToDamage, damageRange);
 			}
 		}
@@ -283,7 +280,7 @@ public class ActiveButton: BaseActiveTile
 		objectToDamage  = MapManager.Instance.GetObjectByCellIndex(centralPoint);
 		
 		if (objectToDamage != null) {
-			DamageUnit(objectToDamage, damageRange);
+			DamageUnit(objectToDamage, damageCenter);
 		}
 		
 		Unit unit = InputManager.Instance.GetSelectedUnit() as Unit;

@@ -115,7 +115,7 @@ namespace Cosmo.Tests
         // The scout steps on each of mission 2's trigger tiles: once only, the effect shows
         // (the mine's blast hurts it), and the camera comes back with the input.
         [Theory]
-        [InlineData(ActiveButton.ActiveTileType.explosion, "MineBlast(Clone)", 46)]
+        [InlineData(ActiveButton.ActiveTileType.explosion, "MineBlast(Clone)", 31)]
         [InlineData(ActiveButton.ActiveTileType.meteorite, "Meteorite(Clone)", 71)]
         [InlineData(ActiveButton.ActiveTileType.vulcano, "Lava", 71)]
         [InlineData(ActiveButton.ActiveTileType.robotAnimation, "Robot2", 71)]

@@ -88,7 +88,7 @@ namespace melritec.unity {
 
         /// <summary>
         /// Only idx is checked for an existing object up front; for a building every MapPoints cell
-        /// is then checked, and a clash part-way leaves the cells already written in place.
+        /// is then checked before any of them is written, so a clash leaves the grid as it was.
         /// </summary>
         public void AddObject(BaseObject obj, Point idx) {
             if (m_objects[idx.X, idx.Y] != null) {
@@ -105,6 +105,9 @@ namespace melritec.unity {
                         Log.error("MapManager.AddObject: error, trying to place some Building object to cell ({0},{1}) already contains other object", pt.X, pt.Y);
                         return;
                     }
+                }
+                foreach (Point pt in ((BaseBuilding)obj).MapPoints) {
+                    if (pt == Point.Unspecified) continue;
                     m_objects[pt.X, pt.Y] = obj;
                     m_map.CellsType[pt.X, pt.Y] = obj.ObstacleKind;
                 }

@@ -23,9 +23,11 @@ namespace melritec.unity
 
         void Awake()
         {
-            // hitEffects is static and only appended here, so it keeps entries across instances.
+            // hitEffects is static, so it is emptied first and holds only the effects of the last
+            // instance to wake.
             Instance = this;
             //получаем эффекты попадания
+            hitEffects.Clear();
             for (int i = 0; i < hitEffect.Length; i++)
             {
                 hitEffects.Add(hitEffect[i]);

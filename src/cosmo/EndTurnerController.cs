@@ -101,10 +101,12 @@ namespace melritec.unity.cosmo
 
 		/// <summary>
 		/// Listeners get OnEndTurnHide each time the banner hides, including direct calls that skip
-		/// the fade.
+		/// the fade; a direct call also ends the show and its timer.
 		/// </summary>
 		public void Hide()
 		{
+			m_isShowing = false;
+			m_Time = 0f;
 			ContentRoot.SetActive(false);
 			if (OnEndTurnHide != null)
 				OnEndTurnHide();

@@ -161,10 +161,6 @@ namespace Host
 
             // The hit and explosion effects that units and buildings show.
             GameObject fxObj = Inactive("EffectDemage");
-            // A new session is a new player process: the game's static list of hit effects
-            // must not keep the prefabs of an earlier session's engine.
-            if (EffectDemage.hitEffects.Count > 0 && EffectDemage.hitEffects[0] == null)
-                EffectDemage.hitEffects.Clear();
             EffectDemage effectDemage = fxObj.AddComponent<EffectDemage>();
             effectDemage.hitEffect = BattlePrefabs.HitEffects;
             effectDemage.explosionEffects = new List<GameObject>(BattlePrefabs.Explosions);

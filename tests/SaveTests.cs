@@ -145,6 +145,24 @@ namespace Cosmo.Tests
             Assert.Empty(Engine.Exceptions);
         }
 
+        // A hostage freed before the save is not held again in the restored battle.
+        [Fact]
+        public void AFreedHostageStaysFreeInTheRestoredBattle()
+        {
+            Session s = Game.Battle(BattleFeatures.HostageMission, UnitClassType.Airplane, UnitClassType.MeleeTank,
+                UnitClassType.RangeTank, UnitClassType.Fighter);
+            BaseUnit.flyTime = 0f;
+            SceneManager.Instance.factions[(int)Faction.AI].Buildings.First(b => b.name == "Prison").TakeDamage(100);
+            s.Run(4f);
+            Game.EndTurn(s);
+
+            s = Game.Battle(Game.Start(Game.PrefsFile), BattleFeatures.HostageMission);
+            string show = s.Execute("show");
+            Assert.Contains("unit Self MeleeTank Heavy1(Clone) cell (11, 4)", show);
+            Assert.DoesNotContain(" locked", show);
+            Assert.Empty(Engine.Exceptions);
+        }
+
         static string BattleLines(string show)
         {
             return string.Join("\n", show.Split('\n').Where(l => l.StartsWith("round:") || l.StartsWith("unit ") || l.StartsWith("building ")

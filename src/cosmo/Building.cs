@@ -200,6 +200,8 @@ using achivements;
 							unitToRelease.LockUnit = false;
 							unitToRelease.forceField = false;
 							SceneManager.Instance.lockUnit = 0; //на всякий случай в одом из карт защищенных юнитов больше 5, поэтому ставим 0!!!
+							// The stored index goes too, so a restored battle does not lock the freed unit again.
+							PlayerPrefs.DeleteKey("lockUnit");
 							MoveCamera(unitToRelease.transform.position);
 							StartCoroutine(waitAnimationTime(1.5f));
 							GetComponentInChildren<SkinnedMeshRenderer>().enabled = false;

@@ -191,7 +191,7 @@ namespace Host
             shadow.shadowFlyOffset = new Vector3(0f, -0.58f, 0f);
             shadow.shadowGroundOffset = new Vector3(0f, 0.01f, 0f);
 
-            // Bonuses come with a later issue: no spawns, no types.
+            // No bonus spawns and no types yet: BattleFeatures gives them.
             GameObject bonusObj = Inactive("BonusManager");
             BonusManager bonusManager = bonusObj.AddComponent<BonusManager>();
             bonusManager.SpawnControl = new List<SpawnController>();

@@ -1,4 +1,5 @@
 using UnityEngine;
+using melritec.unity.cosmo;
 
 namespace Host
 {
@@ -10,7 +11,8 @@ namespace Host
             Engine.RegisterScene("StartScene", StartSceneBuilder.Build);
             Engine.RegisterScene("SelectMission", SelectMissionBuilder.Build);
             Engine.RegisterScene("Achivements", AchivementsBuilder.Build);
-            foreach (melritec.unity.cosmo.MissionInfo mission in melritec.unity.cosmo.MissionsInfo.missionsInfo) Engine.RegisterScene(mission.sceneName, BattleBuilder.Build);
+            foreach (MissionInfo mission in MissionsInfo.missionsInfo)
+                Engine.RegisterScene(mission.sceneName, BattleBuilder.Build);
             Engine.RegisterScene("ChooseUnitsScene", ChooseUnitsSceneBuilder.Build);
         }
     }

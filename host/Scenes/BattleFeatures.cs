@@ -43,7 +43,7 @@ namespace Host
         static BonusInfo[] s_BonusTypes;
         static GameObject s_MineBlast, s_Meteorite, s_VolcanoBlast, s_Collapse, s_PickedFlag;
 
-        public static void Build(int mission, Tile[,] tiles, BonusManager bonuses, SceneManager scene)
+        public static void Build(int missionIndex, Tile[,] tiles, BonusManager bonuses, SceneManager scene)
         {
             BuildPrefabs();
             bonuses.Types = s_BonusTypes;
@@ -51,8 +51,8 @@ namespace Host
 
             GameObject root = new GameObject("Features");
             root.SetActive(false);
-            int aiLevel = Mathf.Min(Assets.LevelCount - 1, mission / 5);
-            switch (mission)
+            int aiLevel = Mathf.Min(Assets.LevelCount - 1, missionIndex / 5);
+            switch (missionIndex)
             {
                 case BonusMission:
                     // Two bonuses; each comes back three turns after it is picked up.

@@ -86,11 +86,11 @@ namespace Host
             {
                 string name = ((ChooseUnitsModelsManager.ShowUnitsOrder)i).ToString();
                 Vector3 p = ModelPos[(int)mm.ConvertUnitType(i)];
-                GameObject col = Ui.Node(models, name, p.x, p.y);
-                col.transform.localPosition = new Vector3(p.x, p.y, ColliderZ);
-                BoxCollider box = col.AddComponent<BoxCollider>();
+                GameObject colliderObj = Ui.Node(models, name, p.x, p.y);
+                colliderObj.transform.localPosition = new Vector3(p.x, p.y, ColliderZ);
+                BoxCollider box = colliderObj.AddComponent<BoxCollider>();
                 box.size = new Vector3(ColliderSize, ColliderSize, 10);
-                col.AddComponent<PositionInArray>().arrayPosition = i;
+                colliderObj.AddComponent<PositionInArray>().arrayPosition = i;
                 mm.UnitObjCollidersList.Add(box);
                 cu.UnitsCountLabels[i] = Ui.Label(counts, name, "", ModelsPos.x + p.x * ModelsScale, ModelsPos.y + p.y * ModelsScale - 70);
             }

@@ -56,9 +56,8 @@ namespace UnityEngine
 
         internal override void EngineTick(float dt)
         {
-            float step = dt * Math.Abs(pitch);
             if (!m_Playing || clip == null) return;
-            m_Time += step;
+            m_Time += dt * Math.Abs(pitch);
             if (m_Time < clip.length) return;
             if (loop && clip.length > 0f) m_Time %= clip.length;
             else

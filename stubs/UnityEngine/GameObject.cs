@@ -138,10 +138,10 @@ namespace UnityEngine
                 m_Transform.GetChild(i).gameObject.Collect(type, true, includeInactive, list);
         }
 
-        static T[] ToArray<T>(Component[] all)
+        static T[] ToArray<T>(Component[] all) where T : Component
         {
             T[] result = new T[all.Length];
-            for (int i = 0; i < all.Length; i++) result[i] = (T)(object)all[i];
+            for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
             return result;
         }
 

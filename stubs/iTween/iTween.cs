@@ -246,7 +246,7 @@ public class iTween : MonoBehaviour
     static float Pow(float t, int n) { return (float)Math.Pow(t, n); }
     static float Sine(float t, int n) { return 1f - (float)Math.Cos(t * (float)Math.PI / 2f); }
     static float Expo(float t, int n) { return t <= 0f ? 0f : (float)Math.Pow(2f, 10f * (t - 1f)); }
-    static float Circ(float t, int n) { return 1f - (float)Math.Sqrt((float)Math.Max(0f, 1f - t * t)); }
+    static float Circ(float t, int n) { return 1f - (float)Math.Sqrt(Math.Max(0f, 1f - t * t)); }
     static float Back(float t, int n) { const float s = 1.70158f; return t * t * ((s + 1f) * t - s); }
     static float Elastic(float t, int n)
     {

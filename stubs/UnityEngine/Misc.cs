@@ -1,6 +1,6 @@
 // Stand-in for small parts of the Unity engine: Debug (to standard error), Gizmos (no-ops),
 // UnityException, SendMessageOptions, Handheld (vibration to standard error) and the inspector
-// attributes. Written for this project.
+// attribute HideInInspector. Written for this project.
 using System;
 
 namespace UnityEngine

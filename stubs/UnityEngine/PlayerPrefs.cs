@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's PlayerPrefs, kept in a plain text file (path from COSMO_PREFS,
 // else ~/.cosmo_prefs), written for this project.
-// File format, one key a line: <i|f|s> TAB <key> TAB <value>, with \\, \t and \n escaped.
+// File format, one key a line: <i|f|s> TAB <key> TAB <value>, with \\, \t, \n and \r escaped.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

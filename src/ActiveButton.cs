@@ -188,21 +188,21 @@ public class ActiveButton: BaseActiveTile
 	private void Meteorite()
 	{
 		Point centralPoint = MapManager.Instance.GetCellIndexByPosition(gameObject.transform.position);
-		Vector3[] radius1 = MapManager.Instance.GetCellNeighbors(centralPoint, 4);
-		Vector3[] radius0 = MapManager.Instance.GetCellNeighbors(centralPoint, 1);
+		Vector3[] outerCells = MapManager.Instance.GetCellNeighbors(centralPoint, 4);
+		Vector3[] innerCells = MapManager.Instance.GetCellNeighbors(centralPoint, 1);
 		reachablePoints = new List<Point>();
-		for(int i = 0; i < radius1.Length; i++) {
-			for(int j = 0; j < radius0.Length; j++) {
-				if(radius0[j] == radius1[i]) {
+		for(int i = 0; i < outerCells.Length; i++) {
+			for(int j = 0; j < innerCells.Length; j++) {
+				if(innerCells[j] == outerCells[i]) {
 					// (-100,-100,-100) marks an excluded cell; it has to stay outside any real map
 					// position.
-					radius1[i] = new Vector3(-100, -100, -100);
+					outerCells[i] = new Vector3(-100, -100, -100);
 				}
 			}
-			if(radius1[i] != new Vector3(-100, -100, -100) && 
-				MapManager.Instance.CheckObstacle(MapManager.Instance.GetCellIndexByPosition(radius1[i])) == false)
+			if(outerCells[i] != new Vector3(-100, -100, -100) && 
+				MapManager.Instance.CheckObstacle(MapManager.Instance.GetCellIndexByPosition(outerCells[i])) == false)
 			{
-				reachablePoints.Add(MapManager.Instance.GetCellIndexByPosition(radius1[i]));
+				reachablePoints.Add(MapManager.Instance.GetCellIndexByPosition(outerCells[i]));
 			}
 		}
 		StartCoroutine(meteoritFall(meteoriteCount));
@@ -240,12 +240,9 @@ public class ActiveButton: BaseActiveTile
 		
 	}
 	
-	/// <summary>
-	/// The parameter is the delay in seconds between starting each robot, not a count.
-	/// </summary>
-	private IEnumerator playRobotAnimations(float count) {
+	private IEnumerator playRobotAnimations(float delay) {
 		for (int i = 0; i < robotAnimations.Count; i++) {
-			yield return new WaitForSeconds(count);
+			yield return new WaitForSeconds(delay);
 		if(!robotAnimations[i].gameObject.activeSelf) {
 				robotAnimations[i].gameObject.SetActive(true);
 		}		
@@ -305,13 +302,13 @@ public class ActiveButton: BaseActiveTile
 	/// </summary>
 	private void DamageUnit(BaseObject obj, int damage)
 	{
-		Unit selectedUnit = obj as Unit;
+		Unit damagedUnit = obj as Unit;
 		Building building = obj as Building;
 		obj.TakeDamage(damage);
 		
-		if (selectedUnit != null) {
-			if (selectedUnit.CurHealth <= damage) {
-				StatisticsManager.UnitLost(selectedUnit.factionId);
+		if (damagedUnit != null) {
+			if (damagedUnit.CurHealth <= damage) {
+				StatisticsManager.UnitLost(damagedUnit.factionId);
 			}
 		}
 		

@@ -228,13 +228,13 @@ namespace melritec.unity
         /// </summary>
         System.Collections.IEnumerator GetRespawnEffect()
         {
-            float m_Time = 0.0f;
+            float elapsed = 0.0f;
             Model.sharedMaterial.SetFloat("_AdditiveCooficient", 1.0f);
 
-            while (m_Time < 2.0f)
+            while (elapsed < 2.0f)
             {
-                Model.sharedMaterial.SetFloat("_AdditiveCooficient", 1 - m_Time / 2.0f);
-                m_Time += Time.deltaTime;
+                Model.sharedMaterial.SetFloat("_AdditiveCooficient", 1 - elapsed / 2.0f);
+                elapsed += Time.deltaTime;
                 yield return new WaitForSeconds(Time.deltaTime);
             }
             yield break;
@@ -288,10 +288,9 @@ namespace melritec.unity
 
             targetDir.y = 0f; 
             moveDirection.y = 0f;
-            // The value is an angle in degrees, not a dot product.
-            float dotProduct = Vector3.Angle(moveDirection, targetDir);
+            float angle = Vector3.Angle(moveDirection, targetDir);
 
-            if (dotProduct < 1.0f)
+            if (angle < 1.0f)
             {
                 moveDirection = targetDir;
                 StartCoroutine( getShooting());
@@ -592,12 +591,12 @@ namespace melritec.unity
         /// </summary>
         public bool UnitOnCamera()
         {
-            var body = new GameObject();
-            var head = body.AddComponent<Camera>();
-            head.CopyFrom(Camera.main);
-            head.fieldOfView *= 0.68f;
-            var planes = GeometryUtility.CalculateFrustumPlanes(head);
-            Destroy(body);
+            var cameraObject = new GameObject();
+            var narrowCamera = cameraObject.AddComponent<Camera>();
+            narrowCamera.CopyFrom(Camera.main);
+            narrowCamera.fieldOfView *= 0.68f;
+            var planes = GeometryUtility.CalculateFrustumPlanes(narrowCamera);
+            Destroy(cameraObject);
             return GeometryUtility.TestPlanesAABB(planes, Model.bounds);
         }
 

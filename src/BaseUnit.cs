@@ -131,10 +131,10 @@ namespace melritec.unity
             // Slot order is health, damage, shootRadius, moveRadius, ammo, then a sixth slot fixed
             // at 0. The other bonus arrays use the same indices, so keep the order in step.
             originalParams = new int[] { health, damage, shootRadius, moveRadius, ammo, 0 };
-            bonusParams = new int[6] ;
-            pickedBonus = new int[6] ;
+            bonusParams = new int[UnitParamCount] ;
+            pickedBonus = new int[UnitParamCount] ;
 
-            percentBonuses = new float[6];
+            percentBonuses = new float[UnitParamCount];
             for (int i = 0; i < percentBonuses.Length; i++)
             {
                 percentBonuses[i] = 1;

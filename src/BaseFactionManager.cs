@@ -25,8 +25,7 @@ namespace melritec.unity
         {
             get 
             {
-                bool value = true;
-                return value;
+                return true;
             }
         }
 

@@ -210,8 +210,8 @@ namespace melritec.unity {
         /// when the position is outside every cell.
         /// </summary>
         public Point GetCellIndexByPosition(Vector3 pos) {
-            HexagonCell pt = m_map.FindCellByPosition(pos.x - m_vect00.x, m_vect00.z - pos.z);
-            if (pt != null) return new Point(pt.I, pt.J);
+            HexagonCell cell = m_map.FindCellByPosition(pos.x - m_vect00.x, m_vect00.z - pos.z);
+            if (cell != null) return new Point(cell.I, cell.J);
             return Point.Unspecified;
         }
 

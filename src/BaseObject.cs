@@ -93,7 +93,7 @@ namespace melritec.unity {
         /// </summary>
         public virtual void StartNextRound() {
             if (!IsDead && OnFire) {
-                TakeDamage(5 + Random.Range(-(1), (1)));
+                TakeDamage(5 + Random.Range(-1, 1));
             }
         }
 

@@ -280,10 +280,10 @@ public class ActiveButton: BaseActiveTile
 			DamageUnit(objectToDamage, damageCenter);
 		}
 		
-		Unit unit = InputManager.Instance.GetSelectedUnit() as Unit;
-		if(unit != null) 
+		Unit selectedUnit = InputManager.Instance.GetSelectedUnit() as Unit;
+		if(selectedUnit != null) 
 		{
-			unit.ClearPossibleDmg();
+			selectedUnit.ClearPossibleDmg();
 		}
 		
 		// The mine object is removed just after the blast becomes visible, so it disappears under

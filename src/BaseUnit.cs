@@ -131,10 +131,10 @@ namespace melritec.unity
             // Slot order is health, damage, shootRadius, moveRadius, ammo, then a sixth slot fixed
             // at 0. The other bonus arrays use the same indices, so keep the order in step.
             originalParams = new int[] { health, damage, shootRadius, moveRadius, ammo, 0 };
-            bonusParams = new int[6] ;
-            pickedBonus = new int[6] ;
+            bonusParams = new int[UnitParamCount] ;
+            pickedBonus = new int[UnitParamCount] ;
 
-            percentBonuses = new float[6];
+            percentBonuses = new float[UnitParamCount];
             for (int i = 0; i < percentBonuses.Length; i++)
             {
                 percentBonuses[i] = 1;
@@ -228,13 +228,13 @@ namespace melritec.unity
         /// </summary>
         System.Collections.IEnumerator GetRespawnEffect()
         {
-            float m_Time = 0.0f;
+            float elapsed = 0.0f;
             Model.sharedMaterial.SetFloat("_AdditiveCooficient", 1.0f);
 
-            while (m_Time < 2.0f)
+            while (elapsed < 2.0f)
             {
-                Model.sharedMaterial.SetFloat("_AdditiveCooficient", 1 - m_Time / 2.0f);
-                m_Time += Time.deltaTime;
+                Model.sharedMaterial.SetFloat("_AdditiveCooficient", 1 - elapsed / 2.0f);
+                elapsed += Time.deltaTime;
                 yield return new WaitForSeconds(Time.deltaTime);
             }
             yield break;
@@ -288,10 +288,9 @@ namespace melritec.unity
 
             targetDir.y = 0f; 
             moveDirection.y = 0f;
-            // The value is an angle in degrees, not a dot product.
-            float dotProduct = Vector3.Angle(moveDirection, targetDir);
+            float angle = Vector3.Angle(moveDirection, targetDir);
 
-            if (dotProduct < 1.0f)
+            if (angle < 1.0f)
             {
                 moveDirection = targetDir;
                 StartCoroutine( getShooting());
@@ -592,12 +591,12 @@ namespace melritec.unity
         /// </summary>
         public bool UnitOnCamera()
         {
-            var body = new GameObject();
-            var head = body.AddComponent<Camera>();
-            head.CopyFrom(Camera.main);
-            head.fieldOfView *= 0.68f;
-            var planes = GeometryUtility.CalculateFrustumPlanes(head);
-            Destroy(body);
+            var cameraObject = new GameObject();
+            var narrowCamera = cameraObject.AddComponent<Camera>();
+            narrowCamera.CopyFrom(Camera.main);
+            narrowCamera.fieldOfView *= 0.68f;
+            var planes = GeometryUtility.CalculateFrustumPlanes(narrowCamera);
+            Destroy(cameraObject);
             return GeometryUtility.TestPlanesAABB(planes, Model.bounds);
         }
 

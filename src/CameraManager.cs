@@ -8,7 +8,7 @@ namespace melritec.unity
         public static CameraManager Instance;
         public Renderer backObj;
 
-        private Material m_SBI;
+        private Material m_BackMaterial;
 
         private void Awake()
         {
@@ -18,7 +18,7 @@ namespace melritec.unity
         protected override void Start()
         {
             base.Start();
-            m_SBI = backObj.material;
+            m_BackMaterial = backObj.material;
         }
 
         /// <summary>
@@ -67,10 +67,10 @@ namespace melritec.unity
                 // 0.008 and _Texture0 0.016. With translation.z at 10 the main offset loses
                 // 0.00216 while _Texture0 gains 0.00432.
                 Vector2 offset = new Vector2(translation.x * 0.001f, translation.z * 0.012f);                
-                m_SBI.mainTextureOffset = new Vector2(m_SBI.mainTextureOffset.x + offset.x * 0.08f,
-                                                    m_SBI.mainTextureOffset.y - offset.y * 0.018f);
-                m_SBI.SetTextureOffset("_Texture0", new Vector2(m_SBI.GetTextureOffset("_Texture0").x + offset.x * 0.16f,
-                                                     m_SBI.GetTextureOffset("_Texture0").y + offset.y * 0.036f));
+                m_BackMaterial.mainTextureOffset = new Vector2(m_BackMaterial.mainTextureOffset.x + offset.x * 0.08f,
+                                                    m_BackMaterial.mainTextureOffset.y - offset.y * 0.018f);
+                m_BackMaterial.SetTextureOffset("_Texture0", new Vector2(m_BackMaterial.GetTextureOffset("_Texture0").x + offset.x * 0.16f,
+                                                     m_BackMaterial.GetTextureOffset("_Texture0").y + offset.y * 0.036f));
             }
         }
 

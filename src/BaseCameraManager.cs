@@ -67,7 +67,7 @@ namespace melritec.unity
 
         private float cameraCurZoomSpeed = 0f;
         private float zoomSpendTime = 0f;
-        private float minZoomValue;
+        private float cameraHeight;
         private float scaleRes;
         /// <summary>
         /// While this is set, Update does nothing, and both input handling and GoToScreenPoint are
@@ -195,10 +195,10 @@ namespace melritec.unity
         {
             if (move)
             {
-                minZoomValue = transform.position.y;
+                cameraHeight = transform.position.y;
                 // Drag speed scales with camera height, so at y 75 one axis unit moves 1 world
                 // unit, and lower cameras pan more slowly.
-                DragSpeed = minZoomValue / 75;
+                DragSpeed = cameraHeight / 75;
                 inertTime = 0;
                 Inertion(false);
                 translation = Vector3.zero;

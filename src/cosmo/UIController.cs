@@ -459,8 +459,8 @@ namespace melritec.unity.cosmo {
 		{
 			// The view index comes from the static UIButtonClick.difficultyLevel, not from this
 			// button's param.
-			if ((InputManager.Instance.EnableMovingInput) && (!UnitsViewList[(int)UIButtonClick.difficultyLevel].IsDeath)) {
-				Unit unit = UnitsViewList[(int)UIButtonClick.difficultyLevel].UnitReference;
+			if ((InputManager.Instance.EnableMovingInput) && (!UnitsViewList[UIButtonClick.difficultyLevel].IsDeath)) {
+				Unit unit = UnitsViewList[UIButtonClick.difficultyLevel].UnitReference;
 				if (!unit.UnitOnCamera()) {
 					unit.MoveCameraToUnit();
 				}

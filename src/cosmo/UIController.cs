@@ -345,8 +345,8 @@ namespace melritec.unity.cosmo {
 			InputManager.Instance.UnSelectUnit(InputManager.Instance.GetSelectedUnit());
 			InputManager.Instance.Maximize.gameObject.SetActive(false);
 			
-			// The minimized view always starts on the first unit of faction 0.
-			SetMinimizeUnit(SceneManager.Instance.factions[0].Units[0]);
+			// The minimized view always starts on the first unit of the player's faction.
+			SetMinimizeUnit(SceneManager.Instance.factions[(int)Faction.Self].Units[0]);
 			MinimizeSprite.flip = UIBasicSprite.Flip.Both;
 			MinimizedUnitView.gameObject.SetActive(true);
 			

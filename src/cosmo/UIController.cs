@@ -281,23 +281,23 @@ namespace melritec.unity.cosmo {
 			}
 		}
 		
-		public void UnitIsLocked(UnitView lastIcon, BaseUnit unit)
+		public void UnitIsLocked(UnitView unitView, BaseUnit unit)
 		{
 			// The lock look is updated only in missions that have a hostage.
 			if (SceneManager.Instance.hasHostage) {
 				if(unit.LockUnit) {
 					//player unit is locked
-					lastIcon.UnitIcon.GetComponent<UITexture>().color = Color.gray;
-					lastIcon.UnitIcon.transform.parent.collider.enabled = false;
+					unitView.UnitIcon.GetComponent<UITexture>().color = Color.gray;
+					unitView.UnitIcon.transform.parent.collider.enabled = false;
 					if ((Vector2)ActiveIcon.transform.position == 
-						(Vector2)lastIcon.UnitIcon.transform.position) {
+						(Vector2)unitView.UnitIcon.transform.position) {
 						UnSelectUnit();
 					}
 				}
 				else
 				{							
-					lastIcon.UnitIcon.GetComponent<UITexture>().color = new Color(1,1,1,1);
-					lastIcon.UnitIcon.transform.parent.collider.enabled = true;												
+					unitView.UnitIcon.GetComponent<UITexture>().color = new Color(1,1,1,1);
+					unitView.UnitIcon.transform.parent.collider.enabled = true;												
 				}
 			}
 		}

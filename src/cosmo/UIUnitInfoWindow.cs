@@ -147,7 +147,7 @@ public class UnitsInfoScreen : BaseWindow {
 				return;
 			}
 
-			int indxi = i;
+			int cellIndex = i;
 
 			int AvaliableIndex = BonusIsAvaliable(BonusCells[i].BonusType, unit);
 
@@ -179,8 +179,8 @@ public class UnitsInfoScreen : BaseWindow {
 
 					// Each call adds another handler to the cell, so calling this twice would buy
 					// twice on one tap.
-					BonusCells[indxi].GetComponent<UIButtonClick>().OnMouseUpClick += delegate {
-						unit.BuyBonus(BonusCells[indxi].BonusType, price);
+					BonusCells[cellIndex].GetComponent<UIButtonClick>().OnMouseUpClick += delegate {
+						unit.BuyBonus(BonusCells[cellIndex].BonusType, price);
 						UIInfoBar.Instance.RefreshMoney();
 						CloseWndHandler();
 					};

@@ -14,7 +14,7 @@ namespace melritec.unity.cosmo
         {
             // Ratio of the window aspect to the target aspect. For example, 16:9 (1.78) against
             // 4:3 gives 1.33 and a pillar box, while 5:4 gives 0.94 and a letter box.
-            float windowaspect = (float)cam.aspect / targetaspect;
+            float windowaspect = cam.aspect / targetaspect;
             if (windowaspect < 1.0f)
             {
                 // add letter box;

@@ -28,10 +28,10 @@ namespace melritec.unity.cosmo
 		{
 			SpawnDifficultStar();
 			RefreshMoney();
-			string tmp = LocalizationManager.GetText("mission");
+			string missionWord = LocalizationManager.GetText("mission");
 			int curMissionId = MissionsInfo.CurMissionIndex + 1;
 			// Only the first character is put in its upper-case form.
-			CurrentMissionText.text = char.ToUpper(tmp[0]) + tmp.Substring(1);
+			CurrentMissionText.text = char.ToUpper(missionWord[0]) + missionWord.Substring(1);
 			// The mission number shown is one-based and capped at 99.
 			CurrentMission.text = (curMissionId < 99 ? curMissionId : 99).ToString();
 			TurnNum = SceneManager.Instance.RoundId;

@@ -115,18 +115,18 @@ public class TutorialManager: MonoBehaviour {
 		// Only Top and Bottom move the arrow; Left and Right leave it at the target's centre.
 		Vector3 arrowOffset = obj.transform.position;
 		
-		Renderer rend1 = Utils.GetRendererRecursively(obj.transform);
+		Renderer targetRenderer = Utils.GetRendererRecursively(obj.transform);
 		// The arrow type's integer value indexes Arrow3DPrefabs, so that array must keep the
 		// enum's order. The arrow is measured on its instance: a prefab's renderer has empty bounds.
 		m_Arrow3DInstance = Instantiate(Arrow3DPrefabs[(int)arrowType], arrowOffset, Quaternion.identity) as GameObject;
-		Renderer rend2 = Utils.GetRendererRecursively(m_Arrow3DInstance.transform);
+		Renderer arrowRenderer = Utils.GetRendererRecursively(m_Arrow3DInstance.transform);
 		
 		switch(dir) {
 			case Direction.Top :
-					arrowOffset.y += rend1.bounds.size.y/2 + rend2.bounds.size.y/2;
+					arrowOffset.y += targetRenderer.bounds.size.y/2 + arrowRenderer.bounds.size.y/2;
 					break;
 			case Direction.Bottom :
-					arrowOffset.y -= rend1.bounds.size.y/2 + rend2.bounds.size.y/2;
+					arrowOffset.y -= targetRenderer.bounds.size.y/2 + arrowRenderer.bounds.size.y/2;
 					break;
 		}
 		

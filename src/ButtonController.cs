@@ -88,12 +88,12 @@ namespace melritec.unity
                     break;
                 case ButtonState.pushed:
                     buttonState = ButtonState.pushed;
-                    Texture tex2 = getStateTexture(buttonState);
-                    if (tex2 == null)
+                    Texture pushedTex = getStateTexture(buttonState);
+                    if (pushedTex == null)
                     {
-                        tex2 = getStateTexture(ButtonState.normal);
+                        pushedTex = getStateTexture(ButtonState.normal);
                     }
-                    this.guiTexture.texture = tex2;
+                    this.guiTexture.texture = pushedTex;
                     break;
             }
         }

@@ -296,7 +296,7 @@ namespace melritec.unity.cosmo {
 				}
 				else
 				{							
-					unitView.UnitIcon.GetComponent<UITexture>().color = new Color(1,1,1,1);
+					unitView.UnitIcon.GetComponent<UITexture>().color = Color.white;
 					unitView.UnitIcon.transform.parent.collider.enabled = true;												
 				}
 			}

@@ -113,24 +113,24 @@ public class TutorialManager: MonoBehaviour {
 		}
 		
 		// Only Top and Bottom move the arrow; Left and Right leave it at the target's centre.
-		Vector3 arrowOffset = obj.transform.position;
+		Vector3 arrowPos = obj.transform.position;
 		
 		Renderer targetRenderer = Utils.GetRendererRecursively(obj.transform);
 		// The arrow type's integer value indexes Arrow3DPrefabs, so that array must keep the
 		// enum's order. The arrow is measured on its instance: a prefab's renderer has empty bounds.
-		m_Arrow3DInstance = Instantiate(Arrow3DPrefabs[(int)arrowType], arrowOffset, Quaternion.identity) as GameObject;
+		m_Arrow3DInstance = Instantiate(Arrow3DPrefabs[(int)arrowType], arrowPos, Quaternion.identity) as GameObject;
 		Renderer arrowRenderer = Utils.GetRendererRecursively(m_Arrow3DInstance.transform);
 		
 		switch(dir) {
 			case Direction.Top :
-					arrowOffset.y += targetRenderer.bounds.size.y/2 + arrowRenderer.bounds.size.y/2;
+					arrowPos.y += targetRenderer.bounds.size.y/2 + arrowRenderer.bounds.size.y/2;
 					break;
 			case Direction.Bottom :
-					arrowOffset.y -= targetRenderer.bounds.size.y/2 + arrowRenderer.bounds.size.y/2;
+					arrowPos.y -= targetRenderer.bounds.size.y/2 + arrowRenderer.bounds.size.y/2;
 					break;
 		}
 		
-		m_Arrow3DInstance.transform.position = arrowOffset;
+		m_Arrow3DInstance.transform.position = arrowPos;
 		
 		m_Arrow3DInstance.animation.CrossFadeQueued("arrow_idle");
 	}

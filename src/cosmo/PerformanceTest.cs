@@ -39,10 +39,10 @@ namespace melritec.unity.cosmo
             Animation[] anims = FindObjectsOfType(typeof(Animation))  as Animation[];
             // The first animation's state sets the direction for all of them, so mixed states end
             // up uniform after one click. An empty scene makes this index throw.
-            bool offOn = anims[0].enabled;
+            bool isOn = anims[0].enabled;
             for (int i = 0; i < anims.Length; i++)
             {
-                anims[i].enabled = !offOn;
+                anims[i].enabled = !isOn;
             }
         }
 
@@ -50,10 +50,10 @@ namespace melritec.unity.cosmo
         {
             // As OffAnims: the first light's state sets the direction for all of them.
             Light[] lights = FindObjectsOfType(typeof(Light)) as Light[];
-            bool offOn = lights[0].enabled;
+            bool isOn = lights[0].enabled;
             for (int i = 0; i < lights.Length; i++)
             {
-                lights[i].enabled = !offOn;
+                lights[i].enabled = !isOn;
             }
         }
 
@@ -69,10 +69,10 @@ namespace melritec.unity.cosmo
             }
             // The state of the first entry decides whether every unit and building is shown or
             // hidden.
-            bool offOn = UnitObjs[0].gameObject.activeSelf;
+            bool isOn = UnitObjs[0].gameObject.activeSelf;
             for (int i = 0; i < UnitObjs.Count; i++)
             {
-                UnitObjs[i].gameObject.SetActive(!offOn);
+                UnitObjs[i].gameObject.SetActive(!isOn);
             }
         }
 

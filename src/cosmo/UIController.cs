@@ -92,9 +92,9 @@ namespace melritec.unity.cosmo {
 				view.CaptainStar.gameObject.SetActive(true);
 			}
 			
-			UIButtonClick but = iconGO.gameObject.GetComponent<UIButtonClick>();
-			but.param = UnitsViewList.Count;
-			but.OnMouseUpClick += new UIButtonClick.MouseUpClickHeadler(OnClick);
+			UIButtonClick button = iconGO.gameObject.GetComponent<UIButtonClick>();
+			button.param = UnitsViewList.Count;
+			button.OnMouseUpClick += new UIButtonClick.MouseUpClickHeadler(OnClick);
 			
 			UnitsViewList.Add(view);
 			

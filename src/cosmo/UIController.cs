@@ -92,9 +92,9 @@ namespace melritec.unity.cosmo {
 				view.CaptainStar.gameObject.SetActive(true);
 			}
 			
-			UIButtonClick but = iconGO.gameObject.GetComponent<UIButtonClick>();
-			but.param = UnitsViewList.Count;
-			but.OnMouseUpClick += new UIButtonClick.MouseUpClickHeadler(OnClick);
+			UIButtonClick button = iconGO.gameObject.GetComponent<UIButtonClick>();
+			button.param = UnitsViewList.Count;
+			button.OnMouseUpClick += new UIButtonClick.MouseUpClickHeadler(OnClick);
 			
 			UnitsViewList.Add(view);
 			
@@ -281,23 +281,23 @@ namespace melritec.unity.cosmo {
 			}
 		}
 		
-		public void UnitIsLocked(UnitView lastIcon, BaseUnit unit)
+		public void UnitIsLocked(UnitView unitView, BaseUnit unit)
 		{
 			// The lock look is updated only in missions that have a hostage.
 			if (SceneManager.Instance.hasHostage) {
 				if(unit.LockUnit) {
 					//player unit is locked
-					lastIcon.UnitIcon.GetComponent<UITexture>().color = Color.gray;
-					lastIcon.UnitIcon.transform.parent.collider.enabled = false;
+					unitView.UnitIcon.GetComponent<UITexture>().color = Color.gray;
+					unitView.UnitIcon.transform.parent.collider.enabled = false;
 					if ((Vector2)ActiveIcon.transform.position == 
-						(Vector2)lastIcon.UnitIcon.transform.position) {
+						(Vector2)unitView.UnitIcon.transform.position) {
 						UnSelectUnit();
 					}
 				}
 				else
 				{							
-					lastIcon.UnitIcon.GetComponent<UITexture>().color = new Color(1,1,1,1);
-					lastIcon.UnitIcon.transform.parent.collider.enabled = true;												
+					unitView.UnitIcon.GetComponent<UITexture>().color = Color.white;
+					unitView.UnitIcon.transform.parent.collider.enabled = true;												
 				}
 			}
 		}
@@ -345,8 +345,8 @@ namespace melritec.unity.cosmo {
 			InputManager.Instance.UnSelectUnit(InputManager.Instance.GetSelectedUnit());
 			InputManager.Instance.Maximize.gameObject.SetActive(false);
 			
-			// The minimized view always starts on the first unit of faction 0.
-			SetMinimizeUnit(SceneManager.Instance.factions[0].Units[0]);
+			// The minimized view always starts on the first unit of the player's faction.
+			SetMinimizeUnit(SceneManager.Instance.factions[(int)Faction.Self].Units[0]);
 			MinimizeSprite.flip = UIBasicSprite.Flip.Both;
 			MinimizedUnitView.gameObject.SetActive(true);
 			
@@ -459,8 +459,8 @@ namespace melritec.unity.cosmo {
 		{
 			// The view index comes from the static UIButtonClick.difficultyLevel, not from this
 			// button's param.
-			if ((InputManager.Instance.EnableMovingInput) && (!UnitsViewList[(int)UIButtonClick.difficultyLevel].IsDeath)) {
-				Unit unit = UnitsViewList[(int)UIButtonClick.difficultyLevel].UnitReference;
+			if ((InputManager.Instance.EnableMovingInput) && (!UnitsViewList[UIButtonClick.difficultyLevel].IsDeath)) {
+				Unit unit = UnitsViewList[UIButtonClick.difficultyLevel].UnitReference;
 				if (!unit.UnitOnCamera()) {
 					unit.MoveCameraToUnit();
 				}

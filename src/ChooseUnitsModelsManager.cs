@@ -40,7 +40,7 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 	#endregion // API
 
 	#region private types
-	private const int m_ParamsBoxIndex = 8;
+	private const int m_ParamsBoxCount = 8;
 	private const float m_UnitRotSpeed = 20;
 	private const float m_DoubleClickTimeout = 0.2f;
 	private const float m_UnitSelectionRotationSpeed = 30;
@@ -312,8 +312,8 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 
 		m_UnitInfoLines [index].Init (index,
 		                              PrefabsLibrary.Instance.GetLocalizationParamName (paramInfo),
-		                              m_ParamsBoxIndex / (float)PrefabsLibrary.Instance.GetMaxParamValue(paramInfo) * val,
-		                              m_ParamsBoxIndex / (float)PrefabsLibrary.Instance.GetMaxParamValue(paramInfo) * upValue,
+		                              m_ParamsBoxCount / (float)PrefabsLibrary.Instance.GetMaxParamValue(paramInfo) * val,
+		                              m_ParamsBoxCount / (float)PrefabsLibrary.Instance.GetMaxParamValue(paramInfo) * upValue,
 		                              upgradeCost, val);
 		m_UnitInfoLines [index].Enable (true);
 	}
@@ -399,7 +399,7 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 		// A tap is only handled on release of a single touch. Multi-touch ends are ignored.
 		if (Input.touchCount == 1 && (Input.touches[0].phase == TouchPhase.Ended))
 		{
-			UpdateInputClick((Vector3)Input.touches[0].position);
+			UpdateInputClick(Input.touches[0].position);
 		}		
 	}
 		
@@ -434,7 +434,7 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 				// A second touch on the same unit inside the window counts as a double tap and
 				// adds the unit to the bar. After any second touch there is another 0.2 s wait, so
 				// one tap is not counted twice.
-				if (curUnit == GetMouseClickUnit((Vector3)Input.touches[0].position))
+				if (curUnit == GetMouseClickUnit(Input.touches[0].position))
 				{
 					ChooseUnitsManager.Instance.AddUnitToBar(SelectedUnit);
 				}
@@ -465,9 +465,7 @@ public class ChooseUnitsModelsManager : MonoBehaviour
 			}
 			int index = GetMouseClickObject(mousePos).GetComponent<PositionInArray>().arrayPosition;
 		
-			Unit unit = UnitObjList[index];
-
-			return unit;
+			return UnitObjList[index];
 		}
 		return null;
 	}

@@ -285,7 +285,7 @@ public class ChooseUnitsManager: BaseSceneWindow
         // Slots the mission has not opened are filled with closed cells up to five in total. They
         // are not added to m_EmptyUnitCellsList, so they never take part in filling or in the Play
         // check.
-        for (int i = m_UnitTypeAvailableCount; i < 5; ++i)
+        for (int i = m_UnitTypeAvailableCount; i < m_MaxUnitCount; ++i)
         {
             UnitPlace unitPlace = Instantiate(ClosedCellPrefab) as UnitPlace;
             unitPlace.transform.parent = MainParentObj.gameObject.transform;

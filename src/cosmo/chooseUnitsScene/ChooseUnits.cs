@@ -185,11 +185,11 @@ namespace melritec.unity.cosmo.chooseUnitsScene
             // Does nothing when the mission opens all five slots.
             for (int i = m_UnitsCount; i < m_MaxUnitsCount; i++)
             {
-                UnitPlace unit = Instantiate(ClosedCellPrefab) as UnitPlace;
-                unit.transform.parent = MainParentObj.gameObject.transform;
-                unit.transform.localScale = Vector3.one;
-                unit.transform.localPosition = new Vector3(startPos.x + step * i, startPos.y, startPos.z);
-                unit.OpenMission.text = LocalizationManager.GetText("CloseUnitOpenAt") + " " + m_CellsAreOpenedOnMissions[i];
+                UnitPlace closedCell = Instantiate(ClosedCellPrefab) as UnitPlace;
+                closedCell.transform.parent = MainParentObj.gameObject.transform;
+                closedCell.transform.localScale = Vector3.one;
+                closedCell.transform.localPosition = new Vector3(startPos.x + step * i, startPos.y, startPos.z);
+                closedCell.OpenMission.text = LocalizationManager.GetText("CloseUnitOpenAt") + " " + m_CellsAreOpenedOnMissions[i];
             }
 
             UnitClassType unitType = UnitClassType.Max;
@@ -273,20 +273,20 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                     // counts use the unit parameter, so both must be the same unit.
                     selUnit = Vehicles3D.Instance.SelectedUnit;
 
-                    GameObject unit1 = Instantiate(UnitCellPrefab, EmptyUnitCellsPositions[i], Quaternion.identity) as GameObject;
-                    UITexture unitBG = unit1.GetComponent<UITexture>();
+                    GameObject icon = Instantiate(UnitCellPrefab, EmptyUnitCellsPositions[i], Quaternion.identity) as GameObject;
+                    UITexture unitBG = icon.GetComponent<UITexture>();
                     unitBG.material = new Material(Instantiate(UnitCellPrefab.GetComponent<UITexture>().material) as Material);
                     unitBG.material.mainTexture = PrefabsLibrary.Instance.GetUnitBG(selUnit.unitType);
 
-                    unit1.GetComponent<ChooseUnitCell>().barIndex = i;
-                    unit1.transform.parent = MainParentObj.transform;
-                    unit1.transform.localScale = new Vector3(84, 84, 1);
+                    icon.GetComponent<ChooseUnitCell>().barIndex = i;
+                    icon.transform.parent = MainParentObj.transform;
+                    icon.transform.localScale = new Vector3(84, 84, 1);
                     Vector3 pos = EmptyUnitCellsPositions[i];
 
                     // Moved toward the camera by 25 so the icon draws over the slot frame.
-                    unit1.transform.localPosition = new Vector3(pos.x, pos.y, pos.z - 25);
+                    icon.transform.localPosition = new Vector3(pos.x, pos.y, pos.z - 25);
                     UnitsAreInBarList[i] = true;
-                    UnitsIconsInCellsList[i] = unit1;
+                    UnitsIconsInCellsList[i] = icon;
                     SelectedUnitsList[i] = selUnit;
                     Vehicles3D.Instance.OnUnitCellClick(selUnit, i);
 
@@ -380,7 +380,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
         {
             if (state && barIndex >= 0)
             {
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < m_MaxUnitsCount; i++)
                 {
                     UnitsCellsSelectionList[i].gameObject.SetActive(false);
                 }
@@ -393,7 +393,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
             }
             else
             {
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < m_MaxUnitsCount; i++)
                 {
                     UnitsCellsSelectionList[i].gameObject.SetActive(false);
                 }

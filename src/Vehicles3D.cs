@@ -11,7 +11,7 @@ public class Vehicles3D : MonoBehaviour
 	public static Vehicles3D Instance;
 	public float rotSpeed = 10;
 	public float BGRotationSpeed = 30;
-    public static int SelectedUnitName;
+    public static int SelectedUnitIndex;
 	private float m_DoubleClickTimeout = 0.2f;
 	private bool m_ClickEnable = true;
 	public GameObject UnitInfoLinePrefab;
@@ -121,13 +121,13 @@ public class Vehicles3D : MonoBehaviour
     void Start()
     {
 		//enter the choose units scene as the Captan
-		SelectedUnitName = 0;
-		// Starting with this true lets the first tap on a vehicle update SelectedUnitName;
+		SelectedUnitIndex = 0;
+		// Starting with this true lets the first tap on a vehicle update SelectedUnitIndex;
 		// trapDoubleClicks sets it false while a double-tap is being watched for.
 		m_SecondClickStop = true;
 		
-		var tmpCaptan = UnitObjList[0].GetComponent<Unit>();
-		var price = (tmpCaptan == null || tmpCaptan.nextUpgradeUnit == null) ? 0 : tmpCaptan.nextUpgradeCost;
+		var captain = UnitObjList[0].GetComponent<Unit>();
+		var price = (captain == null || captain.nextUpgradeUnit == null) ? 0 : captain.nextUpgradeCost;
 		// The upgrade button shows only when a next level exists, its cost is non-zero and the
 		// player can afford it. Exactly one of the active and inactive buttons stays visible.
 		ChooseUnits.Instance.ButtonUpgrade.gameObject.SetActive((price == 0 || price > GameSettings.Instance.Money) ? false : true);
@@ -266,17 +266,16 @@ public class Vehicles3D : MonoBehaviour
 		SelectSoundObj.volume = (GameSettings.SoundVolume);
 		SelectSoundObj.Play();
 
-		int ind = barIndex;
 		// Only one bar cell keeps its selection frame. selectionRamIndex below zero means nothing
 		// is framed yet.
-		if (ind != ChooseUnits.selectionRamIndex) {
+		if (barIndex != ChooseUnits.selectionRamIndex) {
 			if (ChooseUnits.selectionRamIndex < 0) {
-				ChooseUnits.Instance.UnitsCellsSelectionList[ind].gameObject.SetActive(true);
-				ChooseUnits.selectionRamIndex = ind;
+				ChooseUnits.Instance.UnitsCellsSelectionList[barIndex].gameObject.SetActive(true);
+				ChooseUnits.selectionRamIndex = barIndex;
 			} else {
 				ChooseUnits.Instance.UnitsCellsSelectionList[ChooseUnits.selectionRamIndex].gameObject.SetActive(false);
-				ChooseUnits.Instance.UnitsCellsSelectionList[ind].gameObject.SetActive(true);
-				ChooseUnits.selectionRamIndex = ind;
+				ChooseUnits.Instance.UnitsCellsSelectionList[barIndex].gameObject.SetActive(true);
+				ChooseUnits.selectionRamIndex = barIndex;
 			}
 		}
 
@@ -288,9 +287,8 @@ public class Vehicles3D : MonoBehaviour
 			unit = m_SelectedUnit;
 		}
 		
-		// SelectedUnitName holds the list index of the chosen vehicle, not a name.
-		if (UnitObjList.IndexOf(unit.gameObject) != SelectedUnitName) {
-			SelectedUnitName = UnitObjList.IndexOf(unit.gameObject);
+		if (UnitObjList.IndexOf(unit.gameObject) != SelectedUnitIndex) {
+			SelectedUnitIndex = UnitObjList.IndexOf(unit.gameObject);
 		}
 		
 		ChooseUnits.selectedInBarUnit = barIndex;
@@ -363,7 +361,7 @@ public class Vehicles3D : MonoBehaviour
 	public void OnUpgrade() {
 		// Money and cost are captured before the unit is rebuilt, because m_SelectedUnit points to
 		// the new vehicle after SelectUnit.
-		var m = GameSettings.Instance.Money;
+		var money = GameSettings.Instance.Money;
 		var cost = m_SelectedUnit.nextUpgradeCost;
 		var type = m_SelectedUnit.unitType;
 		
@@ -380,7 +378,7 @@ public class Vehicles3D : MonoBehaviour
 		
 		// This compares against the new unit's next cost, so the button is hidden when what would
 		// be left after this purchase does not cover the following upgrade.
-		if (m - cost < m_SelectedUnit.nextUpgradeCost){
+		if (money - cost < m_SelectedUnit.nextUpgradeCost){
 			ChooseUnits.Instance.ButtonUpgrade.gameObject.SetActive(false);
 		}
 		if (cost == 0) {
@@ -459,17 +457,17 @@ public class Vehicles3D : MonoBehaviour
 			if (getMouseClickObject(mousePos).GetComponent<PositionInArray>() == null) {
 				return null;
 			}
-			var attr = getMouseClickObject(mousePos).GetComponent<PositionInArray>().arrayPosition;
+			var modelIndex = getMouseClickObject(mousePos).GetComponent<PositionInArray>().arrayPosition;
 			// While a double-tap is being watched for, the stored index stays on the first tap's
 			// vehicle.
-			if (attr != SelectedUnitName && m_SecondClickStop == true) {
-				SelectedUnitName = attr;
+			if (modelIndex != SelectedUnitIndex && m_SecondClickStop == true) {
+				SelectedUnitIndex = modelIndex;
 			}
-			var gm = UnitObjList[attr];
+			var unitObj = UnitObjList[modelIndex];
 			
 			if (ChooseUnits.Instance.UnitAdded == true) {
-				if (gm != null) {
-					var unit = gm.GetComponent<Unit>();
+				if (unitObj != null) {
+					var unit = unitObj.GetComponent<Unit>();
 					var price = (unit == null || unit.nextUpgradeUnit == null) ? 0 : unit.nextUpgradeCost;
 					
 					ChooseUnits.Instance.ButtonUpgrade.gameObject.SetActive((price == 0 || price > GameSettings.Instance.Money) ? false : true);
@@ -481,9 +479,9 @@ public class Vehicles3D : MonoBehaviour
 					}
 				}
 			} else {
-				if (gm != null) {
-					var unit = gm.GetComponent<Unit>();
-                    var index = UnitObjList.IndexOf(gm);
+				if (unitObj != null) {
+					var unit = unitObj.GetComponent<Unit>();
+                    var index = UnitObjList.IndexOf(unitObj);
 					
 					// A type with no copies in the library still allows an upgrade when the
 					// current mission makes it available.
@@ -515,8 +513,8 @@ public class Vehicles3D : MonoBehaviour
 			}
 			// This flag covers a single tap only and is cleared after every vehicle hit.
 			ChooseUnits.Instance.UnitAdded = false;
-			if (gm != null) {
-				return gm.GetComponent<Unit>();
+			if (unitObj != null) {
+				return unitObj.GetComponent<Unit>();
 			}
 		}
 		return null;
@@ -542,12 +540,12 @@ public class Vehicles3D : MonoBehaviour
 	private IEnumerator trapDoubleClicks(float timer) {
 		m_SecondClickStop = false;
 		float endTime = Time.time + timer;
-		Unit tmp = SelectedUnit;
+		Unit firstUnit = SelectedUnit;
 		// A second tap on the same vehicle within the timeout adds it to the bar. The following
 		// wait keeps a single touch from adding it twice.
 		while (Time.time < endTime) {
 			if(Input.touchCount > 0 && Input.touches[0].phase == TouchPhase.Began) {
-				if (tmp == getMouseClickUnit(Input.touches[0].position)){
+				if (firstUnit == getMouseClickUnit(Input.touches[0].position)){
 					ChooseUnits.Instance.TryToAddUnitToBar(SelectedUnit, -1);
 				}
 				yield return new WaitForSeconds(m_DoubleClickTimeout);
@@ -648,32 +646,32 @@ public class Vehicles3D : MonoBehaviour
 
                     if (rayHit.collider.gameObject.GetComponent<ChooseUnitCell>())
                     {
-                        var change = m_MoveCell.GetComponent<ChooseUnitCell>();
-                        var change1 = rayHit.collider.gameObject.GetComponent<ChooseUnitCell>();
+                        var movedCell = m_MoveCell.GetComponent<ChooseUnitCell>();
+                        var targetCell = rayHit.collider.gameObject.GetComponent<ChooseUnitCell>();
                         // A swap is allowed only when one side is the leader slot 0. Any other
                         // drop onto a cell returns the dragged cell to where it started.
-                        if (change.barIndex == 0 || change1.barIndex == 0)
+                        if (movedCell.barIndex == 0 || targetCell.barIndex == 0)
                         {
                             Debug.Log("Replace");
-                            change.transform.localScale = Vector3.one;
-                            change.transform.position = change1.transform.position;
-                            change1.transform.position = m_StartPosition;
-                            var uni = ChooseUnits.Instance.SelectedUnitsList[change.barIndex];
+                            movedCell.transform.localScale = Vector3.one;
+                            movedCell.transform.position = targetCell.transform.position;
+                            targetCell.transform.position = m_StartPosition;
+                            var uni = ChooseUnits.Instance.SelectedUnitsList[movedCell.barIndex];
                             // The unit list, the in-bar flags and the icon list are swapped before
                             // and after barIndex is exchanged, so all three stay aligned with the
                             // cells' new indices.
-                            ChooseUnits.Instance.SelectedUnitsList[change.barIndex] = ChooseUnits.Instance.SelectedUnitsList[change1.barIndex];
-                            ChooseUnits.Instance.SelectedUnitsList[change1.barIndex] = uni;
-                            var a = change.barIndex;
-                            change.barIndex = change1.barIndex;
-                            change1.barIndex = a;
-                            var uniinlist = ChooseUnits.Instance.UnitsAreInBarList[change.barIndex];
-                            ChooseUnits.Instance.UnitsAreInBarList[change.barIndex] = ChooseUnits.Instance.UnitsAreInBarList[change1.barIndex];
-                            ChooseUnits.Instance.UnitsAreInBarList[change1.barIndex] = uniinlist;
-                            var iconicon = ChooseUnits.Instance.UnitsIconsInCellsList[change.barIndex];
-                            ChooseUnits.Instance.UnitsIconsInCellsList[change.barIndex] = ChooseUnits.Instance.UnitsIconsInCellsList[change1.barIndex];
-                            ChooseUnits.Instance.UnitsIconsInCellsList[change1.barIndex] = iconicon;
-                            SelectUnit(change.Unit);
+                            ChooseUnits.Instance.SelectedUnitsList[movedCell.barIndex] = ChooseUnits.Instance.SelectedUnitsList[targetCell.barIndex];
+                            ChooseUnits.Instance.SelectedUnitsList[targetCell.barIndex] = uni;
+                            var a = movedCell.barIndex;
+                            movedCell.barIndex = targetCell.barIndex;
+                            targetCell.barIndex = a;
+                            var inBar = ChooseUnits.Instance.UnitsAreInBarList[movedCell.barIndex];
+                            ChooseUnits.Instance.UnitsAreInBarList[movedCell.barIndex] = ChooseUnits.Instance.UnitsAreInBarList[targetCell.barIndex];
+                            ChooseUnits.Instance.UnitsAreInBarList[targetCell.barIndex] = inBar;
+                            var icon = ChooseUnits.Instance.UnitsIconsInCellsList[movedCell.barIndex];
+                            ChooseUnits.Instance.UnitsIconsInCellsList[movedCell.barIndex] = ChooseUnits.Instance.UnitsIconsInCellsList[targetCell.barIndex];
+                            ChooseUnits.Instance.UnitsIconsInCellsList[targetCell.barIndex] = icon;
+                            SelectUnit(movedCell.Unit);
                             foreach (var s in ChooseUnits.Instance.UnitsCellsSelectionList)
                                     s.gameObject.SetActive(false);
                             ChooseUnits.selectionRamIndex = -1;
@@ -834,11 +832,11 @@ public class Vehicles3D : MonoBehaviour
                         icon.gameObject.transform.parent = ChooseUnits.Instance.MainParentObj.transform;
                         icon.gameObject.transform.localScale = m_NewScale;
                         icon.gameObject.transform.parent = ChooseUnits.Instance.gameObject.transform;
-                        var text = icon.GetComponent<UITexture>();
+                        var texture = icon.GetComponent<UITexture>();
                         // Each dragged icon gets its own material copy, so setting its texture
                         // does not change the shared cell material.
-                        text.material = new Material(text.material);
-                        text.mainTexture = PrefabsLibrary.Instance.GetUnitBG(ChooseUnits.selUnit.unitType);
+                        texture.material = new Material(texture.material);
+                        texture.mainTexture = PrefabsLibrary.Instance.GetUnitBG(ChooseUnits.selUnit.unitType);
                         m_MoveUnitIcon = icon;
                         m_MoveUnitIcon.collider.enabled = false;
                         m_NoDragIcon = true;
@@ -857,12 +855,12 @@ public class Vehicles3D : MonoBehaviour
     }
     private void DeleteIcon()
     {
-        var change = m_MoveCell.GetComponent<ChooseUnitCell>();
+        var movedCell = m_MoveCell.GetComponent<ChooseUnitCell>();
         // OnUnitCellClick reframes the cell and sets selUnit, which is then replaced so the cell's
         // own unit is the one RemoveUnitFormBar takes off.
-        SelectUnit(ChooseUnits.Instance.SelectedUnitsList[change.barIndex]);
-        OnUnitCellClick(ChooseUnits.Instance.SelectedUnitsList[change.barIndex], change.barIndex);
-        ChooseUnits.selUnit = ChooseUnits.Instance.SelectedUnitsList[change.barIndex];
+        SelectUnit(ChooseUnits.Instance.SelectedUnitsList[movedCell.barIndex]);
+        OnUnitCellClick(ChooseUnits.Instance.SelectedUnitsList[movedCell.barIndex], movedCell.barIndex);
+        ChooseUnits.selUnit = ChooseUnits.Instance.SelectedUnitsList[movedCell.barIndex];
         ChooseUnits.Instance.RemoveUnitFormBar();
     }
     private void TurnBack()

@@ -365,7 +365,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
             ButtonUpgradeNotActive.gameObject.SetActive(true);
             // Clears selection, and through it resets the viewer's selected unit.
             SelectBarUnit(-1, true);
-            Vehicles3D.SelectedUnitName = 0;
+            Vehicles3D.SelectedUnitIndex = 0;
             // Runs after clearing selection but still reads selectedInBarUnit, which is not
             // changed here.
             UnitPlaceCellsList[selectedInBarUnit].GetComponent<UnitPlace>().LevelLabel.text = string.Empty;
@@ -469,7 +469,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                         {
                             SelectBarUnit(i, true);
                             Vehicles3D.Instance.SelectUnit(UnitCellsList[i].unit.unitType);
-                            Vehicles3D.SelectedUnitName = Vehicles3D.Instance.UnitObjList.IndexOf(Vehicles3D.Instance.SelectedUnit.gameObject);
+                            Vehicles3D.SelectedUnitIndex = Vehicles3D.Instance.UnitObjList.IndexOf(Vehicles3D.Instance.SelectedUnit.gameObject);
                             addB.gameObject.SetActive(false);
                             break;
                         }

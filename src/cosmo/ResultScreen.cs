@@ -85,7 +85,7 @@ namespace melritec.unity.cosmo
             }
             // Checked after the caravan case, so a dead captain's reason overrides it when both
             // apply.
-            if (SceneManager.Instance.factions[0].Units[0].IsDead)
+            if (SceneManager.Instance.factions[(int)Faction.Player].Units[0].IsDead)
             {
                 EndReasonLabel.text = LocalizationManager.GetText("CaptanIsDeadObjective");
             }
@@ -115,10 +115,10 @@ namespace melritec.unity.cosmo
 				// Pre-increment: the star requirement checked is the next mission's (the last
 				// mission stands for itself), against the stars owned with those this win brings,
 				// which are stored further down.
-				MissionInfo tmpMissionInfo = MissionsInfo.missionsInfo[Mathf.Min(++tmpIndex, MissionsInfo.missionsInfo.Length - 1)];
+				MissionInfo nextMission = MissionsInfo.missionsInfo[Mathf.Min(++tmpIndex, MissionsInfo.missionsInfo.Length - 1)];
 				int winStars = Mathf.Max(0, (int)MissionsInfo.CurMissionDifficulty + 1 - (int)GameSettings.Instance.GetMissionState(MissionsInfo.CurMission.sceneName));
 
-                if (tmpMissionInfo.requireStars > GameSettings.Instance.Stars + winStars)
+                if (nextMission.requireStars > GameSettings.Instance.Stars + winStars)
                 {
                     Next.GetComponentInChildren<UISprite>().spriteName = "Button - OK(non_active)";
                     NextLabel.alpha = 0.5f;
@@ -145,8 +145,8 @@ namespace melritec.unity.cosmo
                 MissionFailedSprite.gameObject.SetActive(true);
             }
 
-            int curReachPointObjective = 0, i2;
-            i2 = 0;
+            int curReachPointObjective = 0, objectiveIndex;
+            objectiveIndex = 0;
             foreach (var curObj in Mission.Instance.missionObjectives)
             {
                 string objectiveText = LocalizationManager.GetText(curObj.missionObjectiveType.ToString() + "Objective");
@@ -164,26 +164,26 @@ namespace melritec.unity.cosmo
 
                 // One ObjectivesInfo slot per mission objective; more objectives than slots throws
                 // IndexOutOfRange.
-                ObjectivesInfo[i2].Objectivelabel.gameObject.SetActive(true);
-                ObjectivesInfo[i2].Status.gameObject.SetActive(true);
-                ObjectivesInfo[i2].ObjectiveBG.gameObject.SetActive(true);
+                ObjectivesInfo[objectiveIndex].Objectivelabel.gameObject.SetActive(true);
+                ObjectivesInfo[objectiveIndex].Status.gameObject.SetActive(true);
+                ObjectivesInfo[objectiveIndex].ObjectiveBG.gameObject.SetActive(true);
 
-                ObjectivesInfo[i2].Objectivelabel.text = objectiveText;
+                ObjectivesInfo[objectiveIndex].Objectivelabel.text = objectiveText;
 
                 if (curObj.status == MissionObjectiveStatus.Succeeded)
                 {
-                    ObjectivesInfo[i2].Status.spriteName = "Confirm";
-                    ObjectivesInfo[i2].Status.SetDimensions(40,29);
-					ObjectivesInfo[i2].Status.transform.localPosition=new Vector3(ObjectivesInfo[i2].Status.transform.localPosition.x,0f,ObjectivesInfo[i2].Status.transform.localPosition.z);
+                    ObjectivesInfo[objectiveIndex].Status.spriteName = "Confirm";
+                    ObjectivesInfo[objectiveIndex].Status.SetDimensions(40,29);
+					ObjectivesInfo[objectiveIndex].Status.transform.localPosition=new Vector3(ObjectivesInfo[objectiveIndex].Status.transform.localPosition.x,0f,ObjectivesInfo[objectiveIndex].Status.transform.localPosition.z);
                 }
 				else{
-					ObjectivesInfo[i2].Status.spriteName="Not Confirm";
-					ObjectivesInfo[i2].Status.SetDimensions(29,29);
-					ObjectivesInfo[i2].Status.transform.localPosition=new Vector3(ObjectivesInfo[i2].Status.transform.localPosition.x,-2f,ObjectivesInfo[i2].Status.transform.localPosition.z);
-					ObjectivesInfo[i2].Objectivelabel.color=Color.red;
+					ObjectivesInfo[objectiveIndex].Status.spriteName="Not Confirm";
+					ObjectivesInfo[objectiveIndex].Status.SetDimensions(29,29);
+					ObjectivesInfo[objectiveIndex].Status.transform.localPosition=new Vector3(ObjectivesInfo[objectiveIndex].Status.transform.localPosition.x,-2f,ObjectivesInfo[objectiveIndex].Status.transform.localPosition.z);
+					ObjectivesInfo[objectiveIndex].Objectivelabel.color=Color.red;
 				} 
 
-                i2++;
+                objectiveIndex++;
             }
 
             int money = GameSettings.Instance.Money;

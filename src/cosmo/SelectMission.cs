@@ -188,8 +188,8 @@ namespace melritec.unity.cosmo
 			{
 				MissionInfo missionInfo = MissionsInfo.missionsInfo[i];
 
-				UIButtonClick addMethod = Mission[i].GetComponent<UIButtonClick>();
-				addMethod.AddCallback(OnMissionSelect);
+				UIButtonClick missionButton = Mission[i].GetComponent<UIButtonClick>();
+				missionButton.AddCallback(OnMissionSelect);
 
 				MissionState missionState = GameSettings.Instance.GetMissionState(missionInfo.sceneName);
 				if (missionState > 0)
@@ -203,7 +203,7 @@ namespace melritec.unity.cosmo
 				// requirement is met.
 				if (i > MissionsInfo.LastWinMissionIndex + 1 || missionInfo.requireStars > GameSettings.Instance.Stars)
 				{
-					TurnMission(addMethod, missionInfo, false); ;
+					TurnMission(missionButton, missionInfo, false);
 					// Hides the path leading out of the previous mission toward this locked one.
 					Mission[i - 1].GetComponent<MissionBlock>().Path.gameObject.SetActive(false);
 				}
@@ -222,7 +222,7 @@ namespace melritec.unity.cosmo
 						star.transform.localPosition = new Vector3(22 + 14 * k, 52, -10);
 						star.GetComponent<UIWidget>().depth = star.GetComponent<UIWidget>().depth + 1;
 
-						MissionBlock missionBlock = addMethod.GetComponent<MissionBlock>();
+						MissionBlock missionBlock = missionButton.GetComponent<MissionBlock>();
                         missionBlock.mission.transform.localPosition = new Vector3(1.43f, 0.7f, -9);
                         missionBlock.x.gameObject.SetActive(false);
                         missionBlock.star.gameObject.SetActive(false);
@@ -403,11 +403,11 @@ namespace melritec.unity.cosmo
         /// Shows a mission as locked: no collider, required stars as its number, and tapping the
         /// passive icon shows a tooltip. The flag argument is not read here.
         /// </summary>
-        void TurnMission(UIButtonClick addMethod, MissionInfo mi, bool missionsCloseState)
+        void TurnMission(UIButtonClick missionButton, MissionInfo mi, bool missionsCloseState)
         {
-            addMethod.GetComponent<BoxCollider>().enabled = false;
+            missionButton.GetComponent<BoxCollider>().enabled = false;
 
-            MissionBlock missionBlock = addMethod.GetComponent<MissionBlock>();
+            MissionBlock missionBlock = missionButton.GetComponent<MissionBlock>();
             missionBlock.mission.gameObject.SetActive(false);
             missionBlock.black.gameObject.SetActive(false);
 

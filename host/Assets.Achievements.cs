@@ -35,7 +35,7 @@ namespace Host
             new AchievementSpec("Bomb", 5, 1),                  // 14 bomb
             new AchievementSpec("Hostage", 3, 1),               // 15 hostageMake
             new AchievementSpec("Caravan", 3, 1),               // 16 caravan
-            new AchievementSpec("EarnMoney", 5000, 2),          // 17 player (money from kills)
+            new AchievementSpec("EarnMoney", 5000, 2),          // 17 earnMoney (money from kills)
             new AchievementSpec("DestroyBuildings", 5, 1),      // 18 building
             new AchievementSpec("SaveUnits", 10, 1),            // 19 save
         };

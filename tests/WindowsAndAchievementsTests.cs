@@ -102,8 +102,8 @@ namespace Cosmo.Tests
             AchivementType money = Achivement.Instance.allAchivements[17];
             PlayerPrefs.SetInt("m_bomb", bomb.reachValue - 1);
             Achivement.Instance.bomb = 1;
-            Achivement.Instance.player = money.reachValue;
-            Achivement.Instance.player = 1;
+            Achivement.Instance.earnMoney = money.reachValue;
+            Achivement.Instance.earnMoney = 1;
             Assert.Equal(fighter.achiveValue + art.achiveValue + bomb.achiveValue + money.achiveValue, PlayerPrefs.GetFloat("achivementBonus"));
             Assert.Empty(Engine.Exceptions);
         }

@@ -530,7 +530,7 @@ namespace melritec.unity.cosmo {
         UIInfoBar.Instance.RefreshMoney();
         
         if (Achivement.Instance != null) {
-          Achivement.Instance.player = MissionsInfo.MissionReward[Mission.Instance.Id-1].MoneyForKillerEnemy;
+          Achivement.Instance.earnMoney = MissionsInfo.MissionReward[Mission.Instance.Id-1].MoneyForKillerEnemy;
         }
       }
       

@@ -44,7 +44,7 @@ namespace melritec.unity.cosmo.achivements{
 		private int m_bomb;
 		private int m_hostage;
 		private int m_caravan;
-		private int m_g;		
+		private int m_earnedMoney;		
 		private int m_building;
 		private int m_save;
 		
@@ -221,7 +221,7 @@ namespace melritec.unity.cosmo.achivements{
 			}
 		}				
 		
-		public int player
+		public int earnMoney
 		{
 			get
 			{
@@ -229,11 +229,11 @@ namespace melritec.unity.cosmo.achivements{
 			}
 			set
 			{			
-				m_g += value;
-				PlayerPrefs.SetInt("m_g",m_g);								
+				m_earnedMoney += value;
+				PlayerPrefs.SetInt("m_g",m_earnedMoney);								
 				// A threshold test plus the saved m_gOpen flag replaces the exact match used
 				// elsewhere, so overshooting the target still unlocks this once.
-				if(PlayerPrefs.GetInt("m_gOpen") == 0 && m_g >= allAchivements[17].reachValue)
+				if(PlayerPrefs.GetInt("m_gOpen") == 0 && m_earnedMoney >= allAchivements[17].reachValue)
 				{							
 					allAchivements[17].SetBonusValue(allAchivements[17].achiveValue);
 					achivStack.Push(allAchivements[17]);
@@ -558,8 +558,8 @@ namespace melritec.unity.cosmo.achivements{
 			AchivementOpenStateList.Add(allAchivements[16].openAchiv);
 			currentAchiveValue[16] = m_caravan;	
 			
-			m_g = PlayerPrefs.GetInt("m_g");
-			if(m_g >= allAchivements[17].reachValue)
+			m_earnedMoney = PlayerPrefs.GetInt("m_g");
+			if(m_earnedMoney >= allAchivements[17].reachValue)
 			{
 				allAchivements[17].openAchiv = true;
 			}
@@ -568,7 +568,7 @@ namespace melritec.unity.cosmo.achivements{
 				allAchivements[17].openAchiv = false;
 			}			
 			AchivementOpenStateList.Add(allAchivements[17].openAchiv);
-			currentAchiveValue[17] = m_g;	
+			currentAchiveValue[17] = m_earnedMoney;	
 				
 			m_building = PlayerPrefs.GetInt("m_building");
 			if(m_building >= allAchivements[18].reachValue)

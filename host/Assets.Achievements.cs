@@ -51,7 +51,7 @@ namespace Host
             manager.achivementValue = Ui.Label(AchiveWindow, "Description", "", 40, 0);
             manager.RewardTitle = Ui.Label(AchiveWindow, "RewardTitle", "", 40, -35);
             manager.Reach = Ui.Label(AchiveWindow, "Reach", "", 120, -35);
-            manager.c = Shader.Find("Unlit/Transparent Colored");
+            manager.ColShader = Shader.Find("Unlit/Transparent Colored");
             Animation anim = Clips(AchiveWindow, "AchiveAnimation", 0.5f);
             anim.clip = anim["AchiveAnimation"].clip;
             anim.playAutomatically = false;

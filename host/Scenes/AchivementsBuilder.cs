@@ -16,7 +16,7 @@ namespace Host
         {
             GameObject root = Ui.Root("Achivements", true);
             AchivementWindow window = root.AddComponent<AchivementWindow>();
-            window.o = root.GetComponent<UIRoot>();
+            window.root = root.GetComponent<UIRoot>();
             // The Achivement singleton with its 20 achievements, made by the window's Awake.
             PrefabsLibrary library = Assets.PrefabsLibrary != null ? Assets.PrefabsLibrary.GetComponent<PrefabsLibrary>() : null;
             window.AchivePrefab = library != null ? library.AchivePrefab : null;

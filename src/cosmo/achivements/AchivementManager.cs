@@ -18,7 +18,7 @@ namespace melritec.unity.cosmo.achivements{
 		public UILabel achivementValue;
 		public UILabel RewardTitle;
 		public UILabel Reach;
-		public Shader c;
+		public Shader ColShader;
 		public string HeyzapID;
 		bool m_Closed;
 		

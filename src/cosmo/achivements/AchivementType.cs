@@ -23,9 +23,9 @@ namespace melritec.unity.cosmo.achivements{
 		/// </summary>
 		public void SetBonusValue(float val)
 		{
-			float sv = PlayerPrefs.GetFloat("achivementBonus");
-			sv += val;
-			PlayerPrefs.SetFloat("achivementBonus",sv);
+			float bonus = PlayerPrefs.GetFloat("achivementBonus");
+			bonus += val;
+			PlayerPrefs.SetFloat("achivementBonus",bonus);
 			openAchiv = true;
 		}
 	}

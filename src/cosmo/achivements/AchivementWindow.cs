@@ -19,7 +19,7 @@ namespace melritec.unity.cosmo.achivements{
 		public UISprite title;
 		public Shader grayScaleShader;
 		public Shader ColShader;
-		public UIRoot o;
+		public UIRoot root;
 		public List<AchiveBlock> AchivementsList = new List<AchiveBlock>();
 		public List<UILabel> generalBonus = new List<UILabel>();
 		public List<UILabel> openedAchive = new List<UILabel>();
@@ -86,9 +86,9 @@ namespace melritec.unity.cosmo.achivements{
 				// Progress is clamped to 0..1. For example, 15 of 10 gives 1, and 3 of 10 gives
 				// 0.3, which places the light at 0.3 × BarSize. A reachValue of 0 gives NaN or
 				// infinity before the clamp.
-				var pos = Mathf.Clamp(((float)Achivement.Instance.currentAchiveValue[i]/(float)Achivement.Instance.allAchivements[i].reachValue),0f,1f);
-				AchivementsList[i].ProgressBarFG.fillAmount = pos;
-				AchivementsList[i].ProgressBarLight.transform.localPosition = new Vector3(AchivementsList[i].BarSize*pos,AchivementsList[i].ProgressBarLight.transform.localPosition.y,AchivementsList[i].ProgressBarLight.transform.localPosition.z);
+				var progress = Mathf.Clamp(((float)Achivement.Instance.currentAchiveValue[i]/Achivement.Instance.allAchivements[i].reachValue),0f,1f);
+				AchivementsList[i].ProgressBarFG.fillAmount = progress;
+				AchivementsList[i].ProgressBarLight.transform.localPosition = new Vector3(AchivementsList[i].BarSize*progress,AchivementsList[i].ProgressBarLight.transform.localPosition.y,AchivementsList[i].ProgressBarLight.transform.localPosition.z);
 			}
 			
 	

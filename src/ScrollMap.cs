@@ -50,7 +50,7 @@ public class ScrollMap : MonoBehaviour {
 
         col = GetComponentInChildren<BoxCollider>();
 
-        float screenRatio = (float)Screen.width / (float)Screen.height;
+        float screenRatio = (float)Screen.width / Screen.height;
 
         float multuply = 1.33f / screenRatio;
 

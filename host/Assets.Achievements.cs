@@ -35,7 +35,7 @@ namespace Host
             new AchievementSpec("Bomb", 5, 1),                  // 14 bomb
             new AchievementSpec("Hostage", 3, 1),               // 15 hostageMake
             new AchievementSpec("Caravan", 3, 1),               // 16 caravan
-            new AchievementSpec("EarnMoney", 5000, 2),          // 17 player (money from kills)
+            new AchievementSpec("EarnMoney", 5000, 2),          // 17 earnMoney (money from kills)
             new AchievementSpec("DestroyBuildings", 5, 1),      // 18 building
             new AchievementSpec("SaveUnits", 10, 1),            // 19 save
         };
@@ -51,7 +51,7 @@ namespace Host
             manager.achivementValue = Ui.Label(AchiveWindow, "Description", "", 40, 0);
             manager.RewardTitle = Ui.Label(AchiveWindow, "RewardTitle", "", 40, -35);
             manager.Reach = Ui.Label(AchiveWindow, "Reach", "", 120, -35);
-            manager.c = Shader.Find("Unlit/Transparent Colored");
+            manager.ColShader = Shader.Find("Unlit/Transparent Colored");
             Animation anim = Clips(AchiveWindow, "AchiveAnimation", 0.5f);
             anim.clip = anim["AchiveAnimation"].clip;
             anim.playAutomatically = false;

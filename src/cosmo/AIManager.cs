@@ -669,12 +669,12 @@ namespace melritec.unity.cosmo {
 			// Point.Zero doubles as "no retreat cell", so a neighbor exactly at Zero, or one no
 			// farther than distance 0, is never chosen.
 			Point max = Point.Zero;
-			int num = 0;
+			int maxDist = 0;
 			
 			for (int n = 0; n < poss.Length; n++) {
 				int c = MapManager.Instance.CellsDistance(target, poss[n]);
-				if (c > num) {
-					num = c;
+				if (c > maxDist) {
+					maxDist = c;
 					max = poss[n];
 				}
 			}

@@ -171,7 +171,7 @@ namespace melritec.unity.cosmo {
       }
       
       for (int i = 0; i < SceneManager.Instance.factions[1].Units.Count; i++) {
-        Unit enemy = (Unit)SceneManager.Instance.factions[1].Units[i];
+        Unit enemy = SceneManager.Instance.factions[1].Units[i];
         enemy.healthController.ShowPossibleDemage(damage, enemy.CurHealth);
       }
       
@@ -343,7 +343,7 @@ namespace melritec.unity.cosmo {
       if (unitType == UnitClassType.Arta) {
         ParticleSystem ps = null;
         for (int i = 0; i < rocket.transform.childCount; i++) {
-          ps = rocket.transform.GetChild(i).GetComponent<ParticleSystem>() as ParticleSystem;
+          ps = rocket.transform.GetChild(i).GetComponent<ParticleSystem>();
           if (ps != null) {
             break;
           }
@@ -354,7 +354,7 @@ namespace melritec.unity.cosmo {
           aniLength = Mathf.Max(ps.duration+ps.startLifetime, aniLength);
         }
       } else if (unitType == UnitClassType.Fighter) {
-        ParticleSystem ps = rocket.GetComponent<ParticleSystem>() as ParticleSystem;
+        ParticleSystem ps = rocket.GetComponent<ParticleSystem>();
         aniLength = aniLength + ps.duration + 0.2f;
       } else if (unitType == UnitClassType.MeleeTank) {
         aniLength = aniLength + 2.2f;
@@ -386,7 +386,7 @@ namespace melritec.unity.cosmo {
             generator.enabled = false;
             generator.renderer.enabled = false;
             for (int j = 0; j < newSooted.transform.childCount; j++) {
-              newParticle = newSooted.transform.GetChild(j).GetComponent<ParticleSystem>() as ParticleSystem;
+              newParticle = newSooted.transform.GetChild(j).GetComponent<ParticleSystem>();
               if (newParticle == null) {
                 newSooted.transform.GetChild(j).renderer.enabled = false;
               }
@@ -639,7 +639,7 @@ namespace melritec.unity.cosmo {
           distToNode = Vector3.Distance(transform.position, movePath[movePathStep]);
         } else {
           distToNode = Vector3.Distance(transform.position, new Vector3(movePath[0].x, transform.position.y, movePath[0].z) )
-                    / ((float)movePathStep + 1);
+                    / (movePathStep + 1);
         }
 
         if (MoveType == UnitMoveType.Fly && !buildingOnWay && !hitOnce) {
@@ -1326,7 +1326,7 @@ namespace melritec.unity.cosmo {
 
 		public override void ClearPossibleDmg () {
       for (int i = 0; i < SceneManager.Instance.factions[1].Units.Count; i++) {
-        Unit enemy = (Unit)SceneManager.Instance.factions[1].Units[i];
+        Unit enemy = SceneManager.Instance.factions[1].Units[i];
         enemy.healthController.HidePossibleDmg();
       }
       

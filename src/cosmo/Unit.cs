@@ -170,13 +170,13 @@ namespace melritec.unity.cosmo {
         return;
       }
       
-      for (int i = 0; i < SceneManager.Instance.factions[1].Units.Count; i++) {
-        Unit enemy = SceneManager.Instance.factions[1].Units[i];
+      for (int i = 0; i < SceneManager.Instance.factions[(int)Faction.AI].Units.Count; i++) {
+        Unit enemy = SceneManager.Instance.factions[(int)Faction.AI].Units[i];
         enemy.healthController.ShowPossibleDemage(damage, enemy.CurHealth);
       }
       
-      for (int i = 0; i < SceneManager.Instance.factions[1].Buildings.Count; i++) {
-        BaseBuilding enemy = SceneManager.Instance.factions[1].Buildings[i];
+      for (int i = 0; i < SceneManager.Instance.factions[(int)Faction.AI].Buildings.Count; i++) {
+        BaseBuilding enemy = SceneManager.Instance.factions[(int)Faction.AI].Buildings[i];
         enemy.HealthBarCntr.ShowPossibleDemage(damage, enemy.CurHealth);
       }
     }
@@ -982,7 +982,7 @@ namespace melritec.unity.cosmo {
     
     private void NitroBonusEffectEndHandler(BaseUnit unit, TaskType tt) {
       moveRadius--;
-      pickedBonus[3]--;
+      pickedBonus[(int) UnitInfoParams.MoveRange]--;
       
       m_PickedBonuses[BonusInfoParam.Nitro] = m_PickedBonuses[BonusInfoParam.Nitro] - 1;
       if (m_PickedBonuses[BonusInfoParam.Nitro] <= 0) {
@@ -1047,7 +1047,7 @@ namespace melritec.unity.cosmo {
       DestroyObject(healthBar);
       
       if (IsEnemy) {
-        SceneManager.Instance.factions[1].Units.Remove(this);
+        SceneManager.Instance.factions[(int)Faction.AI].Units.Remove(this);
         gameObject.SetActive(false);
         DestroyObject(gameObject, m_AdditiolalWait);
       } else {
@@ -1072,7 +1072,7 @@ namespace melritec.unity.cosmo {
       moveRadiusLeft += pBonuses[(int) UnitInfoParams.MoveRange];
       
       if (unitType == UnitClassType.Support)
-        GetComponent<HealUnit>().addHP += pBonuses[5];
+        GetComponent<HealUnit>().addHP += pBonuses[(int) UnitInfoParams.RestoreHP];
       for (int i=0; i<BaseUnit.UnitParamCount; i++) {
         pickedBonus[i] += pBonuses[i];
       }
@@ -1086,7 +1086,7 @@ namespace melritec.unity.cosmo {
       moveRadiusLeft -= pBonuses[(int) UnitInfoParams.MoveRange];
       
       if (unitType == UnitClassType.Support)
-        GetComponent<HealUnit>().addHP -= pBonuses[5];
+        GetComponent<HealUnit>().addHP -= pBonuses[(int) UnitInfoParams.RestoreHP];
       for (int i=0; i<BaseUnit.UnitParamCount; i++) {
         pickedBonus[i] -= pBonuses[i];
       }
@@ -1262,7 +1262,7 @@ namespace melritec.unity.cosmo {
 			}
 			
 			if (endlessAmmo) {
-				PrefabsLibrary.Instance.SetMaxParamValue(4, 99);
+				PrefabsLibrary.Instance.SetMaxParamValue((int) UnitInfoParams.Ammo, 99);
 			}
 			
 			return paramValue;
@@ -1325,13 +1325,13 @@ namespace melritec.unity.cosmo {
 
 
 		public override void ClearPossibleDmg () {
-      for (int i = 0; i < SceneManager.Instance.factions[1].Units.Count; i++) {
-        Unit enemy = SceneManager.Instance.factions[1].Units[i];
+      for (int i = 0; i < SceneManager.Instance.factions[(int)Faction.AI].Units.Count; i++) {
+        Unit enemy = SceneManager.Instance.factions[(int)Faction.AI].Units[i];
         enemy.healthController.HidePossibleDmg();
       }
       
-      for (int i = 0; i < SceneManager.Instance.factions[1].Buildings.Count; i++) {
-        BaseBuilding enemy = SceneManager.Instance.factions[1].Buildings[i];
+      for (int i = 0; i < SceneManager.Instance.factions[(int)Faction.AI].Buildings.Count; i++) {
+        BaseBuilding enemy = SceneManager.Instance.factions[(int)Faction.AI].Buildings[i];
         enemy.HealthBarCntr.HidePossibleDmg();
       }
     }

@@ -688,9 +688,9 @@ namespace melritec.unity.cosmo {
             }
           }
 
-          int isBonus = this.isBonus();
+          int bonusIndex = getBonusIndex();
 
-          if (isBonus >= 0 ) {
+          if (bonusIndex >= 0 ) {
             try {
               Vector3 pos = transform.position;
               pos.y += 2.5f;
@@ -704,21 +704,21 @@ namespace melritec.unity.cosmo {
               }
 
               if (unitType == UnitClassType.MeleeTank 
-                  && BonusManager.BonusObjects[isBonus].HideBonus == BonusInfoParam.Sniper) {
-                BonusManager.BonusObjects[isBonus].HideBonus = BonusInfoParam.Nitro;
+                  && BonusManager.BonusObjects[bonusIndex].HideBonus == BonusInfoParam.Sniper) {
+                BonusManager.BonusObjects[bonusIndex].HideBonus = BonusInfoParam.Nitro;
               }
 
               pickedBonusIcon = Instantiate(
-                BonusManager.GetObjectHasType(BonusManager.BonusObjects[isBonus].HideBonus), pos, Quaternion.identity)
+                BonusManager.GetObjectHasType(BonusManager.BonusObjects[bonusIndex].HideBonus), pos, Quaternion.identity)
                               as GameObject;
 
 
-              GetBonusEffect(BonusManager.BonusObjects[isBonus].HideBonus);
+              GetBonusEffect(BonusManager.BonusObjects[bonusIndex].HideBonus);
 
-              if (BonusManager.BonusObjects[isBonus].HideBonus != BonusInfoParam.Suicide )
+              if (BonusManager.BonusObjects[bonusIndex].HideBonus != BonusInfoParam.Suicide )
                 pickedBonusIcon.transform.parent = transform;
 
-              BonusManager.BonusObjects[isBonus].PickupAnim();
+              BonusManager.BonusObjects[bonusIndex].PickupAnim();
 
               if (factionId == Faction.Human) {
                 Effects.Instance.PlayGameEffect(Effects.Instance.bonusPickUp);
@@ -733,7 +733,7 @@ namespace melritec.unity.cosmo {
 
               Debug.LogError("Effect Object not found. Destroy main object\n" + exc.ToString());
 
-              Destroy(BonusManager.BonusObjects[isBonus].gameObject);
+              Destroy(BonusManager.BonusObjects[bonusIndex].gameObject);
             }
           }
 
@@ -1140,7 +1140,7 @@ namespace melritec.unity.cosmo {
       }
     }
     
-    protected int isBonus () {
+    protected int getBonusIndex () {
       for (int i=0; i<BaseBonusManager.BonusObjCount; i++) {
         if (MapManager.Instance.GetCellIndexByPosition(movePath[movePathStep]) == BonusManager.BonusObjects[i].MapPosition) {
           if (factionId == Faction.Human) {

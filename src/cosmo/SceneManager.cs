@@ -305,23 +305,23 @@ namespace melritec.unity.cosmo
                     }
                 }
 
-                for (int i2 = respPoints.Count-1; i2 >= 0; i2 --)
+                for (int respIndex = respPoints.Count-1; respIndex >= 0; respIndex --)
                 {
                     usedUnit = false;
                     foreach (GameSettings.RespawnSaved respSaved in GameSettings.Instance.SavedRespawns)
                     {
                         // Only enabled respawn points are matched against the save. Disabled ones
                         // are kept untouched, and enabled ones with no saved record are removed.
-                        if (respPoints[i2].enabled && respSaved.mapPosition == respPoints[i2].MapPoint)
+                        if (respPoints[respIndex].enabled && respSaved.mapPosition == respPoints[respIndex].MapPoint)
                         {
                             usedUnit = true;
-                            respPoints[i2].RestoreSavedState((SpawnCondition)respSaved.spawnCondition,
+                            respPoints[respIndex].RestoreSavedState((SpawnCondition)respSaved.spawnCondition,
                                 respSaved.nextSpawn);
                             break;
                         }
                     }
-                    if (!usedUnit && respPoints[i2].enabled)
-                        respPoints.RemoveAt(i2);
+                    if (!usedUnit && respPoints[respIndex].enabled)
+                        respPoints.RemoveAt(respIndex);
                 }
 
                 #region set previous bonuses
@@ -329,10 +329,10 @@ namespace melritec.unity.cosmo
                 {
                     // The bonuses placed in the scene are destroyed, and their Spawn link is
                     // cleared first, before the saved bonuses are rebuilt from scratch.
-                    for (int i2 = 0; i2 < BonusManager.BonusObjects.Count; i2++)
+                    for (int bonusIndex = 0; bonusIndex < BonusManager.BonusObjects.Count; bonusIndex++)
                     {
-                        BonusManager.BonusObjects[i2].Spawn = null;
-                        Destroy(BonusManager.BonusObjects[i2].gameObject);
+                        BonusManager.BonusObjects[bonusIndex].Spawn = null;
+                        Destroy(BonusManager.BonusObjects[bonusIndex].gameObject);
                     }
                     BonusManager.Instance.SpawnControl.Clear();
 
@@ -508,8 +508,8 @@ namespace melritec.unity.cosmo
                 // props are not in sync.
                 anState.speed = UnityEngine.Random.Range(0.8f, 1);
                 anState.time = UnityEngine.Random.Range(0, anState.length);
-                int tmp = UnityEngine.Random.Range(0, 100);
-                if (tmp <= 33)
+                int roll = UnityEngine.Random.Range(0, 100);
+                if (roll <= 33)
                 {
                     anState.speed *= -1;
                 }

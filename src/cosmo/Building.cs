@@ -187,15 +187,15 @@ using achivements;
 // --------------------- Hostage ---------------------------
 			
 			if (isHostage) {
-				// Every locked or shielded unit of faction 0 is freed, each with its own camera
+				// Every locked or shielded Self unit is freed, each with its own camera
 				// move; with none to free, the building is destroyed right away.
-				Unit unitToRelease = SceneManager.Instance.factions[0].Units[0];
+				Unit unitToRelease = SceneManager.Instance.factions[(int)Faction.Self].Units[0];
 				bool released = false;
 				//hasHostage будет стоять в том случае, если на момент убийства hostage'a на сцене все еще есть юниты, 
 				//подлежащие освобождению
 				if(SceneManager.Instance.hasHostage) {
-					for(int i = 0; i < SceneManager.Instance.factions[0].Units.Count; i++) {
-						unitToRelease = SceneManager.Instance.factions[0].Units[i];
+					for(int i = 0; i < SceneManager.Instance.factions[(int)Faction.Self].Units.Count; i++) {
+						unitToRelease = SceneManager.Instance.factions[(int)Faction.Self].Units[i];
 						if(unitToRelease.LockUnit || unitToRelease.forceField) {
 							unitToRelease.LockUnit = false;
 							unitToRelease.forceField = false;
@@ -259,19 +259,19 @@ using achivements;
         }
 
         /// <summary>
-        /// Hides the predicted-damage display on all faction 1 units and buildings.
+        /// Hides the predicted-damage display on all AI units and buildings.
         /// </summary>
         public void ClearPossibleDmg()
         {
-            for (int a = 0; a < SceneManager.Instance.factions[1].Units.Count; a++)
+            for (int a = 0; a < SceneManager.Instance.factions[(int)Faction.AI].Units.Count; a++)
             {
-                Unit unit = SceneManager.Instance.factions[1].Units[a];
+                Unit unit = SceneManager.Instance.factions[(int)Faction.AI].Units[a];
                 unit.healthController.HidePossibleDmg();
             }
 
-            for (int b = 0; b < SceneManager.Instance.factions[1].Buildings.Count; b++)
+            for (int b = 0; b < SceneManager.Instance.factions[(int)Faction.AI].Buildings.Count; b++)
             {
-                BaseBuilding bld = SceneManager.Instance.factions[1].Buildings[b];
+                BaseBuilding bld = SceneManager.Instance.factions[(int)Faction.AI].Buildings[b];
                 bld.HealthBarCntr.HidePossibleDmg();
             }
 

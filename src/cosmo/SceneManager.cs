@@ -565,9 +565,9 @@ namespace melritec.unity.cosmo
             if (hasHostage && respPoint.lockUnit)
             {
                 added.LockUnit = true;
-                // Index 0 is the Self faction. The locked unit's index is stored in PlayerPrefs so
+                // The locked unit's index among the Self units is stored in PlayerPrefs so
                 // InitUI can find it again after a restore.
-                lockUnit = SceneManager.Instance.factions[0].Units.IndexOf(added);
+                lockUnit = SceneManager.Instance.factions[(int)Faction.Self].Units.IndexOf(added);
                 PlayerPrefs.SetInt("lockUnit", lockUnit);
             }
             respPoint.UnitInstance = added;
@@ -730,7 +730,7 @@ namespace melritec.unity.cosmo
                 {
                     // The stored index, 0 included, has to be a valid index into the Self unit
                     // list; with none stored (-1) no unit is locked.
-                    if (lockUnit >= 0 && SceneManager.Instance.factions[0].Units[lockUnit] == SceneManager.Instance.factions[0].Units[i])
+                    if (lockUnit >= 0 && SceneManager.Instance.factions[(int)Faction.Self].Units[lockUnit] == SceneManager.Instance.factions[(int)Faction.Self].Units[i])
                     {
                         factions[(int)Faction.Self].Units[i].LockUnit = true;
                     }

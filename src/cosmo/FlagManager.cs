@@ -159,7 +159,7 @@ namespace melritec.unity.cosmo
 			if (isDamaged)
 			{
 				ChangeAnimationState(false);
-				(GetComponentInChildren<RandomAnimPlayer>() as RandomAnimPlayer).enabled = false;
+				GetComponentInChildren<RandomAnimPlayer>().enabled = false;
 			}
 			// The flag object itself also moves under the carrier, lifted by YOffset; DeatachFlag
 			// lowers it by the same amount.
@@ -201,7 +201,7 @@ namespace melritec.unity.cosmo
 			if (isDamaged)
 			{
 				ChangeAnimationState(true);
-				(GetComponentInChildren<RandomAnimPlayer>() as RandomAnimPlayer).enabled = true;
+				GetComponentInChildren<RandomAnimPlayer>().enabled = true;
 			}
 			unit.CaptureFlag.transform.position -= new Vector3(0, YOffset, 0);
 			

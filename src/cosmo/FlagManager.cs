@@ -214,8 +214,8 @@ namespace melritec.unity.cosmo
 		public void ChangeVisible(GameObject obj, bool state)
 		{
 			MeshFilter[] meshF = obj.GetComponentsInChildren<MeshFilter> (state);
-			foreach (MeshFilter render in meshF) {
-				render.renderer.enabled = state;
+			foreach (MeshFilter meshFilter in meshF) {
+				meshFilter.renderer.enabled = state;
 			}
 		}
 		     

@@ -141,11 +141,11 @@ public class UnitAnimationManager : BaseUnitAnimationManager {
 	public override void Death()
 	{
 		// Index 0 or 1 only, so explosionEffects needs at least two entries.
-		GameObject _destroy = Instantiate(EffectDemage.Instance.explosionEffects[Random.Range(0, 2)], unit.Model.bounds.center, Quaternion.identity) as GameObject;
+		GameObject explosion = Instantiate(EffectDemage.Instance.explosionEffects[Random.Range(0, 2)], unit.Model.bounds.center, Quaternion.identity) as GameObject;
 		Effects.Instance.PlayUnitEffect(Effects.Instance.DestroyUnit, Random.Range(0, 2));
 		
 		// The explosion object lives exactly as long as its particle system duration.
-		Destroy(_destroy, _destroy.GetComponent<ParticleSystem>().duration);
+		Destroy(explosion, explosion.GetComponent<ParticleSystem>().duration);
 	}
 
 	public override void GotPowerup(){

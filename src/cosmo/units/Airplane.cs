@@ -39,18 +39,18 @@ public class Airplane : MonoBehaviour {
 		// active; otherwise the array stays null.
 		engines = engine.GetComponentsInChildren<ParticleSystem>();
 		
-		int temp = 2;
+		int stopEngineCount = 2;
 		// With five engines the first three get the stop settings, otherwise two; the next two get
 		// the small stop settings.
-		if(engines.Length == 5)temp = 3;
+		if(engines.Length == 5)stopEngineCount = 3;
 		
-		for(int i = 0; i < temp; i++){
+		for(int i = 0; i < stopEngineCount; i++){
 			engines[i].startLifetime = TimeStop;
 			engines[i].startSpeed = SpeedStop;
 			engines[i].startSize = SizeStop;
 		}
 		
-		for(int i = temp; i < temp + 2; i++){
+		for(int i = stopEngineCount; i < stopEngineCount + 2; i++){
 			engines[i].startLifetime = TimeSmallStop;
 			engines[i].startSpeed = SpeedSmallStop;
 			engines[i].startSize = SizeSmallStop;

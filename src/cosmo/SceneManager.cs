@@ -596,7 +596,7 @@ namespace melritec.unity.cosmo
             }
         }
 
-        bool wontSpawn(Faction fact)
+        bool willSpawn(Faction fact)
         {
             foreach (RespawnPoint resp in RespawnPoints)
             {
@@ -915,7 +915,7 @@ namespace melritec.unity.cosmo
                     i = 0;
                 }
             } while (iterCounter++ < 2 &&
-                     factions[i].Units.Count <= 0 && !wontSpawn((Faction)i));
+                     factions[i].Units.Count <= 0 && !willSpawn((Faction)i));
             // iterCounter ends at 3 only when the loop ran out of steps rather than finding a
             // faction. For example, if both factions have no units and nothing is due to spawn,
             // the check is 3 - 1 == 2 and the method throws.

@@ -1165,7 +1165,7 @@ namespace melritec.unity.cosmo {
             continue;
           }
           
-          Transform trans = isBuildingOnWay(renderer.transform, ray, distance);
+          Transform trans = findBuildingOnWay(renderer.transform, ray, distance);
           
           if (trans != null) {
             Debug.Log(trans.name);
@@ -1177,7 +1177,7 @@ namespace melritec.unity.cosmo {
       return height;
     }
     
-    private Transform isBuildingOnWay (Transform trans, Ray ray, float d) {
+    private Transform findBuildingOnWay (Transform trans, Ray ray, float d) {
       Transform target = null;
       
       // Top point

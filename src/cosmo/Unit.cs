@@ -170,13 +170,13 @@ namespace melritec.unity.cosmo {
         return;
       }
       
-      for (int i = 0; i < SceneManager.Instance.factions[1].Units.Count; i++) {
-        Unit enemy = (Unit)SceneManager.Instance.factions[1].Units[i];
+      for (int i = 0; i < SceneManager.Instance.factions[(int)Faction.AI].Units.Count; i++) {
+        Unit enemy = SceneManager.Instance.factions[(int)Faction.AI].Units[i];
         enemy.healthController.ShowPossibleDemage(damage, enemy.CurHealth);
       }
       
-      for (int i = 0; i < SceneManager.Instance.factions[1].Buildings.Count; i++) {
-        BaseBuilding enemy = SceneManager.Instance.factions[1].Buildings[i];
+      for (int i = 0; i < SceneManager.Instance.factions[(int)Faction.AI].Buildings.Count; i++) {
+        BaseBuilding enemy = SceneManager.Instance.factions[(int)Faction.AI].Buildings[i];
         enemy.HealthBarCntr.ShowPossibleDemage(damage, enemy.CurHealth);
       }
     }
@@ -343,7 +343,7 @@ namespace melritec.unity.cosmo {
       if (unitType == UnitClassType.Arta) {
         ParticleSystem ps = null;
         for (int i = 0; i < rocket.transform.childCount; i++) {
-          ps = rocket.transform.GetChild(i).GetComponent<ParticleSystem>() as ParticleSystem;
+          ps = rocket.transform.GetChild(i).GetComponent<ParticleSystem>();
           if (ps != null) {
             break;
           }
@@ -354,7 +354,7 @@ namespace melritec.unity.cosmo {
           aniLength = Mathf.Max(ps.duration+ps.startLifetime, aniLength);
         }
       } else if (unitType == UnitClassType.Fighter) {
-        ParticleSystem ps = rocket.GetComponent<ParticleSystem>() as ParticleSystem;
+        ParticleSystem ps = rocket.GetComponent<ParticleSystem>();
         aniLength = aniLength + ps.duration + 0.2f;
       } else if (unitType == UnitClassType.MeleeTank) {
         aniLength = aniLength + 2.2f;
@@ -386,7 +386,7 @@ namespace melritec.unity.cosmo {
             generator.enabled = false;
             generator.renderer.enabled = false;
             for (int j = 0; j < newSooted.transform.childCount; j++) {
-              newParticle = newSooted.transform.GetChild(j).GetComponent<ParticleSystem>() as ParticleSystem;
+              newParticle = newSooted.transform.GetChild(j).GetComponent<ParticleSystem>();
               if (newParticle == null) {
                 newSooted.transform.GetChild(j).renderer.enabled = false;
               }
@@ -639,7 +639,7 @@ namespace melritec.unity.cosmo {
           distToNode = Vector3.Distance(transform.position, movePath[movePathStep]);
         } else {
           distToNode = Vector3.Distance(transform.position, new Vector3(movePath[0].x, transform.position.y, movePath[0].z) )
-                    / ((float)movePathStep + 1);
+                    / (movePathStep + 1);
         }
 
         if (MoveType == UnitMoveType.Fly && !buildingOnWay && !hitOnce) {
@@ -688,9 +688,9 @@ namespace melritec.unity.cosmo {
             }
           }
 
-          int isBonus = this.isBonus();
+          int bonusIndex = getBonusIndex();
 
-          if (isBonus >= 0 ) {
+          if (bonusIndex >= 0 ) {
             try {
               Vector3 pos = transform.position;
               pos.y += 2.5f;
@@ -704,21 +704,21 @@ namespace melritec.unity.cosmo {
               }
 
               if (unitType == UnitClassType.MeleeTank 
-                  && BonusManager.BonusObjects[isBonus].HideBonus == BonusInfoParam.Sniper) {
-                BonusManager.BonusObjects[isBonus].HideBonus = BonusInfoParam.Nitro;
+                  && BonusManager.BonusObjects[bonusIndex].HideBonus == BonusInfoParam.Sniper) {
+                BonusManager.BonusObjects[bonusIndex].HideBonus = BonusInfoParam.Nitro;
               }
 
               pickedBonusIcon = Instantiate(
-                BonusManager.GetObjectHasType(BonusManager.BonusObjects[isBonus].HideBonus), pos, Quaternion.identity)
+                BonusManager.GetObjectHasType(BonusManager.BonusObjects[bonusIndex].HideBonus), pos, Quaternion.identity)
                               as GameObject;
 
 
-              GetBonusEffect(BonusManager.BonusObjects[isBonus].HideBonus);
+              GetBonusEffect(BonusManager.BonusObjects[bonusIndex].HideBonus);
 
-              if (BonusManager.BonusObjects[isBonus].HideBonus != BonusInfoParam.Suicide )
+              if (BonusManager.BonusObjects[bonusIndex].HideBonus != BonusInfoParam.Suicide )
                 pickedBonusIcon.transform.parent = transform;
 
-              BonusManager.BonusObjects[isBonus].PickupAnim();
+              BonusManager.BonusObjects[bonusIndex].PickupAnim();
 
               if (factionId == Faction.Human) {
                 Effects.Instance.PlayGameEffect(Effects.Instance.bonusPickUp);
@@ -733,7 +733,7 @@ namespace melritec.unity.cosmo {
 
               Debug.LogError("Effect Object not found. Destroy main object\n" + exc.ToString());
 
-              Destroy(BonusManager.BonusObjects[isBonus].gameObject);
+              Destroy(BonusManager.BonusObjects[bonusIndex].gameObject);
             }
           }
 
@@ -982,7 +982,7 @@ namespace melritec.unity.cosmo {
     
     private void NitroBonusEffectEndHandler(BaseUnit unit, TaskType tt) {
       moveRadius--;
-      pickedBonus[3]--;
+      pickedBonus[(int) UnitInfoParams.MoveRange]--;
       
       m_PickedBonuses[BonusInfoParam.Nitro] = m_PickedBonuses[BonusInfoParam.Nitro] - 1;
       if (m_PickedBonuses[BonusInfoParam.Nitro] <= 0) {
@@ -1047,7 +1047,7 @@ namespace melritec.unity.cosmo {
       DestroyObject(healthBar);
       
       if (IsEnemy) {
-        SceneManager.Instance.factions[1].Units.Remove(this);
+        SceneManager.Instance.factions[(int)Faction.AI].Units.Remove(this);
         gameObject.SetActive(false);
         DestroyObject(gameObject, m_AdditiolalWait);
       } else {
@@ -1072,7 +1072,7 @@ namespace melritec.unity.cosmo {
       moveRadiusLeft += pBonuses[(int) UnitInfoParams.MoveRange];
       
       if (unitType == UnitClassType.Support)
-        GetComponent<HealUnit>().addHP += pBonuses[5];
+        GetComponent<HealUnit>().addHP += pBonuses[(int) UnitInfoParams.RestoreHP];
       for (int i=0; i<BaseUnit.UnitParamCount; i++) {
         pickedBonus[i] += pBonuses[i];
       }
@@ -1086,7 +1086,7 @@ namespace melritec.unity.cosmo {
       moveRadiusLeft -= pBonuses[(int) UnitInfoParams.MoveRange];
       
       if (unitType == UnitClassType.Support)
-        GetComponent<HealUnit>().addHP -= pBonuses[5];
+        GetComponent<HealUnit>().addHP -= pBonuses[(int) UnitInfoParams.RestoreHP];
       for (int i=0; i<BaseUnit.UnitParamCount; i++) {
         pickedBonus[i] -= pBonuses[i];
       }
@@ -1140,7 +1140,7 @@ namespace melritec.unity.cosmo {
       }
     }
     
-    protected int isBonus () {
+    protected int getBonusIndex () {
       for (int i=0; i<BaseBonusManager.BonusObjCount; i++) {
         if (MapManager.Instance.GetCellIndexByPosition(movePath[movePathStep]) == BonusManager.BonusObjects[i].MapPosition) {
           if (factionId == Faction.Human) {
@@ -1165,7 +1165,7 @@ namespace melritec.unity.cosmo {
             continue;
           }
           
-          Transform trans = isBuildingOnWay(renderer.transform, ray, distance);
+          Transform trans = findBuildingOnWay(renderer.transform, ray, distance);
           
           if (trans != null) {
             Debug.Log(trans.name);
@@ -1177,7 +1177,7 @@ namespace melritec.unity.cosmo {
       return height;
     }
     
-    private Transform isBuildingOnWay (Transform trans, Ray ray, float d) {
+    private Transform findBuildingOnWay (Transform trans, Ray ray, float d) {
       Transform target = null;
       
       // Top point
@@ -1262,7 +1262,7 @@ namespace melritec.unity.cosmo {
 			}
 			
 			if (endlessAmmo) {
-				PrefabsLibrary.Instance.SetMaxParamValue(4, 99);
+				PrefabsLibrary.Instance.SetMaxParamValue((int) UnitInfoParams.Ammo, 99);
 			}
 			
 			return paramValue;
@@ -1325,13 +1325,13 @@ namespace melritec.unity.cosmo {
 
 
 		public override void ClearPossibleDmg () {
-      for (int i = 0; i < SceneManager.Instance.factions[1].Units.Count; i++) {
-        Unit enemy = (Unit)SceneManager.Instance.factions[1].Units[i];
+      for (int i = 0; i < SceneManager.Instance.factions[(int)Faction.AI].Units.Count; i++) {
+        Unit enemy = SceneManager.Instance.factions[(int)Faction.AI].Units[i];
         enemy.healthController.HidePossibleDmg();
       }
       
-      for (int i = 0; i < SceneManager.Instance.factions[1].Buildings.Count; i++) {
-        BaseBuilding enemy = SceneManager.Instance.factions[1].Buildings[i];
+      for (int i = 0; i < SceneManager.Instance.factions[(int)Faction.AI].Buildings.Count; i++) {
+        BaseBuilding enemy = SceneManager.Instance.factions[(int)Faction.AI].Buildings[i];
         enemy.HealthBarCntr.HidePossibleDmg();
       }
     }
